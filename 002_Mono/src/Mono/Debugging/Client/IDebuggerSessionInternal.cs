@@ -1,0 +1,31 @@
+using System.Diagnostics.CodeAnalysis;
+using JetBrains.Annotations;
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+using Mono.Debugging.Client.AppDomainsInfo;
+using Mono.Debugging.Client.Breakpoints;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.Evaluation;
+using Mono.Debugging.Evaluation.NewGen;
+using Mono.Debugging.Utils;
+
+namespace Mono.Debugging.Client
+{
+  /// <summary>
+  /// Receives the break event together with the trace text it produced.
+  /// </summary>
+  public delegate void BreakpointTraceHandler(BreakEvent be, string trace);
+
+  /// <summary>
+  /// Extends the non-generic session with a debugging helper typed to the backend's value type.
+  /// </summary>
+  [SuppressMessage("ReSharper", "InconsistentNaming")]
+  public interface IDebuggerSessionInternal<TContext, TType, TValue> : IDebuggerSessionInternal
+    where TContext : EvaluationContext
+    where TType : class
+    where TValue : class
+  {
+    IDebuggingHelper<TValue> DebuggingHelper { get; }
+  }
+}

@@ -1,0 +1,29 @@
+using System;
+using JetBrains.Annotations;
+using JetBrains.Util;
+
+namespace Mono.Debugging.Client.ManagedSymbols
+{
+  /// <summary>
+  /// Finds symbol readers and documents per module, keyed by module path or MVID.
+  /// </summary>
+  public interface IDebugDataProvider
+  {
+    [CanBeNull]
+    IManagedSymbolReader GetSymbolReader([NotNull] FileSystemPath modulePath, Guid mvid, bool canGetInfoFromHost);
+
+    [CanBeNull]
+    FileSystemPath TryGetModulePath(Guid mvid);
+
+    [CanBeNull]
+    Tuple<IManagedSymbolDocument, Guid> GetDocumentAndMvid(FileSystemPath url, bool canGetInfoFromHost);
+
+    /// <summary>
+    /// Never null. It is empty when nothing is cached.
+    /// </summary>
+    [NotNull]
+    Tuple<IManagedSymbolDocument, Guid>[] GetCachedDocumentsAndMvids();
+
+    bool DocumentFromDebugDataCache(FileSystemPath documentPath);
+  }
+}

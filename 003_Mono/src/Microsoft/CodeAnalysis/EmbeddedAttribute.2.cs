@@ -1,0 +1,12 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Internal copy of a compiler-recognised attribute type; the constructor takes no arguments.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute
+    {
+        public EmbeddedAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Internal copy of a compiler-recognised attribute type with a parameterless constructor.
+    /// </summary>
+    internal sealed class IsUnmanagedAttribute : Attribute 
+    { 
+        public IsUnmanagedAttribute() 
+        { 
+        } 
+    }
+}

@@ -1,0 +1,13 @@
+namespace System.Runtime.CompilerServices;
+
+[AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
+internal sealed partial class RefSafetyRulesAttribute : Attribute
+{
+    /// <summary>
+    /// Keeps the given number as Version; the attribute applies once per module.
+    /// </summary>
+    public RefSafetyRulesAttribute(int d)
+    {
+        Version = d;
+    }
+}
