@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.Utils;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;

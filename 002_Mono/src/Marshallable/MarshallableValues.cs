@@ -10,7 +10,7 @@ using Mono.Debugging.Client.Values.TypeSystem;
 using MetadataLite.API;
 using MetadataLite.Services;
 
-namespace Marshallable
+namespace TypeSystem.Marshallable
 {
   /// <summary>
   /// A value that can be materialized in the debuggee for a given stack frame and fetch options.

@@ -1,6 +1,6 @@
 using System;
 using Debugger.Common;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.Utils;
 using JetBrains.Debugger.CorApi;
 using JetBrains.Debugger.CorApi.ComInterop;

@@ -25,6 +25,11 @@ namespace Mono.Debugging.Client
     /// <summary>
     /// *ONLY* symbols which come from the runtime.
     /// </summary>
-    RuntimeSymbols
+    RuntimeSymbols,
+
+    /// <summary>
+    /// Portable PDB files.
+    /// </summary>
+    PortablePdb
   }
 }

@@ -7,7 +7,6 @@ using Mono.Debugging.Client.Breakpoints;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.Evaluation.NewGen;
 using Mono.Debugging.Utils;
 
 namespace Mono.Debugging.Client
@@ -16,6 +15,14 @@ namespace Mono.Debugging.Client
   /// Receives the break event together with the trace text it produced.
   /// </summary>
   public delegate void BreakpointTraceHandler(BreakEvent be, string trace);
+
+  /// <summary>
+  /// The session as the debugger's own parts see it.
+  /// </summary>
+  public interface IDebuggerSessionInternal : IDebuggerSession
+  {
+    IExpressionEvaluators Evaluators { get; }
+  }
 
   /// <summary>
   /// Extends the non-generic session with a debugging helper typed to the backend's value type.

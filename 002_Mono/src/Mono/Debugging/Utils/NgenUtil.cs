@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using JetBrains.Metadata.Utils;
 using JetBrains.Util;
 
 namespace Mono.Debugging.Utils

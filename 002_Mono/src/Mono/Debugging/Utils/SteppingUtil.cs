@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using JetBrains.Metadata.IL;
 
 namespace Mono.Debugging.Utils

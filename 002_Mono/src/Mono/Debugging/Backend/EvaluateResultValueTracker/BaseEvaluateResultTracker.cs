@@ -11,10 +11,10 @@ using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.Evaluation.TreeVisitor;
-using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.MetadataLite.Services;
-using Mono.Debugging.TypeSystem;
+using MetadataLite.API;
+using MetadataLite.JetMetadataLite;
+using MetadataLite.Services;
+using TypeSystem;
 
 namespace Mono.Debugging.Backend.EvaluateResultValueTracker
 {

@@ -18,7 +18,7 @@ using Mono.Debugging.Client.ObjectId;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.MetadataLite.API;
+using MetadataLite.API;
 
 namespace Mono.Debugging.Backend.ObjectId
 {

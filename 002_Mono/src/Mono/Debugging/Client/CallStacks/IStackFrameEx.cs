@@ -10,8 +10,8 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
-using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.TypeSystem;
+using MetadataLite.API;
+using TypeSystem;
 
 namespace Mono.Debugging.Client.CallStacks
 {

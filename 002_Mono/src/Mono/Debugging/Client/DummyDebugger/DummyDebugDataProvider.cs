@@ -1,5 +1,5 @@
 using System;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.PathResolution;
 using JetBrains.Util;
 

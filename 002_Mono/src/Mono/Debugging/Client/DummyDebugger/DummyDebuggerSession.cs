@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using Debugger.Common.EnC;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.MetadataAndPdb;
 using Debugger.Common.PathResolution;
-using Debugger.Common.SymReaders;
 using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Util;
@@ -22,14 +21,11 @@ using Mono.Debugging.Client.MemoryView;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.TypeSystem;
+using TypeSystem;
 using Mono.Debugging.Utils;
 using Mono.Debugging.Threading;
-using Debugger.Common.Info.Types;
 using Debugger.Common.ProcessAttach;
 using Mono.Debugging.Tools;
-using TypeSystemException = Debugger.Common.Info.Types.TypeSystemException;
-using TypeSystemStringMap = Mono.Debugging.TypeSystem.TypeSystemStringMap;
 using JetBrains.Lifetimes;
 
 namespace Mono.Debugging.Client.DummyDebugger

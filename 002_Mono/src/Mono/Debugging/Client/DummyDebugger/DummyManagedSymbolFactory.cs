@@ -1,31 +1,25 @@
-using Debugger.Common.ManagedSymbols;
-using Debugger.Common.PathResolution;
-using Debugger.Common.SymReaders;
-using JetBrains.Lifetimes;
+using System;
+using System.IO;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
+using Mono.Debugging.Client.ManagedSymbols;
 
 namespace Mono.Debugging.Client.DummyDebugger
 {
   /// <summary>
-  /// Every overload returns null for any assembly, file, byte array or symbols kind. The session's
+  /// Every overload returns null for any assembly, stream or symbols kind. The session's
   /// PortablePdb SymbolsKind does not change this.
   /// </summary>
   public class DummyManagedSymbolFactory : IManagedSymbolReaderFactory
   {
-    public SymbolsData CreateManagedSymbolReaderForAssembly(Lifetime lifetime, FileSystemPath assemblyPath, DebugSymbolsKind symbolsKind,
-      IMetadataImportHolder metadataImportHolder, IPathResolutionManager pathConverter)
+    public IManagedSymbolReader CreateManagedSymbolReader(FileSystemPath assemblyPath, DebugSymbolsKind symbolsKind,
+      IMetadataAssemblyInternals metadata = null, Func<string, FileSystemPath> translatePath = null)
     {
       return null;
     }
 
-    public SymbolsData CreateManagedSymbolReader(Lifetime lifetime, FileSystemPath symbolFilePath, DebugSymbolsKind symbolsKind,
-      IMetadataImportHolder metadataImportHolder, IPathResolutionManager pathConverter)
-    {
-      return null;
-    }
-
-    public SymbolsData CreateManagedSymbolReader(Lifetime lifetime, byte[] symbolsArray, DebugSymbolsKind symbolsKind,
-      IMetadataImportHolder metadataImportHolder, IPathResolutionManager pathConverter)
+    public IManagedSymbolReader CreateManagedSymbolReader(Stream stream, DebugSymbolsKind symbolsKind,
+      IMetadataAssemblyInternals metadata = null, Func<string, FileSystemPath> translatePath = null)
     {
       return null;
     }

@@ -1,5 +1,6 @@
 using System;
 using JetBrains.Annotations;
+using Debugger.Common.PathResolution;
 using JetBrains.Util;
 
 namespace Mono.Debugging.Client.ManagedSymbols
@@ -16,14 +17,6 @@ namespace Mono.Debugging.Client.ManagedSymbols
     FileSystemPath TryGetModulePath(Guid mvid);
 
     [CanBeNull]
-    Tuple<IManagedSymbolDocument, Guid> GetDocumentAndMvid(FileSystemPath url, bool canGetInfoFromHost);
-
-    /// <summary>
-    /// Never null. It is empty when nothing is cached.
-    /// </summary>
-    [NotNull]
-    Tuple<IManagedSymbolDocument, Guid>[] GetCachedDocumentsAndMvids();
-
-    bool DocumentFromDebugDataCache(FileSystemPath documentPath);
+    Tuple<IManagedSymbolDocument, Guid> GetDocumentAndMvid(IUserDebugPath userPath, bool canGetInfoFromHost);
   }
 }

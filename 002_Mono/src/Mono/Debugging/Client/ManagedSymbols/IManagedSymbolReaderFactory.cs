@@ -3,13 +3,10 @@ using System.IO;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using JetBrains.Metadata.Reader.API;
-using JetBrains.Metadata.Reader.Impl;
-using JetBrains.Metadata.Utils.PE.Directories;
 using JetBrains.Util;
 
 using Microsoft.CodeAnalysis;
 
-using Mono.Debugging.Client.ManagedSymbols.PdbSymbols;
 
 namespace Mono.Debugging.Client.ManagedSymbols
 {
@@ -29,7 +26,7 @@ namespace Mono.Debugging.Client.ManagedSymbols
     [CanBeNull]
     IManagedSymbolReader CreateManagedSymbolReader(
       [NotNull] FileSystemPath assemblyPath,
-      DebuggerOptions.DebugSymbolsKind symbolsKind,
+      DebugSymbolsKind symbolsKind,
       [CanBeNull] IMetadataAssemblyInternals metadata = null,
       [CanBeNull] Func<string, FileSystemPath> translatePath = null);
 
@@ -44,7 +41,7 @@ namespace Mono.Debugging.Client.ManagedSymbols
     [CanBeNull]
     IManagedSymbolReader CreateManagedSymbolReader(
       [NotNull] Stream stream,
-      DebuggerOptions.DebugSymbolsKind symbolsKind,
+      DebugSymbolsKind symbolsKind,
       [CanBeNull] IMetadataAssemblyInternals metadata = null,
       [CanBeNull] Func<string, FileSystemPath> translatePath = null);
   }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.Utils;
 using JetBrains.Annotations;
 

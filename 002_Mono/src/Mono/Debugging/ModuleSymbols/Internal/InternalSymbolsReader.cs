@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using Microsoft.DiaSymReader;

@@ -1,4 +1,4 @@
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using JetBrains.Annotations;
 using Mono.Debugging.Client.Steppers;
 using Mono.Debugging.Soft.Utils;

@@ -1,5 +1,5 @@
 using System.Linq;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using JetBrains.Annotations;
 using Mono.Debugging.Client.Steppers;
 using Mono.Debugging.ModuleSymbols;

@@ -4,9 +4,9 @@ using System.Linq;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.Services;
-using Mono.Debugging.TypeSystem;
+using MetadataLite.API;
+using MetadataLite.Services;
+using TypeSystem;
 
 namespace Mono.Debugging.Backend.Values.ValueRoles;
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.Values.Render;
-using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.TypeSystem;
+using MetadataLite.API;
+using TypeSystem;
 
 namespace Mono.Debugging.Backend.Values.ValueRoles;
 

@@ -1,4 +1,4 @@
-using Mono.Debugging.TypeSystem;
+using TypeSystem;
 
 namespace Mono.Debugging.Backend.Values.ValueRoles;
 

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Debugger.Common.ManagedSymbols;
-using Debugger.Common.ManagedSymbols.PdbSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols.PdbSymbols;
 using Debugger.Common.PathResolution;
 using Debugger.Common.Utils;
 using JetBrains.Annotations;

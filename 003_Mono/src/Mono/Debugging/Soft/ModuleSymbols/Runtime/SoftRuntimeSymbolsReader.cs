@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Util;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using Mono.Debugging.Autofac;
-using Mono.Debugging.MetadataLite.API;
+using MetadataLite.API;
 
 namespace Mono.Debugging.Backend.Values.ValueRoles.Typed;
 

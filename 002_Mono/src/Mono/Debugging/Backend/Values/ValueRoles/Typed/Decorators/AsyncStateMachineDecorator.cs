@@ -4,7 +4,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Values.ValueReferences;
-using Mono.Debugging.MetadataLite.API;
+using MetadataLite.API;
 
 namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;
 

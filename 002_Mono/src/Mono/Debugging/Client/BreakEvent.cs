@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Client
+{
+  /// <summary>
+  /// A place or an event where the debugged program may stop: a breakpoint or a catchpoint.
+  /// </summary>
+  public class BreakEvent
+  {
+  }
+}

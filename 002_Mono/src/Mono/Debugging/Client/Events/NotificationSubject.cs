@@ -1,0 +1,10 @@
+namespace Mono.Debugging.Client.Events
+{
+  /// <summary>
+  /// What a notification to the user is about.
+  /// </summary>
+  public enum NotificationSubject
+  {
+    Default
+  }
+}

@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Client
+{
+  /// <summary>
+  /// A place in a source file.
+  /// </summary>
+  public class SourceLocation
+  {
+  }
+}

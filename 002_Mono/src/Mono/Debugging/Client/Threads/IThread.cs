@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Client.Threads
+{
+  /// <summary>
+  /// A thread of the debugged program.
+  /// </summary>
+  public interface IThread
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Client.Values
+{
+  /// <summary>
+  /// Sets and removes the data breakpoints of a session.
+  /// </summary>
+  public interface IDataBreakpoints
+  {
+  }
+}

@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Tools
+{
+  /// <summary>
+  /// Runs the session's cancellable operations and cancels them.
+  /// </summary>
+  public interface IOperationsController
+  {
+  }
+}
