@@ -3,7 +3,7 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// A sealed marker attribute with no members, visible only inside this assembly.
     /// </summary>
-    internal sealed class EmbeddedAttribute : System.Attribute
+    internal sealed partial class EmbeddedAttribute : System.Attribute
     {
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Client
 {
@@ -12,11 +14,17 @@ namespace Mono.Debugging.Client
   {
     event EventHandler<TargetEventArgs> TargetEvent;
 
+    OutputWriterDelegate OutputWriter { get; set; }
+
     IDebuggerSessionOptions Options { get; }
 
     bool IsRunning { get; }
 
     bool HasExited { get; }
+
+    IThread ActiveThread { get; }
+
+    IReadOnlyList<IThread> GetThreads();
 
     void Run(DebuggerStartInfo startInfo, IDebuggerSessionOptions options);
 

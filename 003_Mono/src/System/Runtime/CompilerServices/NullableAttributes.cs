@@ -17,6 +17,8 @@ namespace System.Runtime.CompilerServices
     )]
     internal sealed partial class NullableAttribute : Attribute
     {
+        public readonly byte[] NullableFlags;
+
         /// <summary>
         /// A single flag is stored as a one-element array, so readers always see an array.
         /// </summary>
@@ -31,18 +33,6 @@ namespace System.Runtime.CompilerServices
         public NullableAttribute(byte[] d)
         {
             NullableFlags = d;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
-    internal sealed partial class RefSafetyRulesAttribute : Attribute
-    {
-        /// <summary>
-        /// The value is stored unchanged in Version; nothing here checks its range.
-        /// </summary>
-        public RefSafetyRulesAttribute(int d)
-        {
-            Version = d;
         }
     }
 }

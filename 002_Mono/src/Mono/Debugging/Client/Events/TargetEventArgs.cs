@@ -1,9 +1,12 @@
 using System;
+using Debugger.Common.ProcessAttach;
+using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Client.Events
 {
   /// <summary>
-  /// Carries one event of the debugged program.
+  /// Carries one event of the debugged program, with the process and the thread it happened in
+  /// where the backend knows them.
   /// </summary>
   public class TargetEventArgs : EventArgs
   {
@@ -13,5 +16,9 @@ namespace Mono.Debugging.Client.Events
     }
 
     public TargetEventType Type { get; }
+
+    public ProcessInfo Process { get; set; }
+
+    public IThread Thread { get; set; }
   }
 }

@@ -5,5 +5,6 @@ namespace Mono.Debugging.Client.Threads
   /// </summary>
   public interface IThread
   {
+    long Id { get; }
   }
 }

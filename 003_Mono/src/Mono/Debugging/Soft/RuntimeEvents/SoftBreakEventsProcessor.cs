@@ -566,7 +566,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
             }
             else
             {
-              if (TypeMirror.EqualityComparer.Equals(catchpointType, exceptionObjectType))
+              if (Equals(catchpointType, exceptionObjectType))
               {
                 catchpointExceptionType = catchpointType;
                 breakEventInfo = catchpointBreakEventInfo;

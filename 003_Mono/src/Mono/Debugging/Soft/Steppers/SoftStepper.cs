@@ -83,7 +83,7 @@ namespace Mono.Debugging.Soft.Steppers
         step.Size = size;
         step.Filter = stepFilter;
         if (mySession.Options.ProjectAssembliesOnly)
-          step.Filter |= StepFilter.ProjectAssembliesOnly;
+          step.Filter |= StepFilter.DebuggerNonUserCode;
         var assemblyFilters = mySession.AssemblyFilters;
         // An empty filter list is not sent, leaving all assemblies eligible.
         if (assemblyFilters != null && assemblyFilters.Count > 0)
@@ -113,16 +113,16 @@ namespace Mono.Debugging.Soft.Steppers
         string message;
         switch (e.ErrorCode)
         {
-          case ErrorCode.InvalidFrameId:
+          case ErrorCode.INVALID_FRAMEID:
             message = "invalid frame id";
             break;
-          case ErrorCode.NotSuspended:
+          case ErrorCode.NOT_SUSPENDED:
             message = "VM not suspended";
             break;
-          case ErrorCode.AppDomainUnloaded:
+          case ErrorCode.ERR_UNLOADED:
             message = "AppDomain has been unloaded";
             break;
-          case ErrorCode.NoSequencePointAtILOffset:
+          case ErrorCode.NO_SEQ_POINT_AT_IL_OFFSET:
             message = "no sequence point at the specified IL offset";
             break;
           default:

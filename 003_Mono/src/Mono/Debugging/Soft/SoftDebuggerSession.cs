@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Debugger.Common.ProcessAttach;
+using JetBrains.Annotations;
+using JetBrains.Util;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.Threads;
+using Mono.Debugging.Evaluation;
+using Mono.Debugging.Soft.Threads;
+
+namespace Mono.Debugging.Soft
+{
+  /// <summary>
+  /// Debugs a program on the Mono runtime: starts it under the runtime's debugger agent, connects to
+  /// the agent and turns the runtime's events into target events, on a thread of its own.
+  /// </summary>
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftDebuggerSession : IDebuggerSessionInternal
+  {
+    private const int ConnectTimeoutMs = 30000;
+
+    private readonly object myLock = new object();
+    private Process myProcess;
+    private ProcessInfo myProcessInfo;
+    private Thread myEventThread;
+
+    public SoftDebuggerSession([NotNull] ILogger logger, [NotNull] SoftThreadsManager threadsManager)
+    {
+      Logger = logger;
+      ThreadsManager = threadsManager;
+    }
+
+    public event EventHandler<TargetEventArgs> TargetEvent;
+
+    [NotNull]
+    public ILogger Logger { get; }
+
+    [NotNull]
+    public SoftThreadsManager ThreadsManager { get; }
+
+    /// <summary>
+    /// The address the runtime's debugger agent listens on; this machine unless the host sets another.
+    /// </summary>
+    [NotNull]
+    public IPAddress AgentAddress { get; set; } = IPAddress.Loopback;
+
+    [CanBeNull]
+    public VirtualMachine VirtualMachine { get; private set; }
+
+    public IDebuggerSessionOptions Options { get; private set; }
+
+    public OutputWriterDelegate OutputWriter { get; set; }
+
+    public bool IsRunning { get; private set; }
+
+    public bool HasExited { get; private set; }
+
+    public IThread ActiveThread => ThreadsManager.ActiveThread;
+
+    IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotImplementedException();
+
+    public IReadOnlyList<IThread> GetThreads()
+    {
+      return ThreadsManager.GetThreads();
+    }
+
+    public ProcessInfo GetProcessInfo()
+    {
+      return myProcessInfo;
+    }
+
+    /// <summary>
+    /// Starts the program suspended under the debugger agent, connects to it and starts the event
+    /// loop. TargetReady follows once the runtime has started; the program runs after that.
+    /// </summary>
+    public void Run(DebuggerStartInfo startInfo, IDebuggerSessionOptions options)
+    {
+      Options = options;
+      var endPoint = new IPEndPoint(AgentAddress, GetFreePort(AgentAddress));
+      var processStartInfo = new ProcessStartInfo("mono",
+        $"--debug --debugger-agent=transport=dt_socket,address={endPoint},server=y,suspend=y \"{startInfo.Command}\" {startInfo.Arguments}")
+      {
+        UseShellExecute = false,
+        CreateNoWindow = true,
+        RedirectStandardOutput = true,
+        RedirectStandardError = true,
+        WorkingDirectory = startInfo.WorkingDirectory ?? ""
+      };
+      foreach (var envVar in startInfo.EnvironmentVariables)
+        processStartInfo.EnvironmentVariables[envVar.Key] = envVar.Value;
+
+      myProcess = Process.Start(processStartInfo)
+                  ?? throw new DebuggerStartupException("Unable to start target process " + startInfo.Command + ".", false);
+      myProcessInfo = new ProcessInfo(myProcess.Id, startInfo.Command);
+      myProcess.OutputDataReceived += (sender, args) =>
+      {
+        if (args.Data != null)
+          OnTargetOutput(false, args.Data);
+      };
+      myProcess.ErrorDataReceived += (sender, args) =>
+      {
+        if (args.Data != null)
+          OnTargetOutput(true, args.Data);
+      };
+      myProcess.BeginOutputReadLine();
+      myProcess.BeginErrorReadLine();
+
+      VirtualMachine = Connect(endPoint);
+      myEventThread = new Thread(RunEventLoop) { IsBackground = true, Name = "Soft debugger events" };
+      myEventThread.Start();
+    }
+
+    /// <summary>
+    /// Suspends the program quietly, without a target event.
+    /// </summary>
+    public void StopSession()
+    {
+      lock (myLock)
+      {
+        if (!IsRunning)
+          return;
+        VirtualMachine.Suspend();
+        IsRunning = false;
+      }
+    }
+
+    /// <summary>
+    /// Suspends the program and reports TargetInterrupted on the active thread, or on the first
+    /// thread when none is active.
+    /// </summary>
+    public void Stop()
+    {
+      StopSession();
+      if (ThreadsManager.ActiveThread == null)
+        ThreadsManager.SetActiveThread(VirtualMachine.GetThreads()[0]);
+      OnTargetEvent(new TargetEventArgs(TargetEventType.TargetInterrupted) { Thread = ThreadsManager.ActiveThread });
+    }
+
+    public void Continue()
+    {
+      lock (myLock)
+      {
+        if (IsRunning || HasExited)
+          return;
+        IsRunning = true;
+        VirtualMachine.Resume();
+      }
+    }
+
+    /// <summary>
+    /// Ends the program. TargetExited follows from the event loop.
+    /// </summary>
+    public void Exit()
+    {
+      try
+      {
+        if (myProcess != null && !myProcess.HasExited)
+          myProcess.Kill();
+      }
+      catch (Exception ex)
+      {
+        Logger.Error(ex);
+      }
+    }
+
+    public void OnTargetEvent([NotNull] TargetEventArgs args)
+    {
+      args.Process = args.Process ?? myProcessInfo;
+      TargetEvent?.Invoke(this, args);
+    }
+
+    /// <summary>
+    /// A line break is appended to each line of the program's output.
+    /// </summary>
+    public void OnTargetOutput(bool isStderr, string text)
+    {
+      OutputWriter?.Invoke(isStderr, text + Environment.NewLine);
+    }
+
+    private VirtualMachine Connect(IPEndPoint endPoint)
+    {
+      var stopwatch = Stopwatch.StartNew();
+      while (true)
+      {
+        try
+        {
+          return VirtualMachineManager.Connect(endPoint);
+        }
+        catch (SocketException) when (!myProcess.HasExited && stopwatch.ElapsedMilliseconds < ConnectTimeoutMs)
+        {
+          Thread.Sleep(100);
+        }
+        catch (Exception ex)
+        {
+          Exit();
+          throw new DebuggerStartupException($"Unable to connect to the debugger agent at {endPoint}: {ex.Message}", false);
+        }
+      }
+    }
+
+    private void RunEventLoop()
+    {
+      var vm = VirtualMachine;
+      try
+      {
+        while (true)
+        {
+          var eventSet = vm.GetNextEventSet();
+          // The agent, started with suspend=y, holds the runtime at VMStart whatever the set's policy.
+          var suspended = eventSet.SuspendPolicy != SuspendPolicy.None;
+          var exited = false;
+          foreach (var ev in eventSet.Events)
+          {
+            suspended |= ev.EventType == EventType.VMStart;
+            exited |= HandleEvent(vm, ev);
+          }
+          if (exited)
+            break;
+          if (suspended)
+            Continue();
+        }
+      }
+      catch (VMDisconnectedException)
+      {
+      }
+      catch (Exception ex)
+      {
+        Logger.Error(ex);
+      }
+      OnExited();
+    }
+
+    /// <summary>
+    /// Returns true when the runtime has gone.
+    /// </summary>
+    private bool HandleEvent(VirtualMachine vm, Event ev)
+    {
+      switch (ev.EventType)
+      {
+        case EventType.VMStart:
+          vm.EnableEvents(new[] { EventType.ThreadStart, EventType.ThreadDeath }, SuspendPolicy.None);
+          foreach (var thread in vm.GetThreads())
+            ThreadsManager.GetThread(thread);
+          OnTargetEvent(new TargetEventArgs(TargetEventType.TargetReady) { Thread = ThreadsManager.GetThread(ev.Thread) });
+          return false;
+        case EventType.ThreadStart:
+          OnTargetEvent(new TargetEventArgs(TargetEventType.ThreadStarted) { Thread = ThreadsManager.GetThread(ev.Thread) });
+          return false;
+        case EventType.ThreadDeath:
+          var stopped = ThreadsManager.GetThread(ev.Thread);
+          ThreadsManager.RemoveThread(ev.Thread);
+          OnTargetEvent(new TargetEventArgs(TargetEventType.ThreadStopped) { Thread = stopped });
+          return false;
+        case EventType.VMDeath:
+        case EventType.VMDisconnect:
+          return true;
+        default:
+          return false;
+      }
+    }
+
+    /// <summary>
+    /// Waits for the program's output to be read to its end, so that TargetExited comes after it.
+    /// </summary>
+    private void OnExited()
+    {
+      lock (myLock)
+      {
+        if (HasExited)
+          return;
+        IsRunning = false;
+        HasExited = true;
+      }
+      myProcess.WaitForExit();
+      ThreadsManager.Clear();
+      OnTargetEvent(new TargetEventArgs(TargetEventType.TargetExited));
+    }
+
+    private static int GetFreePort(IPAddress address)
+    {
+      var listener = new TcpListener(address, 0);
+      listener.Start();
+      var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      return port;
+    }
+  }
+}
