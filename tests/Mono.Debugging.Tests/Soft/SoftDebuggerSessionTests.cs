@@ -4,7 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Autofac;
+using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Client;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Tests.Debuggees;
@@ -48,6 +50,7 @@ namespace Mono.Debugging.Tests.Soft
         Assert.True(interrupted.Wait(10000));
         Assert.False(session.IsRunning);
         Assert.Contains(session.GetThreads(), t => t.Id == session.ActiveThread.Id);
+        Assert.Contains(session.ActiveThread.CallStack.Frames, f => ((IStackFrame<StackFrame>)f).Frame.Method.Name == "Main");
 
         File.WriteAllText(marker, "");
         session.Continue();

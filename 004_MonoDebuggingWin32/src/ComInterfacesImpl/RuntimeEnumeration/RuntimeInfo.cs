@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using JetBrains.Platform.Interop.WinApi;
 using JetBrains.Util;
 
 namespace Mono.Debugging.Win32.ComInterfacesImpl.RuntimeEnumeration

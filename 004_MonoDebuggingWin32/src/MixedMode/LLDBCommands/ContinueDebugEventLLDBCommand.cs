@@ -1,7 +1,6 @@
 #nullable enable
 using System;
 using System.Threading;
-using JetBrains.Debugger.CorApi.CorDebug;
 using JetBrains.Interop.WinApi;
 
 namespace Mono.Debugging.Win32.MixedMode.LLDBCommands;

@@ -1,6 +1,4 @@
 #nullable enable
-using JetBrains.Debugger.CorApi.CorDebug;
-using JetBrains.Debugger.CorApi.LLDBProtocol;
 using JetBrains.Interop.WinApi;
 
 namespace Mono.Debugging.Win32.MixedMode.LLDBCommands;

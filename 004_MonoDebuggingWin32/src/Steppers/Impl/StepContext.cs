@@ -2,7 +2,6 @@ using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Diagnostics;
 using JetBrains.Interop.WinApi;
-using JetBrains.Interop.WinApi.Diagnostics;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.UI.Interop;
 using JetBrains.Util;

@@ -133,14 +133,11 @@ namespace Mono.Debugging.Soft
     }
 
     /// <summary>
-    /// Suspends the program and reports TargetInterrupted on the active thread, or on the first
-    /// thread when none is active.
+    /// Suspends the program and reports TargetInterrupted on the active thread.
     /// </summary>
     public void Stop()
     {
       StopSession();
-      if (ThreadsManager.ActiveThread == null)
-        ThreadsManager.SetActiveThread(VirtualMachine.GetThreads()[0]);
       OnTargetEvent(new TargetEventArgs(TargetEventType.TargetInterrupted) { Thread = ThreadsManager.ActiveThread });
     }
 
@@ -249,7 +246,9 @@ namespace Mono.Debugging.Soft
           vm.EnableEvents(new[] { EventType.ThreadStart, EventType.ThreadDeath }, SuspendPolicy.None);
           foreach (var thread in vm.GetThreads())
             ThreadsManager.GetThread(thread);
-          OnTargetEvent(new TargetEventArgs(TargetEventType.TargetReady) { Thread = ThreadsManager.GetThread(ev.Thread) });
+          // The thread that starts the runtime runs Main; it is the active one until a stop says otherwise.
+          ThreadsManager.SetActiveThread(ev.Thread);
+          OnTargetEvent(new TargetEventArgs(TargetEventType.TargetReady) { Thread = ThreadsManager.ActiveThread });
           return false;
         case EventType.ThreadStart:
           OnTargetEvent(new TargetEventArgs(TargetEventType.ThreadStarted) { Thread = ThreadsManager.GetThread(ev.Thread) });

@@ -1,3 +1,6 @@
+using JetBrains.Annotations;
+using Mono.Debugging.Client.CallStacks;
+
 namespace Mono.Debugging.Client.Threads
 {
   /// <summary>
@@ -6,5 +9,11 @@ namespace Mono.Debugging.Client.Threads
   public interface IThread
   {
     long Id { get; }
+
+    /// <summary>
+    /// Read anew on each call; valid while the program is stopped.
+    /// </summary>
+    [NotNull]
+    ICallStack CallStack { get; }
   }
 }

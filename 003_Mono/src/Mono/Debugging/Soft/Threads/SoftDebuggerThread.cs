@@ -1,5 +1,7 @@
 using JetBrains.Annotations;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Soft.Threads
@@ -19,5 +21,7 @@ namespace Mono.Debugging.Soft.Threads
     public ThreadMirror Thread { get; }
 
     public long Id { get; }
+
+    public ICallStack CallStack => new CallStack<StackFrame>(this, Thread.GetFrames());
   }
 }

@@ -1,0 +1,21 @@
+using JetBrains.Annotations;
+using Mono.Debugging.Client.CallStacks;
+
+namespace Mono.Debugging.Backend.CallStacks
+{
+  /// <summary>
+  /// A physical frame of a call stack, over the backend's frame object.
+  /// </summary>
+  public class StackFrame<TFrame> : IStackFrame<TFrame>
+  {
+    public StackFrame([NotNull] ICallStack callStack, [NotNull] TFrame frame)
+    {
+      CallStack = callStack;
+      Frame = frame;
+    }
+
+    public ICallStack CallStack { get; }
+
+    public TFrame Frame { get; }
+  }
+}

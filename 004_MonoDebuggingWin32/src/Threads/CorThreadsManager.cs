@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using JetBrains.Annotations;
+using JetBrains.Debugger.CorApi.ComInterop;
+using Mono.Debugging.Autofac;
+
+namespace Mono.Debugging.Win32.Threads
+{
+  /// <summary>
+  /// Keeps one debugger thread per managed thread of the debugged process, and the thread the user
+  /// is looking at.
+  /// </summary>
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
+  public class CorThreadsManager
+  {
+    private readonly object myLock = new object();
+    private readonly Dictionary<long, CorDebuggerThread> myThreads = new Dictionary<long, CorDebuggerThread>();
+
+    [CanBeNull]
+    public CorDebuggerThread ActiveThread { get; private set; }
+
+    /// <summary>
+    /// Returns the known debugger thread of the thread, adding it when it is new.
+    /// </summary>
+    [NotNull]
+    public CorDebuggerThread GetThread([NotNull] ICorDebugThread thread)
+    {
+      lock (myLock)
+      {
+        var id = (long)thread.GetThreadId();
+        if (!myThreads.TryGetValue(id, out var result))
+          myThreads[id] = result = new CorDebuggerThread(thread);
+        return result;
+      }
+    }
+
+    /// <summary>
+    /// The debugger threads of the given threads, in their order; threads that are gone are dropped.
+    /// </summary>
+    [NotNull]
+    public IReadOnlyList<CorDebuggerThread> Update([NotNull] IEnumerable<ICorDebugThread> threads)
+    {
+      lock (myLock)
+      {
+        var result = threads.Select(GetThread).ToArray();
+        foreach (var id in myThreads.Keys.Except(result.Select(t => t.Id)).ToArray())
+          myThreads.Remove(id);
+        if (ActiveThread != null && !myThreads.ContainsKey(ActiveThread.Id))
+          ActiveThread = null;
+        return result;
+      }
+    }
+
+    public void SetActiveThread([CanBeNull] CorDebuggerThread thread)
+    {
+      ActiveThread = thread;
+    }
+  }
+}

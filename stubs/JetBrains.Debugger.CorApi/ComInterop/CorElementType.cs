@@ -1,0 +1,44 @@
+// Stand-in for JetBrains.Debugger.CorApi's CorElementType: the element type codes of metadata
+// signatures.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public enum CorElementType
+  {
+    ELEMENT_TYPE_END = 0x0,
+    ELEMENT_TYPE_VOID = 0x1,
+    ELEMENT_TYPE_BOOLEAN = 0x2,
+    ELEMENT_TYPE_CHAR = 0x3,
+    ELEMENT_TYPE_I1 = 0x4,
+    ELEMENT_TYPE_U1 = 0x5,
+    ELEMENT_TYPE_I2 = 0x6,
+    ELEMENT_TYPE_U2 = 0x7,
+    ELEMENT_TYPE_I4 = 0x8,
+    ELEMENT_TYPE_U4 = 0x9,
+    ELEMENT_TYPE_I8 = 0xa,
+    ELEMENT_TYPE_U8 = 0xb,
+    ELEMENT_TYPE_R4 = 0xc,
+    ELEMENT_TYPE_R8 = 0xd,
+    ELEMENT_TYPE_STRING = 0xe,
+    ELEMENT_TYPE_PTR = 0xf,
+    ELEMENT_TYPE_BYREF = 0x10,
+    ELEMENT_TYPE_VALUETYPE = 0x11,
+    ELEMENT_TYPE_CLASS = 0x12,
+    ELEMENT_TYPE_VAR = 0x13,
+    ELEMENT_TYPE_ARRAY = 0x14,
+    ELEMENT_TYPE_GENERICINST = 0x15,
+    ELEMENT_TYPE_TYPEDBYREF = 0x16,
+    ELEMENT_TYPE_I = 0x18,
+    ELEMENT_TYPE_U = 0x19,
+    ELEMENT_TYPE_FNPTR = 0x1b,
+    ELEMENT_TYPE_OBJECT = 0x1c,
+    ELEMENT_TYPE_SZARRAY = 0x1d,
+    ELEMENT_TYPE_MVAR = 0x1e,
+    ELEMENT_TYPE_CMOD_REQD = 0x1f,
+    ELEMENT_TYPE_CMOD_OPT = 0x20,
+    ELEMENT_TYPE_INTERNAL = 0x21,
+    ELEMENT_TYPE_MAX = 0x22,
+    ELEMENT_TYPE_MODIFIER = 0x40,
+    ELEMENT_TYPE_SENTINEL = 0x41,
+    ELEMENT_TYPE_PINNED = 0x45
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for JetBrains.Debugger.CorApi's ICorDebugAppDomain: an application domain of the
+// debuggee.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugAppDomain
+  {
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for JetBrains.Debugger.CorApi's ICorDebugModule: a module loaded in the debuggee.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugModule
+  {
+    ICorDebugFunction GetFunctionFromToken(uint methodToken);
+  }
+}

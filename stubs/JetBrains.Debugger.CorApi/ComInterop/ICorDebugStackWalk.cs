@@ -1,0 +1,13 @@
+// Stand-in for JetBrains.Debugger.CorApi's ICorDebugStackWalk: a walk over the frames of a thread.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugStackWalk
+  {
+    /// <summary>
+    /// Moves to the caller's frame; fails when there is none.
+    /// </summary>
+    int Next();
+
+    int GetFrame(out ICorDebugFrame frame);
+  }
+}

@@ -1,0 +1,18 @@
+// Stand-in for JetBrains.Debugger.CorApi's ICorDebugStepper: steps a thread through code.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugStepper
+  {
+    /// <summary>
+    /// Steps until the thread leaves the given IL ranges; stepIn says whether calls are stepped
+    /// into.
+    /// </summary>
+    int StepRange(bool stepIn, COR_DEBUG_STEP_RANGE[] ranges);
+
+    int SetUnmappedStopMask(CorDebugUnmappedStop mask);
+
+    int SetInterceptMask(CorDebugIntercept mask);
+
+    int Deactivate();
+  }
+}
