@@ -29,7 +29,7 @@ namespace Mono.Debugging.Autofac
           ? attribute.Services
           : component.GetInterfaces().Where(i => !i.IsDefined(typeof(HiddenServiceAttribute))).Append(component);
         if (component.IsGenericTypeDefinition)
-          builder.RegisterGeneric(component).As(services.Where(s => s.IsGenericType).Select(s => s.GetGenericTypeDefinition()).ToArray())
+          builder.RegisterGeneric(component).As(services.Where(s => s.ContainsGenericParameters).Select(s => s.GetGenericTypeDefinition()).ToArray())
             .SingleInstance().OnActivated(e => InjectProperties(e.Context, e.Instance));
         else
           builder.RegisterType(component).As(services.ToArray())
