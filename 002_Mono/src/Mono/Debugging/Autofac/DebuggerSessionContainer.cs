@@ -20,7 +20,6 @@ namespace Mono.Debugging.Autofac
     public static IContainer Build([NotNull] DebuggerType debuggerType, [NotNull] params object[] hostServices)
     {
       var builder = new ContainerBuilder();
-      builder.RegisterInstance(debuggerType).AsSelf();
       builder.Register(_ => Logger.GetLogger(debuggerType.GetType().Name)).As<ILogger>().SingleInstance();
       foreach (var component in GetComponentTypes(debuggerType))
       {

@@ -147,6 +147,17 @@ namespace Mono.Debugging.Soft
       {
         if (IsRunning || HasExited)
           return;
+        Resume();
+      }
+    }
+
+    /// <summary>
+    /// Lets the runtime go after it suspended itself for an event, or after a stop.
+    /// </summary>
+    public void Resume()
+    {
+      lock (myLock)
+      {
         IsRunning = true;
         VirtualMachine.Resume();
       }
@@ -222,7 +233,7 @@ namespace Mono.Debugging.Soft
           if (exited)
             break;
           if (suspended)
-            Continue();
+            Resume();
         }
       }
       catch (VMDisconnectedException)
