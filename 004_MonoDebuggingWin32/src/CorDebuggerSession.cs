@@ -1,33 +1,46 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
+using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Lifetimes;
 using JetBrains.UI.Interop;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.MixedMode;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.Threading;
+using Mono.Debugging.Tools;
+using Mono.Debugging.Win32.Evaluation;
+using Mono.Debugging.Win32.MixedMode;
+using Mono.Debugging.Win32.ThreadContexts;
 using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32
 {
   /// <summary>
   /// Debugs a process through the CLR's debugging API. The host hands in the process; Run lets it
-  /// go, and the session reads its threads and stops and continues it.
+  /// go, and the session reads its threads and stops and continues it. When the host's options ask
+  /// for mixed mode, LLDB debugs the native side beside it, through the mixed-mode host.
   /// </summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class CorDebuggerSession : IDebuggerSessionInternal
   {
     private readonly object myLock = new object();
+    private readonly LifetimeDefinition myLifetimeDefinition = new LifetimeDefinition();
+    private int myContinueInterceptors;
 
     public CorDebuggerSession([NotNull] ILogger logger, [NotNull] ICorDebugProcess corProcess, [NotNull] CorThreadsManager threadsManager)
     {
       Logger = logger;
       CorProcess = corProcess;
       ThreadsManager = threadsManager;
+      QueuedTasks = new QueuedTasks(logger, "Debugger main thread");
+      CorContextProcessor = new CorContextProcessor(!corProcess.IsWow64Process());
     }
 
     public event EventHandler<TargetEventArgs> TargetEvent;
@@ -41,6 +54,33 @@ namespace Mono.Debugging.Win32
     [NotNull]
     public CorThreadsManager ThreadsManager { get; }
 
+    /// <summary>
+    /// Ends when the session exits.
+    /// </summary>
+    [NotNull]
+    public Lifetime Lifetime => myLifetimeDefinition.Lifetime;
+
+    [NotNull]
+    public QueuedTasks QueuedTasks { get; }
+
+    [NotNull]
+    public CorContextProcessor CorContextProcessor { get; }
+
+    /// <summary>
+    /// The evaluations in progress, the innermost on top.
+    /// </summary>
+    [NotNull]
+    public ViewableStack<EvaluationInfo> EvaluationInfos { get; } = new ViewableStack<EvaluationInfo>();
+
+    /// <summary>
+    /// Set by Run when the host's options ask for mixed mode.
+    /// </summary>
+    [CanBeNull]
+    public IMixedModeHost MixedModeHost { get; private set; }
+
+    [Injected]
+    public CorMixedModeHostProvider MixedModeHostProvider { get; protected internal set; }
+
     public IDebuggerSessionOptions Options { get; private set; }
 
     public OutputWriterDelegate OutputWriter { get; set; }
@@ -48,6 +88,18 @@ namespace Mono.Debugging.Win32
     public bool IsRunning { get; private set; }
 
     public bool HasExited { get; private set; }
+
+    /// <summary>
+    /// The host hands in a process whose runtime Run lets go.
+    /// </summary>
+    public bool IsManagedRuntimeLoaded { get; private set; }
+
+    /// <summary>
+    /// The last stop was on an exception; cleared when the process goes on.
+    /// </summary>
+    public bool IsStoppedOnException { get; private set; }
+
+    public bool IsEvaluating => EvaluationInfos.Count > 0;
 
     public IThread ActiveThread => ThreadsManager.ActiveThread;
 
@@ -60,11 +112,19 @@ namespace Mono.Debugging.Win32
     }
 
     /// <summary>
-    /// Lets the process run and reports TargetReady.
+    /// Lets the process run and reports TargetReady. In mixed mode the runtime's native events go
+    /// to the mixed-mode host first, and Run waits until LLDB has attached.
     /// </summary>
     public void Run(DebuggerStartInfo startInfo, IDebuggerSessionOptions options)
     {
       Options = options;
+      IsManagedRuntimeLoaded = true;
+      MixedModeHost = MixedModeHostProvider.GetHost();
+      if (MixedModeHost != null)
+      {
+        CorProcess.SetUnmanagedHandler(MixedModeHost.AsCor().SetUpMixedMode()).AssertSucceeded();
+        MixedModeHost.WaitForLLDBAttachedToProcess();
+      }
       OnTargetEvent(new TargetEventArgs(TargetEventType.TargetReady));
       Continue();
     }
@@ -85,22 +145,57 @@ namespace Mono.Debugging.Win32
       var threads = GetThreads();
       if (ThreadsManager.ActiveThread == null && threads.Count > 0)
         ThreadsManager.SetActiveThread((CorDebuggerThread)threads[0]);
-      OnTargetEvent(new TargetEventArgs(TargetEventType.TargetInterrupted) { Thread = ActiveThread });
+      OnTargetEvent(new TargetEventArgs(TargetEventType.TargetInterrupted) { Thread = ActiveThread, IsStopEvent = true });
     }
 
+    /// <summary>
+    /// Does nothing while a continue interceptor cookie is alive.
+    /// </summary>
     public void Continue()
+    {
+      if (myContinueInterceptors > 0)
+      {
+        Logger.Trace("Continue is intercepted");
+        return;
+      }
+      ContinueProcess(false);
+    }
+
+    /// <summary>
+    /// LLDB is done with the native event the process stopped on, which the session may not know
+    /// of: the process goes on, and the host learns that the session continued.
+    /// </summary>
+    public void ContinueFromLLDB()
+    {
+      QueuedTasks.AssertMainThread();
+      ContinueProcess(true);
+      MixedModeHost.AsCor().SaveSessionContinued();
+    }
+
+    private void ContinueProcess(bool evenIfRunning)
     {
       lock (myLock)
       {
-        if (IsRunning || HasExited)
+        if (IsRunning && !evenIfRunning || HasExited)
           return;
         CorProcess.Continue(0).AssertSucceeded();
         IsRunning = true;
+        IsStoppedOnException = false;
       }
     }
 
     /// <summary>
-    /// Terminates the process and reports TargetExited.
+    /// Continue does nothing until the cookie is disposed.
+    /// </summary>
+    [NotNull]
+    public IDisposable CreateContinueInterceptorCookie()
+    {
+      myContinueInterceptors++;
+      return Disposable.CreateAction(() => myContinueInterceptors--);
+    }
+
+    /// <summary>
+    /// Terminates the process, ends the session's lifetime and main thread, and reports TargetExited.
     /// </summary>
     public void Exit()
     {
@@ -112,10 +207,56 @@ namespace Mono.Debugging.Win32
         IsRunning = false;
         HasExited = true;
       }
+      myLifetimeDefinition.Terminate();
+      QueuedTasks.Dispose();
       OnTargetEvent(new TargetEventArgs(TargetEventType.TargetExited));
     }
 
+    /// <summary>
+    /// Starts an evaluation, on the main thread; in mixed mode the program's own native threads are
+    /// suspended for it until LLDB continues the process.
+    /// </summary>
+    public void StartEvaluation([NotNull] string description)
+    {
+      QueuedTasks.AssertMainThread();
+      EvaluationInfos.Push(new EvaluationInfo(description));
+      MixedModeHost?.SuspendUserNativeThreadsForManagedEvaluation();
+    }
+
+    public void OnEndEvaluation()
+    {
+      QueuedTasks.AssertMainThread();
+      EvaluationInfos.Pop();
+    }
+
+    /// <summary>
+    /// Ends the evaluations in progress.
+    /// </summary>
+    public void CancelOnGoingOperations(CancellationPolicy policy)
+    {
+      Logger.Trace($"Cancelling operations: {policy}");
+      while (EvaluationInfos.Count > 0)
+        EvaluationInfos.Pop();
+    }
+
+    public void OnDebuggerOutput(bool isStderr, string text)
+    {
+      OutputWriter?.Invoke(isStderr, text + Environment.NewLine);
+    }
+
+    /// <summary>
+    /// In mixed mode the host takes stop events first, and may keep one to send later.
+    /// </summary>
     public void OnTargetEvent([NotNull] TargetEventArgs args)
+    {
+      if (args.IsStopEvent)
+        IsStoppedOnException = args.Type == TargetEventType.ExceptionThrown || args.Type == TargetEventType.UnhandledException;
+      if (MixedModeHost != null && MixedModeHost.HandleTargetEvent(SendTargetEvent, args))
+        return;
+      SendTargetEvent(args);
+    }
+
+    private void SendTargetEvent(TargetEventArgs args)
     {
       TargetEvent?.Invoke(this, args);
     }

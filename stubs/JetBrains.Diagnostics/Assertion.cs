@@ -11,5 +11,18 @@ namespace JetBrains.Diagnostics
       if (!condition)
         throw new InvalidOperationException(message);
     }
+
+    /// <summary>
+    /// Returns value; throws AssertionException when it is null.
+    /// </summary>
+    public static T NotNull<T>(this T value, string message = null) where T : class
+    {
+      return value ?? throw new AssertionException(message ?? $"{typeof(T).Name} is null");
+    }
+
+    public static T AssertNotNull<T>(this T value, string message) where T : class
+    {
+      return NotNull(value, message);
+    }
   }
 }

@@ -11,5 +11,10 @@ namespace JetBrains.Util
       collection.CopyTo(result, 0);
       return result;
     }
+
+    public static bool IsEmpty<T>(this IReadOnlyCollection<T> collection)
+    {
+      return collection.Count == 0;
+    }
   }
 }

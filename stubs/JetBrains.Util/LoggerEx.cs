@@ -1,5 +1,6 @@
 // Stand-in for JetBrains.Util's logging extension methods over ILogger.
 using System;
+using System.Diagnostics;
 
 namespace JetBrains.Util
 {
@@ -13,6 +14,65 @@ namespace JetBrains.Util
     public static void Error(this ILogger logger, Exception exception)
     {
       logger.Log(LoggingLevel.ERROR, exception.Message, exception);
+    }
+
+    public static void Error(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.ERROR, message);
+    }
+
+    public static void LogException(this ILogger logger, Exception exception)
+    {
+      logger.Log(LoggingLevel.ERROR, exception.Message, exception);
+    }
+
+    public static void Warn(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.WARN, message);
+    }
+
+    public static void Warn(this ILogger logger, Exception exception, string message)
+    {
+      logger.Log(LoggingLevel.WARN, message, exception);
+    }
+
+    public static void Trace(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.TRACE, message);
+    }
+
+    /// <summary>
+    /// A logger whose category is this one's followed by the given name.
+    /// </summary>
+    public static ILogger GetSublogger(this ILogger logger, string name)
+    {
+      return Logging.Logger.GetLogger(logger.Category + "." + name);
+    }
+
+    /// <summary>
+    /// Logs at INFO how long the activity took when the returned cookie is disposed.
+    /// </summary>
+    public static IDisposable PerformanceCookie(this ILogger logger, string activity)
+    {
+      return new PerformanceCookieImpl(logger, activity);
+    }
+
+    private class PerformanceCookieImpl : IDisposable
+    {
+      private readonly ILogger myLogger;
+      private readonly string myActivity;
+      private readonly Stopwatch myStopwatch = Stopwatch.StartNew();
+
+      public PerformanceCookieImpl(ILogger logger, string activity)
+      {
+        myLogger = logger;
+        myActivity = activity;
+      }
+
+      public void Dispose()
+      {
+        myLogger.Info($"{myActivity} took {myStopwatch.ElapsedMilliseconds} ms");
+      }
     }
   }
 }

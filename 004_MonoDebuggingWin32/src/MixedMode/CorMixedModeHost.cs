@@ -20,7 +20,7 @@ using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.MixedMode;
 using Mono.Debugging.Threading;
 using Mono.Debugging.Win32.MixedMode.LLDBCommands;
-using Mono.Debugging.Win32.Steppers.Impl;
+//TEMP-I13 using Mono.Debugging.Win32.Steppers.Impl;
 using Mono.Debugging.Win32.Threads;
 using CorThread = Mono.Debugging.Win32.Threads.CorThread;
 
@@ -132,11 +132,15 @@ namespace Mono.Debugging.Win32.MixedMode
       // The continue interceptor cookie covers the step setup, so StepInto arms the stepper within
       // the cookie's scope.
       using (var cookie = mySession.CreateContinueInterceptorCookie())
+#if TEMPI13
       {
         var context = CorStepContext.CreateStepContext(mySession, CorThread.Create(corThread), stepper);
         mySession.Stepper.InitSteppingState(context, false);
         mySession.Stepper.StepInto(context);
       }
+#else
+      {}
+#endif
 
       myLogger.Info("BeforeNativeStep completed");
     }
@@ -240,7 +244,10 @@ namespace Mono.Debugging.Win32.MixedMode
       // A thrown exception with a recorded first-chance code is reported to LLDB as that
       // exception; every other stop is reported as a breakpoint exception.
       if (args.Type == TargetEventType.ExceptionThrown && FirstChanceExceptionCode != null)
-        debugEvent = CorMixedModeUtils.GetExceptionDebugEventFromThread(mySession, corDebugThread, FirstChanceExceptionCode.Value, false);
+      {
+        debugEvent = CorMixedModeUtils.GetExceptionDebugEventFromThread(mySession, corDebugThread, FirstChanceExceptionCode.Value, true);
+        FirstChanceExceptionCode = null;
+      }
       else
         debugEvent = CorMixedModeUtils.GetExceptionDebugEventFromThread(mySession, corDebugThread, DebugExceptionCode.EXCEPTION_BREAKPOINT, true);
 

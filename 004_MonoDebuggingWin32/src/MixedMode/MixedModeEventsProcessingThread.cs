@@ -5,11 +5,12 @@ using System.Linq;
 using System.Threading;
 using Autofac;
 using JetBrains.Collections;
-using JetBrains.Diagnostics.Assertion;
+using JetBrains.Diagnostics;
 using JetBrains.Interop.Windows.Declarations.Constants;
 using JetBrains.Interop.WinApi;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.MixedMode.LLDBCommands;
 using Constants = JetBrains.Interop.WinApi.Constants;
 
@@ -21,7 +22,6 @@ namespace Mono.Debugging.Win32.MixedMode
   // there was no way to synchronize the event processing ordering,
   // and we couldn't tell LLDB to wait until ICorDebug finished processing the event.
   // But now this class reverts the event processing order.
-  [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public partial class MixedModeEventsProcessingThread
   {
     /// <summary>
@@ -102,7 +102,15 @@ namespace Mono.Debugging.Win32.MixedMode
           while (true)
           {
             var ev = GetNextEvent();
-            LoopBody(ev);
+            try
+            {
+              LoopBody(ev);
+            }
+            catch (Exception ex) when (ex is not OperationCanceledException)
+            {
+              // An event that can't be handled is logged; the thread goes on with the next one.
+              myLogger.Error(ex);
+            }
           }
         }
         catch (OperationCanceledException)
@@ -278,6 +286,7 @@ namespace Mono.Debugging.Win32.MixedMode
           switch (myCurrentState)
           {
             case State.LLDBProcessesInBoundEvent:
+            case State.LLDBProcessesInBoundEventExpectedToJustContinueDebugEvent:
               mySession.CorProcess.Continue(0);
               break;
             case State.LLDBProcessesOutBandEvent:

@@ -93,16 +93,10 @@ public class MixedModeThreadsTracker
                 continue;
             }
 
-            // SuspendThread returns the previous suspend count. Zero means the thread was running,
-            // so this call is undone and the thread is left out of the result; only threads that
-            // were already suspended are recorded.
+            // SuspendThread returns the previous suspend count, or uint.MaxValue on failure; every
+            // thread suspended here is recorded, so that it gets one resume on restore.
             uint suspendCountResult = Kernel32Dll.SuspendThread((void*)threadHandle);
-            if (suspendCountResult == 0)
-            {
-                Kernel32Dll.ResumeThread((void*)threadHandle);
-                continue;
-            }
-            else if (suspendCountResult == uint.MaxValue)
+            if (suspendCountResult == uint.MaxValue)
             {
                 // Access denied is taken to mean the thread is exiting, so it is skipped rather
                 // than failing the whole operation.

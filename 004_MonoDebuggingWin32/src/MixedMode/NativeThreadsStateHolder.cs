@@ -9,8 +9,7 @@ public class NativeThreadsStateHolder
     private readonly MixedModeThreadsTracker myMixedModeThreadsTracker;
 
     /// <summary>
-    /// Null means no evaluation suspension is active; it starts as an empty descriptor, so the
-    /// first suspend request is skipped until a resume has run.
+    /// Null means no evaluation suspension is active.
     /// </summary>
     private SuspendedThreadsDescriptor? mySuspendedForEvaluationThreadsDescriptor;
 
@@ -19,7 +18,6 @@ public class NativeThreadsStateHolder
     public NativeThreadsStateHolder(MixedModeThreadsTracker myMixedModeThreadsTracker)
     {
         this.myMixedModeThreadsTracker = myMixedModeThreadsTracker;
-        mySuspendedForEvaluationThreadsDescriptor = new(Array.Empty<ThreadIdAndHandle>());
         mySuspendedByLLDBRequestThreadsDescriptor = new(Array.Empty<ThreadIdAndHandle>());
     }
 

@@ -2,24 +2,24 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Win32.Threads
 {
   /// <summary>
   /// A managed thread of the debugged process, over the debugging API's thread.
   /// </summary>
-  public class CorDebuggerThread : IThread
+  public class CorDebuggerThread : IThread<ICorThread>
   {
     public CorDebuggerThread([NotNull] ICorDebugThread thread)
     {
-      Thread = thread;
+      Thread = CorThread.Create(thread);
       Id = thread.GetThreadId();
     }
 
     [NotNull]
-    public ICorDebugThread Thread { get; }
+    public ICorThread Thread { get; }
 
     public long Id { get; }
 
@@ -31,7 +31,7 @@ namespace Mono.Debugging.Win32.Threads
     private IEnumerable<ICorDebugFrame> GetFrames()
     {
       var frames = new List<ICorDebugFrame>();
-      if (Thread.QueryInterface<ICorDebugThread3>().CreateStackWalk(out var stackWalk) != 0)
+      if (Thread.CorDebugThread.QueryInterface<ICorDebugThread3>().CreateStackWalk(out var stackWalk) != 0)
         return frames;
       do
       {

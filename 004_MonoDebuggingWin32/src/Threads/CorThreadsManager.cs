@@ -51,9 +51,37 @@ namespace Mono.Debugging.Win32.Threads
       }
     }
 
+    /// <summary>
+    /// The debugger threads known so far.
+    /// </summary>
+    [NotNull]
+    public IReadOnlyList<CorDebuggerThread> Threads
+    {
+      get
+      {
+        lock (myLock)
+          return myThreads.Values.ToArray();
+      }
+    }
+
+    /// <summary>
+    /// The known debugger thread with the id, or null.
+    /// </summary>
+    [CanBeNull]
+    public CorDebuggerThread GetThreadById(long id)
+    {
+      lock (myLock)
+        return myThreads.TryGetValue(id, out var thread) ? thread : null;
+    }
+
     public void SetActiveThread([CanBeNull] CorDebuggerThread thread)
     {
       ActiveThread = thread;
+    }
+
+    public void ResetActiveThread()
+    {
+      ActiveThread = null;
     }
   }
 }

@@ -7,5 +7,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetReason(out CorDebugChainReason reason);
 
     int GetCaller(out ICorDebugChain chain);
+
+    int GetRegisterSet(out ICorDebugRegisterSet registers);
   }
 }

@@ -16,6 +16,25 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
     unsafe int ReadMemory(ulong address, uint size, byte* buffer, System.UIntPtr* read);
 
+    unsafe int WriteMemory(ulong address, uint size, byte* buffer, System.UIntPtr* written);
+
+    /// <summary>
+    /// Copies the native CONTEXT of a thread, managed or not, into context.
+    /// </summary>
+    int GetThreadContext(int threadId, uint contextSize, byte[] context);
+
+    int SetThreadContext(int threadId, uint contextSize, byte[] context);
+
+    /// <summary>
+    /// True for a 32-bit process on 64-bit Windows, whose threads have WOW64 contexts.
+    /// </summary>
+    bool IsWow64Process();
+
+    /// <summary>
+    /// Native debug events of the process go to callback (mixed mode).
+    /// </summary>
+    int SetUnmanagedHandler(ICorDebugUnmanagedCallback callback);
+
     int ClearCurrentException(int threadId);
 
     int IsTransitionStub(ulong address, out int isStub);

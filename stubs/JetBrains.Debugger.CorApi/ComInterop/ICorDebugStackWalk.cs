@@ -9,5 +9,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int Next();
 
     int GetFrame(out ICorDebugFrame frame);
+
+    /// <summary>
+    /// Copies the native CONTEXT of the current frame into contextBuf, at most contextBufSize bytes.
+    /// </summary>
+    int GetContext(uint contextFlags, uint contextBufSize, out uint contextSize, byte[] contextBuf);
   }
 }

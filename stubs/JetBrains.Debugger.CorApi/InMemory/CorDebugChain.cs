@@ -14,6 +14,11 @@ namespace JetBrains.Debugger.CorApi.InMemory
 
     public ICorDebugChain Caller { get; set; }
 
+    /// <summary>
+    /// The native CONTEXT bytes of the chain's registers, or null.
+    /// </summary>
+    public byte[] Context { get; set; }
+
     public int GetReason(out CorDebugChainReason reason)
     {
       reason = Reason;
@@ -24,6 +29,12 @@ namespace JetBrains.Debugger.CorApi.InMemory
     {
       chain = Caller;
       return chain != null ? S_OK : E_FAIL;
+    }
+
+    public int GetRegisterSet(out ICorDebugRegisterSet registers)
+    {
+      registers = Context == null ? null : new CorDebugRegisterSet(Context);
+      return registers != null ? S_OK : E_FAIL;
     }
   }
 }

@@ -16,6 +16,11 @@ namespace JetBrains.Debugger.CorApi.InMemory
     /// </summary>
     public ICorDebugFunction Function { get; set; }
 
+    /// <summary>
+    /// The native CONTEXT bytes of the frame, or null.
+    /// </summary>
+    public byte[] Context { get; set; }
+
     public ICorDebugFunction GetFunction()
     {
       return Function;

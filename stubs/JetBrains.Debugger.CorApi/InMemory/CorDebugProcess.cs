@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Interop.WinApi;
 
 namespace JetBrains.Debugger.CorApi.InMemory
 {
@@ -51,6 +52,26 @@ namespace JetBrains.Debugger.CorApi.InMemory
     public Dictionary<COR_TYPEID, COR_ARRAY_LAYOUT> ArrayLayouts { get; } = new Dictionary<COR_TYPEID, COR_ARRAY_LAYOUT>();
 
     public Dictionary<COR_TYPEID, COR_FIELD[]> TypeFields { get; } = new Dictionary<COR_TYPEID, COR_FIELD[]>();
+
+    /// <summary>
+    /// The native CONTEXT bytes of each thread by id, managed or native.
+    /// </summary>
+    public Dictionary<int, byte[]> ThreadContexts { get; } = new Dictionary<int, byte[]>();
+
+    public bool IsWow64 { get; set; }
+
+    public ICorDebugUnmanagedCallback UnmanagedHandler { get; private set; }
+
+    /// <summary>
+    /// Delivers a native debug event to the unmanaged handler, as Windows does in mixed mode; an
+    /// in-band event stops the process first.
+    /// </summary>
+    public void RaiseDebugEvent(DEBUG_EVENT debugEvent, bool outOfBand)
+    {
+      if (!outOfBand)
+        IsRunning = false;
+      UnmanagedHandler.DebugEvent(debugEvent, outOfBand);
+    }
 
     public int Stop(uint timeout)
     {
@@ -128,6 +149,49 @@ namespace JetBrains.Debugger.CorApi.InMemory
       if (read != null)
         *read = UIntPtr.Zero;
       return E_FAIL;
+    }
+
+    public unsafe int WriteMemory(ulong address, uint size, byte* buffer, UIntPtr* written)
+    {
+      foreach (var block in Memory)
+      {
+        if (address < block.Key || address + size > block.Key + (ulong) block.Value.Length)
+          continue;
+        for (uint i = 0; i < size; i++)
+          block.Value[address - block.Key + i] = buffer[i];
+        if (written != null)
+          *written = new UIntPtr(size);
+        return S_OK;
+      }
+
+      if (written != null)
+        *written = UIntPtr.Zero;
+      return E_FAIL;
+    }
+
+    public int GetThreadContext(int threadId, uint contextSize, byte[] context)
+    {
+      if (!ThreadContexts.TryGetValue(threadId, out var known))
+        return E_INVALIDARG;
+      Array.Copy(known, context, Math.Min(Math.Min(contextSize, known.Length), context.Length));
+      return S_OK;
+    }
+
+    public int SetThreadContext(int threadId, uint contextSize, byte[] context)
+    {
+      ThreadContexts[threadId] = context.Take((int) contextSize).ToArray();
+      return S_OK;
+    }
+
+    public bool IsWow64Process()
+    {
+      return IsWow64;
+    }
+
+    public int SetUnmanagedHandler(ICorDebugUnmanagedCallback callback)
+    {
+      UnmanagedHandler = callback;
+      return S_OK;
     }
 
     public int ClearCurrentException(int threadId)

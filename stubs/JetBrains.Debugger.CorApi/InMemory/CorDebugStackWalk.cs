@@ -32,5 +32,19 @@ namespace JetBrains.Debugger.CorApi.InMemory
       frame = Position < Frames.Count ? Frames[Position] : null;
       return frame != null ? S_OK : E_FAIL;
     }
+
+    /// <summary>
+    /// Fails when the current frame has no Context.
+    /// </summary>
+    public int GetContext(uint contextFlags, uint contextBufSize, out uint contextSize, byte[] contextBuf)
+    {
+      var context = Position < Frames.Count ? Frames[Position].Context : null;
+      contextSize = 0;
+      if (context == null)
+        return E_FAIL;
+      contextSize = (uint) System.Math.Min(System.Math.Min(contextBufSize, context.Length), contextBuf.Length);
+      System.Array.Copy(context, contextBuf, contextSize);
+      return S_OK;
+    }
   }
 }

@@ -11,6 +11,11 @@ namespace JetBrains.Util.Logging
       return GetLogger(typeof(T).FullName);
     }
 
+    public static ILogger GetLogger(Type type)
+    {
+      return GetLogger(type.FullName);
+    }
+
     public static ILogger GetLogger(string category)
     {
       return new ConsoleErrorLogger(category);

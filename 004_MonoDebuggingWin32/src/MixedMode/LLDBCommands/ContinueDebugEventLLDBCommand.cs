@@ -59,6 +59,11 @@ public class ContinueDebugEventLLDBCommand : LLDBHelperCommandBase<DotnetDebugge
 
             finished.WaitOne();
         }
+        else
+        {
+            mySetThreadStateLLDBCommand.Reset();
+            mySessionProcessThread.AddLLDBContinueFromDebugEvent();
+        }
         return true;
     }
 

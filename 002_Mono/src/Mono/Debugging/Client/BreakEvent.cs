@@ -5,5 +5,9 @@ namespace Mono.Debugging.Client
   /// </summary>
   public class BreakEvent
   {
+    /// <summary>
+    /// The thread to stop on when the event comes with none.
+    /// </summary>
+    public long ThreadIdToStop { get; set; }
   }
 }

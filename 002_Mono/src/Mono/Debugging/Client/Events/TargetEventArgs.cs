@@ -20,5 +20,15 @@ namespace Mono.Debugging.Client.Events
     public ProcessInfo Process { get; set; }
 
     public IThread Thread { get; set; }
+
+    /// <summary>
+    /// The program stopped on this event.
+    /// </summary>
+    public bool IsStopEvent { get; set; }
+
+    /// <summary>
+    /// What the program stopped at, where it stopped at one.
+    /// </summary>
+    public BreakEvent BreakEvent { get; set; }
   }
 }
