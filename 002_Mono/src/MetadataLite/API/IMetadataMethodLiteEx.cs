@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
+using MetadataLite.API.Formatting;
 
 namespace MetadataLite.API
 {
@@ -49,7 +50,7 @@ namespace MetadataLite.API
     }
 
     /// <summary>
-    /// Explicit implementations are named with the interface full name, a dot and the method name;
+    /// Explicit implementations are named with the interface's C# full name, a dot and the method name;
     /// isExplicit reports when that form matched.
     /// </summary>
     public static bool CanBeNonAbstractImplementationOfInterfaceMethod(this IMetadataMethodLite method, IMetadataMethodLite interfaceMethod, out bool isExplicit)
@@ -60,7 +61,7 @@ namespace MetadataLite.API
         return false;
       }
 
-      var interfaceMethodOwnerFqn = interfaceMethod.OwnerType.FullName;
+      var interfaceMethodOwnerFqn = interfaceMethod.OwnerType.FormatCSharp(MetadataPropertyLiteEx.FQNOptions);
       var fullName = interfaceMethodOwnerFqn + "." + interfaceMethod.Name;
       if (method.Name == interfaceMethod.Name)
       {

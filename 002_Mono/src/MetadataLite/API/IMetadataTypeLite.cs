@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using JetBrains.Metadata.Reader.API;
 using MetadataLite.API.Formatting;
-using Mono.Debugging.Client.TargetRuntimes;
 
 namespace MetadataLite.API
 {

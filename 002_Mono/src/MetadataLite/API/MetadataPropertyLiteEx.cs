@@ -42,7 +42,7 @@ namespace MetadataLite.API
     /// Formatting without assembly or aliases, with full names, matching how explicit member names
     /// spell the interface.
     /// </summary>
-    private static readonly ITypeFormattingOptions FQNOptions = new TypeFormattingOptions
+    internal static readonly ITypeFormattingOptions FQNOptions = new TypeFormattingOptions
       {AssemblyQualification = false, FullyQualifiedNames = true, UseTypeAliases = false};
   }
 }

@@ -27,5 +27,9 @@ namespace MetadataLite.JetMetadataLite
       // Any other implementation of the interface is never equal, even over the same assembly.
       return other is JetMetadataAssemblyLite jetLite && MetadataAssembly.Equals(jetLite.MetadataAssembly);
     }
+
+    public override bool Equals(object obj) => obj is IMetadataAssemblyLite other && Equals(other);
+
+    public override int GetHashCode() => MetadataAssembly.GetHashCode();
   }
 }

@@ -50,14 +50,14 @@ namespace MetadataLite.JetMetadataLite
     public IMetadataTypeLite DeclaringType => OwnerClassType.ToLite();
 
     /// <summary>
-    /// The return type is not substituted with owner or method generic arguments.
+    /// The owner's generic arguments are put in the return type; the method's own are not.
     /// </summary>
-    public IMetadataTypeLite ReturnType => Method.ReturnValue.Type.ToLite();
+    public IMetadataTypeLite ReturnType => MetadataTypeUtil.SubstituteGenericArguments(Method.ReturnValue.Type, OwnerClassType).ToLite();
 
     /// <summary>
     /// Each parameter keeps its position as its index, starting at zero.
     /// </summary>
-    public IMetadataParameterLite[] Parameters => Method.Parameters.Select((parameter, i) => parameter.ToLite(i)).ToArray();
+    public IMetadataParameterLite[] Parameters => Method.Parameters.Select((parameter, i) => parameter.ToLite(i, OwnerClassType)).ToArray();
 
 
     public bool IsFamilyOrAssembly => Method.IsFamilyOrAssembly;

@@ -9,8 +9,11 @@ namespace MetadataLite.JetMetadataLite
     /// </summary>
     public class JetMetadataParameterLite : IMetadataParameterLite
     {
-        public JetMetadataParameterLite(IMetadataParameter parameter, int index)
+        private readonly IMetadataClassType myOwnerType;
+
+        public JetMetadataParameterLite(IMetadataParameter parameter, int index, IMetadataClassType ownerType)
         {
+            myOwnerType = ownerType;
             Index = index;
             Parameter = parameter;
         }
@@ -21,8 +24,8 @@ namespace MetadataLite.JetMetadataLite
         public int Index { get; }
 
         /// <summary>
-        /// The parameter type is wrapped without substituting owner or method generic arguments.
+        /// The owner's generic arguments are put in the parameter type; the method's own are not.
         /// </summary>
-        public IMetadataTypeLite Type => Parameter.Type.ToLite();
+        public IMetadataTypeLite Type => MetadataTypeUtil.SubstituteGenericArguments(Parameter.Type, myOwnerType).ToLite();
     }
 }

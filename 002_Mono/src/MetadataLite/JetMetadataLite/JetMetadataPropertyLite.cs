@@ -29,9 +29,9 @@ namespace MetadataLite.JetMetadataLite
     public IMetadataTypeLite DeclaringType => myOwnerType.ToLite();
 
     /// <summary>
-    /// Unlike fields, the property type is not substituted with the owner's generic arguments.
+    /// As for fields, generic parameters in the property type are replaced with the owner's arguments.
     /// </summary>
-    public IMetadataTypeLite Type => MetadataProperty.Type.ToLite();
+    public IMetadataTypeLite Type => MetadataTypeUtil.SubstituteGenericArguments(MetadataProperty.Type, myOwnerType).ToLite();
 
     /// <summary>
     /// Accessors are bound to their declaring type made generic with the owner's arguments, so an

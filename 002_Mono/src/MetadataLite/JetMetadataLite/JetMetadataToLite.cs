@@ -37,9 +37,9 @@ namespace MetadataLite.JetMetadataLite
     }
 
     [NotNull]
-    public static IMetadataParameterLite ToLite([NotNull] this IMetadataParameter parameter, int index)
+    public static IMetadataParameterLite ToLite([NotNull] this IMetadataParameter parameter, int index, [NotNull] IMetadataClassType ownerType)
     {
-      return new JetMetadataParameterLite(parameter, index);
+      return new JetMetadataParameterLite(parameter, index, ownerType);
     }
 
     [NotNull]

@@ -12,7 +12,7 @@ namespace MetadataLite.JetMetadataLite
 {
   /// <summary>
   /// Wraps one IMetadataType and exposes it through IMetadataTypeLite; most members answer only for
-  /// class-like types and fall back to empty, null, false or -1 otherwise.
+  /// class-like types and fall back to empty, null, false or 0 otherwise.
   /// </summary>
   public class JetMetadataTypeLite : IMetadataTypeLite
   {
@@ -113,9 +113,9 @@ namespace MetadataLite.JetMetadataLite
     {
       get
       {
-        // Token exists only for class types; every other kind reports -1.
+        // Token exists only for class types; every other kind reports 0.
         var metadataToken = (int?) (MetadataType as IMetadataClassType)?.Type.Token.Value;
-        return metadataToken ?? (-1);
+        return metadataToken ?? 0;
       }
     }
 
@@ -163,7 +163,7 @@ namespace MetadataLite.JetMetadataLite
     /// <summary>
     /// Visibility flags read false whenever no type info can be resolved.
     /// </summary>
-    public bool IsPublic => GetTypeInfo()?.IsPublic ?? false;
+    public bool IsPublic => GetTypeInfo() is { } typeInfo && (typeInfo.IsPublic || typeInfo.IsNestedPublic);
 
     public bool IsPrivate => GetTypeInfo()?.IsNestedPrivate ?? false;
 
@@ -173,7 +173,7 @@ namespace MetadataLite.JetMetadataLite
 
     public bool IsFamilyOrAssembly => GetTypeInfo()?.IsNestedFamilyOrAssembly ?? false;
 
-    public bool IsAssembly => GetTypeInfo()?.IsNestedAssembly ?? false;
+    public bool IsAssembly => GetTypeInfo() is { } typeInfo && (typeInfo.IsNotPublic || typeInfo.IsNestedAssembly);
 
     [CanBeNull]
     private IMetadataTypeInfo GetTypeInfo()
@@ -329,7 +329,7 @@ namespace MetadataLite.JetMetadataLite
           return (int) arrayType.Rank;
         }
 
-        throw new InvalidOperationException("Type is not array type");
+        return 0;
       }
     }
 

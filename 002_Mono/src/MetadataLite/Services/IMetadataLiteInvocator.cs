@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
 using MetadataLite.API;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.TargetRuntimes;
 using Mono.Debugging.Client.Values.Render;
 
 namespace MetadataLite.Services

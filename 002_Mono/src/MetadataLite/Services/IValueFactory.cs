@@ -1,7 +1,6 @@
 using JetBrains.Annotations;
 using MetadataLite.API;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.TargetRuntimes;
 using Mono.Debugging.Client.Values.Render;
 
 namespace MetadataLite.Services
