@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.UI.Interop;
@@ -10,6 +11,7 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32
@@ -52,6 +54,22 @@ namespace Mono.Debugging.Win32
     public IThread ActiveThread => ThreadsManager.ActiveThread;
 
     IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotImplementedException();
+
+    [Injected]
+    public IPathResolutionManager PathResolutionManager { get; private set; }
+
+    /// <summary>
+    /// The symbols of the session's modules, made from the module's file and the IDE's debug data.
+    /// </summary>
+    [Injected]
+    public SessionModuleSymbols ModuleSymbols { get; private set; }
+
+    public event EventHandler<NotificationEventArgs> TargetNotificationSent;
+
+    public void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject)
+    {
+      TargetNotificationSent?.Invoke(this, new NotificationEventArgs(message, type, subject, false));
+    }
 
     public IReadOnlyList<IThread> GetThreads()
     {

@@ -24,6 +24,30 @@ namespace JetBrains.Util
 
     public bool IsEmpty => FullPath.Length == 0;
 
+    public bool IsAbsolute => !IsEmpty && System.IO.Path.IsPathRooted(FullPath) && !this.IsRelativeToDriveRoot();
+
+    /// <summary>
+    /// Here every path that parsed is valid; a path with characters this OS refuses never parses.
+    /// </summary>
+    public bool IsValidOnCurrentOS => !IsEmpty;
+
+    public bool ExistsFile => !IsEmpty && System.IO.File.Exists(FullPath);
+
+    public FileSystemPath Directory => IsEmpty ? Empty : TryParse(System.IO.Path.GetDirectoryName(FullPath));
+
+    /// <summary>
+    /// The extension may be given with or without its leading dot.
+    /// </summary>
+    public FileSystemPath ChangeExtension(string extension)
+    {
+      return IsEmpty ? Empty : TryParse(System.IO.Path.ChangeExtension(FullPath, extension));
+    }
+
+    public FileSystemPath MakeAbsoluteBasedOn(FileSystemPath basePath)
+    {
+      return IsAbsolute ? this : TryParse(System.IO.Path.GetFullPath(System.IO.Path.Combine(basePath.FullPath, FullPath)));
+    }
+
     public static FileSystemPath TryParse(string path)
     {
       return string.IsNullOrEmpty(path) || path.IndexOfAny(System.IO.Path.GetInvalidPathChars()) >= 0 ? Empty : new FileSystemPath(path);

@@ -14,5 +14,30 @@ namespace JetBrains.Util
     {
       logger.Log(LoggingLevel.ERROR, exception.Message, exception);
     }
+
+    public static void Error(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.ERROR, message);
+    }
+
+    public static void Error(this ILogger logger, Exception exception, string message)
+    {
+      logger.Log(LoggingLevel.ERROR, message, exception);
+    }
+
+    public static void Warn(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.WARN, message);
+    }
+
+    public static void Warn(this ILogger logger, Exception exception, ExceptionOrigin origin, string message)
+    {
+      logger.Log(LoggingLevel.WARN, message, exception);
+    }
+
+    public static void Verbose(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.VERBOSE, message);
+    }
   }
 }

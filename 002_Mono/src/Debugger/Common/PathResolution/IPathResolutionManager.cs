@@ -1,3 +1,5 @@
+using JetBrains.Annotations;
+
 namespace Debugger.Common.PathResolution
 {
   /// <summary>
@@ -5,5 +7,10 @@ namespace Debugger.Common.PathResolution
   /// </summary>
   public interface IPathResolutionManager
   {
+    [NotNull]
+    IUserDebugPath CreateUserPathFrom([NotNull] string path);
+
+    [NotNull]
+    ISymbolUrl CreateManagedSymbolUrlFrom([NotNull] string url, [NotNull] SymbolModuleInfo module);
   }
 }

@@ -1,3 +1,6 @@
+using JetBrains.Annotations;
+using JetBrains.Util;
+
 namespace Debugger.Common.PathResolution
 {
   /// <summary>
@@ -5,5 +8,12 @@ namespace Debugger.Common.PathResolution
   /// </summary>
   public interface IUserDebugPath
   {
+    [NotNull]
+    FileSystemPath Path { get; }
+
+    /// <summary>
+    /// Whether the path in the symbols names this file.
+    /// </summary>
+    bool Match([NotNull] ISymbolUrl url);
   }
 }

@@ -2,12 +2,15 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
+using Mono.Debugging.Autofac;
 
 namespace Debugger.Common.PathResolution
 {
   /// <summary>
-  /// Translates paths through the resolvers it is given, for as long as its lifetime lasts.
+  /// Translates paths through the resolvers it is given, for as long as its lifetime lasts. With no
+  /// resolver a path is the same on both sides.
   /// </summary>
+  [DebuggerSessionComponent]
   public class PathResolutionManager : IPathResolutionManager
   {
     private readonly ILogger myLogger;
@@ -23,6 +26,16 @@ namespace Debugger.Common.PathResolution
       myLifetime = lifetime;
       mySymbolToUserPathResolvers = new List<ISymbolToUserPathResolver>(symbolToUserPathResolvers);
       myUserPathToSymbolResolvers = new List<IUserPathToSymbolResolver>(userPathToSymbolResolvers);
+    }
+
+    public IUserDebugPath CreateUserPathFrom(string path)
+    {
+      return new UserDebugPath(FileSystemPath.TryParse(path));
+    }
+
+    public ISymbolUrl CreateManagedSymbolUrlFrom(string url, SymbolModuleInfo module)
+    {
+      return new SymbolUrl(url);
     }
   }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using global::Autofac;
 using JetBrains.Annotations;
+using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 
@@ -21,6 +22,7 @@ namespace Mono.Debugging.Autofac
     {
       var builder = new ContainerBuilder();
       builder.Register(_ => Logger.GetLogger(debuggerType.GetType().Name)).As<ILogger>().SingleInstance();
+      builder.RegisterInstance(Lifetime.Eternal);
       foreach (var component in GetComponentTypes(debuggerType))
       {
         var attribute = component.GetCustomAttribute<DebuggerSessionComponentAttribute>();

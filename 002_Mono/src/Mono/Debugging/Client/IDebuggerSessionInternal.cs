@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
@@ -22,6 +23,10 @@ namespace Mono.Debugging.Client
   public interface IDebuggerSessionInternal : IDebuggerSession
   {
     IExpressionEvaluators Evaluators { get; }
+
+    IPathResolutionManager PathResolutionManager { get; }
+
+    void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject);
   }
 
   /// <summary>

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Debugger.Common.PathResolution;
 using Debugger.Common.ProcessAttach;
 using JetBrains.Annotations;
 using JetBrains.Util;
@@ -14,6 +15,7 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Soft.Threads;
 
 namespace Mono.Debugging.Soft
@@ -66,6 +68,22 @@ namespace Mono.Debugging.Soft
     public IThread ActiveThread => ThreadsManager.ActiveThread;
 
     IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotImplementedException();
+
+    [Injected]
+    public IPathResolutionManager PathResolutionManager { get; private set; }
+
+    /// <summary>
+    /// The symbols of the session's modules, made from the module's file and the IDE's debug data.
+    /// </summary>
+    [Injected]
+    public SessionModuleSymbols ModuleSymbols { get; private set; }
+
+    public event EventHandler<NotificationEventArgs> TargetNotificationSent;
+
+    public void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject)
+    {
+      TargetNotificationSent?.Invoke(this, new NotificationEventArgs(message, type, subject, false));
+    }
 
     public IReadOnlyList<IThread> GetThreads()
     {

@@ -1,6 +1,7 @@
 using System;
 using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.PathResolution;
+using JetBrains.Metadata.Debug;
 using JetBrains.Util;
 
 namespace Mono.Debugging.Client.DummyDebugger
@@ -27,6 +28,16 @@ namespace Mono.Debugging.Client.DummyDebugger
     }
 
     public Tuple<IManagedSymbolDocument, Guid> GetDocumentAndMvid(IUserDebugPath userPath, bool canGetInfoFromHost)
+    {
+      return null;
+    }
+
+    public ExternalSymbol<DebugMethod>? GetMethod(Guid mvid, uint token, ExternalSymbols symbols)
+    {
+      return null;
+    }
+
+    public ExternalSymbol<DebugDocument>? GetDocument(IUserDebugPath userPath, ExternalSymbols symbols)
     {
       return null;
     }

@@ -1,6 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using Debugger.Common.PathResolution;
+using JetBrains.Metadata.Debug;
 using JetBrains.Util;
 
 namespace Mono.Debugging.Client.ManagedSymbols
@@ -18,5 +19,13 @@ namespace Mono.Debugging.Client.ManagedSymbols
 
     [CanBeNull]
     Tuple<IManagedSymbolDocument, Guid> GetDocumentAndMvid(IUserDebugPath userPath, bool canGetInfoFromHost);
+
+    /// <summary>
+    /// The method from the IDE's debug data for the module; null for a module the provider doesn't
+    /// know.
+    /// </summary>
+    ExternalSymbol<DebugMethod>? GetMethod(Guid mvid, uint token, ExternalSymbols symbols);
+
+    ExternalSymbol<DebugDocument>? GetDocument([NotNull] IUserDebugPath userPath, ExternalSymbols symbols);
   }
 }

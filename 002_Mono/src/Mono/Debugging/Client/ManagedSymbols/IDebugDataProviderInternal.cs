@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Metadata.Debug;
 using JetBrains.Util;
@@ -13,10 +14,10 @@ namespace Mono.Debugging.Client.ManagedSymbols
   {
     Task<ExtendedDebugData> GetTypeDebugInfoForToken([NotNull] FileSystemPath modulePath, uint token);
 
-    Task<ExtendedDebugData> GetTypeDebugInfoForDocument([NotNull] FileSystemPath documentPath);
+    Task<ExtendedDebugData> GetTypeDebugInfoForDocument([NotNull] IUserDebugPath userPath);
 
     [CanBeNull]
-    ExtendedDebugData GetDebugDataForDocumentFromCache([NotNull] FileSystemPath url);
+    ExtendedDebugData GetDebugDataForDocumentFromCache([NotNull] IUserDebugPath userPath);
 
     [NotNull]
     IManagedPdbSymbolReaderInternal GetInternalReader([NotNull] ExtendedDebugData data);

@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 
+using Debugger.Common.PathResolution;
+
 using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using JetBrains.Metadata.Debug;
@@ -52,7 +54,7 @@ namespace Mono.Debugging.Client.ManagedSymbols
     /// <returns>Document if it was found or NULL.</returns>
     [CanBeNull]
     IManagedSymbolDocument GetDocument(
-      FileSystemPath url,
+      IUserDebugPath url,
       bool canGetInfoFromHost);
 
     /// <summary>

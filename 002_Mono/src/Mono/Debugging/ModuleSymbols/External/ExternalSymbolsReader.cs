@@ -89,12 +89,12 @@ namespace Mono.Debugging.ModuleSymbols.External {
     private IManagedPdbSymbolReaderInternal CreateReader(ExtendedDebugData data) {
       // The reader is keyed to the mvid carried by the debug data; for documents this equals
       // myMvid after the ownership check.
-      return new ManagedPdbSymbolReader(data.DebugData, data.Origin, DebugInfoType.DCMD, PathResolutionManager, myLogger, myLifetime,
-                                        new SymbolModuleInfo(data.AssemblyId.Mvid));
+      return new ManagedPdbSymbolReader(data.DebugData, data.Origin, DebugInfoType.DCMD, null,
+                                        url => PathResolutionManager.CreateUserPathFrom(url).Path);
     }
     
     private bool SymbolBelongsToMyModule(ExternalSymbol<DebugDocument> externalSymbol) {
-      var mvid = externalSymbol.ExtendedDebugData.AssemblyId.Mvid;
+      var mvid = externalSymbol.ExtendedDebugData.Mvid;
       return myMvid == mvid;
     }
 

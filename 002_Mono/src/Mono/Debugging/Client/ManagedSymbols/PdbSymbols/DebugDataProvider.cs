@@ -10,6 +10,7 @@ using Debugger.Common.Utils;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using JetBrains.Lifetimes;
+using JetBrains.Metadata.Access;
 using JetBrains.Metadata.Debug;
 using JetBrains.Metadata.Utils.PE.Directories;
 using JetBrains.Util;
@@ -106,6 +107,36 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
       }
     }
 
+    /// <summary>
+    /// Looks through the debug data the IDE has handed in first, and asks the IDE only for FromHost
+    /// and a module the provider knows.
+    /// </summary>
+    public ExternalSymbol<DebugMethod>? GetMethod(Guid mvid, uint token, ExternalSymbols symbols)
+    {
+      var metadataToken = new MetadataToken(token);
+      ExtendedDebugData data;
+      using (this.myDocumentDebugDataLock.UsingReadLock())
+      {
+        data = myDocumentDebugData.Values.FirstOrDefault(x => x.Mvid == mvid && x.DebugData.TryGetMethod(metadataToken) != null);
+      }
+      var modulePath = TryGetModulePath(mvid);
+      if (data == null && symbols == ExternalSymbols.FromHost && modulePath != null)
+        data = GetTypeDebugInfoForToken(modulePath, token).GetTaskResult(e => Logger.Warn(e.Message));
+
+      var method = data?.DebugData.TryGetMethod(metadataToken);
+      return method == null ? (ExternalSymbol<DebugMethod>?) null : new ExternalSymbol<DebugMethod>(method, data);
+    }
+
+    public ExternalSymbol<DebugDocument>? GetDocument(IUserDebugPath userPath, ExternalSymbols symbols)
+    {
+      var data = GetDebugDataForDocumentFromCache(userPath);
+      if (data == null && symbols == ExternalSymbols.FromHost)
+        data = GetTypeDebugInfoForDocument(userPath).GetTaskResult(e => Logger.Warn(e.Message));
+
+      var document = data?.DebugData.TryGetDocument(userPath.Path);
+      return document == null ? (ExternalSymbol<DebugDocument>?) null : new ExternalSymbol<DebugDocument>(document, data);
+    }
+
     public Task<ExtendedDebugData> GetTypeDebugInfoForToken(FileSystemPath modulePath, uint token)
     {
       var newTask = myProvider.GetTypeDebugInfoFromToken(modulePath, token);
@@ -143,7 +174,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
         if (myReaders.TryGetValue(data, out result))
           return result;
 
-        result = new ManagedPdbSymbolReader(data.DebugData, data.Origin, DebugInfoType.PDB, mySession.PathResolutionManager, Logger, myLifetime, new SymbolModuleInfo(data.Mvid));
+        result = new ManagedPdbSymbolReader(data.DebugData, data.Origin, DebugInfoType.PDB, null, url => mySession.PathResolutionManager.CreateUserPathFrom(url).Path);
         myReaders[data] = result;
         return result;
       }

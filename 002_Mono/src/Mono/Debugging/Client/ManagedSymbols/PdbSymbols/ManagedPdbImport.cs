@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
 using JetBrains.Metadata.Debug;
+using JetBrains.Metadata.Reader.API;
 
 namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
 {
@@ -12,6 +13,13 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
     /// </summary>
     public ManagedPdbImport([NotNull] Import import) => myImport = import;
 
+    public string Alias => myImport.Alias;
+
     public string TargetNamespace => myImport.TargetNamespace;
+
+    /// <summary>
+    /// Without the module's metadata no type is resolved.
+    /// </summary>
+    public IMetadataType TargetType => NullType.Instance;
   }
 }

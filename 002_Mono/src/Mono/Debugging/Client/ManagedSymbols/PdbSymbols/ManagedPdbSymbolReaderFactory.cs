@@ -10,6 +10,7 @@ using JetBrains.Metadata.Debug;
 using JetBrains.Metadata.Debug.Pdb;
 using JetBrains.Metadata.Utils.PE.Directories;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Autofac;
 using Mono.Debugging.Client.ManagedSymbols.PdbSymbols;
 
 namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
@@ -17,6 +18,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
   /// <summary>
   /// Shares one 1024-entry import cache across every reader it creates.
   /// </summary>
+  [DebuggerSessionComponent]
   public class ManagedPdbSymbolReaderFactory : IManagedSymbolReaderFactory
   {
     private readonly ILogger myLogger = Logger.GetLogger<ManagedPdbSymbolReaderFactory>();
@@ -50,8 +52,8 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
         else
           debugData = PdbReader.ReadPdb(assemblyPath, type = DebugInfoType.EmbeddedPortablePdb);
 
-        // The origin is SourceFile even for embedded data.
-        var reader = debugData == null ? null : new ManagedPdbSymbolReader(debugData, DebugDataOrigin.SourceFile, type, metadata, translatePath, mySharedCache);
+        // The origin is NONE even for embedded data.
+        var reader = debugData == null ? null : new ManagedPdbSymbolReader(debugData, DebugDataOrigin.NONE, type, metadata, translatePath, mySharedCache);
         myLogger.Verbose(reader != null ? $"The reader is successfully created for {pdbPath}" : $"Could not create reader for {pdbPath}");
         return reader;
       }
@@ -84,7 +86,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
           myLogger.Error("Failed to get pdb type");
           return null;
         }
-        var r = new ManagedPdbSymbolReader(debugData, DebugDataOrigin.SourceFile, type, metadata, translatePath, mySharedCache);
+        var r = new ManagedPdbSymbolReader(debugData, DebugDataOrigin.NONE, type, metadata, translatePath, mySharedCache);
         myLogger.Verbose("The reader is successfully created for Stream");
         return r;
       }

@@ -8,7 +8,6 @@ using Debugger.Common.Utils;
 using JetBrains.Annotations;
 using JetBrains.Metadata.Access;
 using JetBrains.Metadata.Debug;
-using JetBrains.Metadata.Reader.DebugInfoProvider;
 using JetBrains.Metadata.Utils;
 using JetBrains.Util;
 using JetBrains.Util.Concurrency;
@@ -97,6 +96,15 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
       AddDebugData(data);
 
       return TryGetManagedDocument(data, url);
+    }
+
+    public IManagedSymbolDocument[] GetDocuments()
+    {
+      using (myDebugDataLock.UsingReadLock())
+      {
+        return myDebugDatas.SelectMany(data => data.DebugData.Documents.Select(document =>
+          (IManagedSymbolDocument) document.ToManagedPdbDocument(myProvider.GetInternalReader(data), data.Origin))).ToArray();
+      }
     }
 
     public void AddDebugData(ExtendedDebugData data)

@@ -1,3 +1,4 @@
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Util;
 
@@ -9,18 +10,20 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
   public class SymbolReaderWrapper : IManagedSymbolReader
   {
     private readonly IModuleDebugDataProviderInternal myProvider;
+    private readonly IPathResolutionManager myPathResolutionManager;
     private readonly bool myCanGetInfoFromHost;
 
-    public SymbolReaderWrapper([NotNull] IModuleDebugDataProviderInternal provider, bool canGetInfoFromHost)
+    public SymbolReaderWrapper([NotNull] IModuleDebugDataProviderInternal provider, [NotNull] IPathResolutionManager pathResolutionManager, bool canGetInfoFromHost)
     {
       myProvider = provider;
+      myPathResolutionManager = pathResolutionManager;
       myCanGetInfoFromHost = canGetInfoFromHost;
     }
 
 
     public IManagedSymbolMethod GetMethod(uint token) => myProvider.GetMethod(token, myCanGetInfoFromHost);
 
-    public IManagedSymbolDocument GetDocument(FileSystemPath url) => myProvider.GetDocument(url, myCanGetInfoFromHost);
+    public IManagedSymbolDocument GetDocument(FileSystemPath url) => myProvider.GetDocument(myPathResolutionManager.CreateUserPathFrom(url.FullPath), myCanGetInfoFromHost);
 
     public IManagedSymbolDocument[] GetDocuments() => myProvider.GetDocuments();
 

@@ -1,0 +1,20 @@
+namespace Debugger.Common.PathResolution
+{
+  /// <summary>
+  /// A path as the symbols write it.
+  /// </summary>
+  public class SymbolUrl : ISymbolUrl
+  {
+    public SymbolUrl(string url)
+    {
+      Url = url;
+    }
+
+    public string Url { get; }
+
+    public override string ToString()
+    {
+      return Url;
+    }
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for JetBrains.Util's ExceptionOrigin: the kind of work an exception came from.
+namespace JetBrains.Util
+{
+  public enum ExceptionOrigin
+  {
+    CodeInspection
+  }
+}
