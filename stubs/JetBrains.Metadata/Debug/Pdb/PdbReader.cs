@@ -134,7 +134,9 @@ namespace JetBrains.Metadata.Debug.Pdb
       var scope = reader.GetImportScope(handle);
       var imports = scope.GetImports()
         .Select(import => new Import(ReadUtf8(reader, import.Alias), ReadUtf8(reader, import.TargetNamespace),
-          import.TargetType.IsNil ? MetadataToken.Nil : new MetadataToken((uint) MetadataTokens.GetToken(import.TargetType))))
+          import.Kind == ImportDefinitionKind.ImportType || import.Kind == ImportDefinitionKind.AliasType
+            ? new MetadataToken((uint) MetadataTokens.GetToken(import.TargetType))
+            : MetadataToken.Nil))
         .ToList();
       return importScopes[handle] = new ImportScope(GetImportScope(reader, scope.Parent, importScopes), imports);
     }

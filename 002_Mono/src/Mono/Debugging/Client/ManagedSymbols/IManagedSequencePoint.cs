@@ -15,7 +15,7 @@ namespace Mono.Debugging.Client.ManagedSymbols
     int StartLine { get; }
     
     /// <summary>
-    /// Exclusive.
+    /// Inclusive.
     /// </summary>
     int EndLine { get; }  
     
