@@ -24,6 +24,8 @@ namespace JetBrains.Util
 
     public bool IsEmpty => FullPath.Length == 0;
 
+    public FileSystemPath Directory => TryParse(System.IO.Path.GetDirectoryName(FullPath));
+
     public static FileSystemPath TryParse(string path)
     {
       return string.IsNullOrEmpty(path) || path.IndexOfAny(System.IO.Path.GetInvalidPathChars()) >= 0 ? Empty : new FileSystemPath(path);

@@ -10,6 +10,26 @@ namespace JetBrains.Util
       logger.Log(LoggingLevel.INFO, message);
     }
 
+    public static void CatchWarn(this ILogger logger, Action action)
+    {
+      try
+      {
+        action();
+      }
+      catch (Exception exception)
+      {
+        logger.Log(LoggingLevel.WARN, exception.Message, exception);
+      }
+    }
+
+    public static void DoActivity(this ILogger logger, string activityName, string parameters, Action action)
+    {
+      var stopwatch = LocalStopwatch.StartNew();
+      logger.Log(LoggingLevel.VERBOSE, $"{activityName}({parameters}) started");
+      action();
+      logger.Log(LoggingLevel.VERBOSE, $"{activityName}({parameters}) finished in {stopwatch.ElapsedMilliseconds}ms");
+    }
+
     public static void Error(this ILogger logger, Exception exception)
     {
       logger.Log(LoggingLevel.ERROR, exception.Message, exception);

@@ -10,14 +10,14 @@ namespace Mono.Debugging.Win32.Utils
 {
   public static class CoreClrDebugFilesUtil
   {
-    private static readonly ILogger ourLogger = Logging.Logger.GetLogger("CoreClrDebugFilesUtil");
+    private static readonly ILogger ourLogger = Logger.GetLogger("CoreClrDebugFilesUtil");
 
     public static IRuntimeEnumerator CreateSimpleRuntimeEnumerator(this CoreClrDebugFiles coreClrFiles,
       Version versionInfo)
     {
       // The runtime directory is the folder that holds the DbgShim library.
       var runtimeDirectory = coreClrFiles.DbgShimLibrary.Directory;
-      var finalVersionInfo = new Version(versionInfo.Major, versionInfo.Minor, versionInfo.Revision,
+      var finalVersionInfo = new Version(versionInfo.Major, versionInfo.Minor, versionInfo.Build,
         versionInfo.Revision);
       // The resulting enumerator always reports exactly this one runtime.
       return new CoreClrRuntimeEnumerator(new RuntimeInfo(finalVersionInfo, runtimeDirectory));

@@ -53,21 +53,42 @@ namespace Mono.Debugging.Tests.Client
       using (var container = DebuggerSessionContainer.Build(DummyDebuggerType.Instance))
       {
         var session = container.Resolve<IDebuggerSession>();
+        var events = new List<TargetEventType>();
         var exited = new ManualResetEventSlim();
         session.TargetEvent += (sender, args) =>
         {
+          lock (events)
+            events.Add(args.Type);
           if (args.Type == TargetEventType.TargetExited)
             exited.Set();
         };
         session.Run(new DebuggerStartInfo { Command = "/bin/sleep", Arguments = "60" }, null);
-        var processId = ((DummyDebuggerSession)session).GetProcessInfo().Id;
+        var process = Process.GetProcessById((int)((DummyDebuggerSession)session).GetProcessInfo().Id);
         Assert.True(session.IsRunning);
 
         session.Exit();
 
         Assert.True(exited.Wait(10000));
         Assert.False(session.IsRunning);
-        Assert.True(Process.GetProcessById((int)processId).WaitForExit(10000));
+        Assert.True(process.WaitForExit(10000));
+        // The kill raises the process's Exited event too, on another thread: give it time to report.
+        Thread.Sleep(500);
+        lock (events)
+          Assert.Equal(new[] { TargetEventType.TargetReady, TargetEventType.TargetExited }, events.ToArray());
+      }
+    }
+
+    [Fact]
+    public void OperationsControllerRunsAnAction()
+    {
+      using (var container = DebuggerSessionContainer.Build(DummyDebuggerType.Instance))
+      {
+        var session = (DummyDebuggerSession)container.Resolve<IDebuggerSession>();
+        var ran = false;
+
+        ((DummyOperationsController)session.OperationsController).PerformWithCancellationToken(token => { ran = !token.CanBeCanceled; });
+
+        Assert.True(ran);
       }
     }
   }

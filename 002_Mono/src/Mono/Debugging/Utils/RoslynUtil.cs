@@ -50,13 +50,13 @@ public class Lambda
     /// </summary>
     public static bool IsValidReference(this PortableExecutableReference reference)
     {
-      Metadata metadata = reference.GetMetadataNoCopy();
+      Metadata metadata = reference.GetMetadata();
       try
       {
         switch (metadata)
         {
           case AssemblyMetadata assemblyMetadata:
-            return assemblyMetadata.IsValidAssembly();
+            return assemblyMetadata.GetModules()[0].GetMetadataReader().IsAssembly;
           case ModuleMetadata moduleMetadata:
             return moduleMetadata.Name != null;
           default:
@@ -74,7 +74,7 @@ public class Lambda
     {
       try
       {
-        return metadata.IsValidAssembly();
+        return metadata.GetModules()[0].GetMetadataReader().IsAssembly;
       }
       catch (BadImageFormatException)
       {

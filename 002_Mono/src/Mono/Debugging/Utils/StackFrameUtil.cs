@@ -1,4 +1,5 @@
 using System;
+using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using JetBrains.Annotations;
 

@@ -1,3 +1,4 @@
+using System;
 using JetBrains.Annotations;
 using Mono.Debugging.Client.CallStacks;
 
@@ -17,5 +18,10 @@ namespace Mono.Debugging.Backend.CallStacks
     public ICallStack CallStack { get; }
 
     public TFrame Frame { get; }
+
+    /// <summary>
+    /// Worked out from the frame's symbols by the stepping backends, which don't do it yet.
+    /// </summary>
+    public IStackFrameProperties Properties => throw new NotImplementedException();
   }
 }

@@ -9,5 +9,8 @@ namespace Mono.Debugging.Client.CallStacks
   {
     [NotNull]
     ICallStack CallStack { get; }
+
+    [NotNull]
+    IStackFrameProperties Properties { get; }
   }
 }

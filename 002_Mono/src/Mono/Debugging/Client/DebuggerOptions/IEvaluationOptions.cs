@@ -5,5 +5,6 @@ namespace Mono.Debugging.Client.DebuggerOptions
   /// </summary>
   public interface IEvaluationOptions
   {
+    IInterpreterOptions InterpreterOptions { get; }
   }
 }

@@ -199,7 +199,9 @@ namespace Mono.Debugging.Client.DummyDebugger
       // Exited is raised on a thread-pool thread, so Exit can run concurrently with other calls.
       myProcess.Exited += (sender, args) =>
       {
-        Exit();
+        // After Exit() has killed the process, IsRunning is already false and the exit is reported.
+        if (IsRunning)
+          Exit();
       };
       // Ready is reported through TargetEvent. The TargetReady event itself is never raised.
       TargetEvent?.Invoke(this, new TargetEventArgs(TargetEventType.TargetReady));

@@ -16,6 +16,7 @@ namespace Mono.Debugging.Client.DummyDebugger
 
     public void PerformWithCancellationToken(Action<CancellationToken> action, string description = "")
     {
+      action(CancellationToken.None);
     }
 
     /// <summary>
