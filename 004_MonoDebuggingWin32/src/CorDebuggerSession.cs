@@ -133,6 +133,15 @@ namespace Mono.Debugging.Win32
       OnTargetEvent(new TargetEventArgs(TargetEventType.TargetExited));
     }
 
+    // Cor stepping comes with its own issue.
+    public void StepLine() => throw new NotImplementedException();
+
+    public void NextLine() => throw new NotImplementedException();
+
+    public void StepOut() => throw new NotImplementedException();
+
+    public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
+
     public void OnTargetEvent([NotNull] TargetEventArgs args)
     {
       TargetEvent?.Invoke(this, args);

@@ -59,5 +59,10 @@ namespace JetBrains.Util
     {
       logger.Log(LoggingLevel.VERBOSE, message);
     }
+
+    public static void Trace(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.TRACE, message);
+    }
   }
 }

@@ -29,5 +29,10 @@ namespace JetBrains.Metadata.Debug
     /// </summary>
     [CanBeNull]
     public byte[] Checksum { get; }
+
+    /// <summary>
+    /// The source language's id as the symbols give it.
+    /// </summary>
+    public Guid Language { get; set; }
   }
 }

@@ -14,6 +14,14 @@ namespace Mono.Debugging.Tests.Client
       public IEvaluationOptions EvaluationOptions => this;
 
       public IInterpreterOptions InterpreterOptions { get; } = Mono.Debugging.Client.DebuggerOptions.InterpreterOptions.DontHook;
+
+      public bool ProjectAssembliesOnly => false;
+
+      public bool EnableExternalSourceDebug => false;
+
+      public bool StepOverPropertiesAndOperators => false;
+
+      public bool DisableSteppingHandlers => false;
     }
 
     [Fact]

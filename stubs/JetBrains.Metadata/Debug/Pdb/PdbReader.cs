@@ -66,7 +66,7 @@ namespace JetBrains.Metadata.Debug.Pdb
     {
       var documents = reader.Documents.Select(handle => reader.GetDocument(handle))
         .Select((document, index) => new DebugDocument(index, reader.GetString(document.Name), reader.GetGuid(document.HashAlgorithm),
-          document.Hash.IsNil ? null : reader.GetBlobBytes(document.Hash)))
+          document.Hash.IsNil ? null : reader.GetBlobBytes(document.Hash)) { Language = reader.GetGuid(document.Language) })
         .ToList();
       var importScopes = new Dictionary<ImportScopeHandle, ImportScope>();
       var methods = new List<DebugMethod>();

@@ -33,5 +33,23 @@ namespace Mono.Debugging.Client
     void Stop();
 
     void Exit();
+
+    /// <summary>
+    /// Steps into the calls of the current line.
+    /// </summary>
+    void StepLine();
+
+    /// <summary>
+    /// Steps over the current line.
+    /// </summary>
+    void NextLine();
+
+    void StepOut();
+
+    /// <summary>
+    /// Moves the stopped thread's next statement to the IL offset in its current method and returns
+    /// the offset it was set to.
+    /// </summary>
+    int SetNextStatement(int ilOffset, bool raiseNotification = true);
   }
 }

@@ -1,3 +1,6 @@
+using Debugger.Common.PathResolution;
+using JetBrains.Annotations;
+
 namespace Mono.Debugging.Client
 {
   /// <summary>
@@ -5,5 +8,18 @@ namespace Mono.Debugging.Client
   /// </summary>
   public class LineBreakpoint : BreakEvent
   {
+    public LineBreakpoint([NotNull] IUserDebugPath fileName, int line, int column)
+    {
+      FileName = fileName;
+      Line = line;
+      Column = column;
+    }
+
+    [NotNull]
+    public IUserDebugPath FileName { get; }
+
+    public int Line { get; }
+
+    public int Column { get; }
   }
 }

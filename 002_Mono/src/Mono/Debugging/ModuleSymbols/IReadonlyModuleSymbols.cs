@@ -1,4 +1,5 @@
 using Debugger.Common;
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using Mono.Debugging.Client.ManagedSymbols;
 
@@ -15,5 +16,11 @@ namespace Mono.Debugging.ModuleSymbols
     /// </summary>
     [CanBeNull]
     IManagedSymbolMethod GetMethod(uint token, SymbolsSourceType sourceType, bool canGetInfoFromHost);
+
+    /// <summary>
+    /// The document of the module's own symbols that the path names.
+    /// </summary>
+    [CanBeNull]
+    IManagedSymbolDocument GetDocument([NotNull] IUserDebugPath userPath);
   }
 }

@@ -1,3 +1,4 @@
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using Mono.Debugging.Client.ManagedSymbols;
 
@@ -10,5 +11,8 @@ namespace Mono.Debugging.ModuleSymbols
   {
     [CanBeNull]
     IManagedSymbolMethod GetMethod(uint token);
+
+    [CanBeNull]
+    IManagedSymbolDocument GetDocument([NotNull] IUserDebugPath userPath);
   }
 }

@@ -1,20 +1,22 @@
 using Debugger.Common;
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using Mono.Debugging.Client.ManagedSymbols;
 
 namespace Mono.Debugging.ModuleSymbols
 {
   /// <summary>
-  /// The symbol readers of one module: its own symbols, read from its PDB, and the external symbols
+  /// The symbol readers of one module: its own symbols, read from its PDB (or, for a module without
+  /// one, from where the backend finds them), and the external symbols
   /// the IDE hands in. The module's own are read first unless the external ones are promoted.
   /// </summary>
   public class ModuleSymbolsHolder : IModuleSymbols
   {
-    [CanBeNull] private readonly IInternalSymbolsReader myInternalReader;
+    [CanBeNull] private readonly ISymbolsReader myInternalReader;
     [NotNull] private readonly ISymbolsReader myExternalReader;
     private volatile bool myExternalPromoted;
 
-    public ModuleSymbolsHolder([CanBeNull] IInternalSymbolsReader internalReader, [NotNull] ISymbolsReader externalReader)
+    public ModuleSymbolsHolder([CanBeNull] ISymbolsReader internalReader, [NotNull] ISymbolsReader externalReader)
     {
       myInternalReader = internalReader;
       myExternalReader = externalReader;
@@ -28,6 +30,11 @@ namespace Mono.Debugging.ModuleSymbols
       return promoted
         ? external?.GetMethod(token) ?? own?.GetMethod(token)
         : own?.GetMethod(token) ?? external?.GetMethod(token);
+    }
+
+    public IManagedSymbolDocument GetDocument(IUserDebugPath userPath)
+    {
+      return myInternalReader?.GetDocument(userPath);
     }
 
     public void PromoteExternalSymbols()

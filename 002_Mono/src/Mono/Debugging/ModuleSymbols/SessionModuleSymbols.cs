@@ -14,7 +14,8 @@ namespace Mono.Debugging.ModuleSymbols
 {
   /// <summary>
   /// The symbols of each module of a session, made once a module: the reader of its PDB (beside the
-  /// module's file, or embedded in it) and the reader of the IDE's debug data for it.
+  /// module's file, or embedded in it; else the one the backend gives) and the reader of the IDE's
+  /// debug data for it.
   /// </summary>
   [DebuggerSessionComponent]
   public class SessionModuleSymbols
@@ -35,12 +36,13 @@ namespace Mono.Debugging.ModuleSymbols
     }
 
     [NotNull]
-    public IModuleSymbols GetOrCreate([NotNull] FileSystemPath modulePath, Guid mvid)
+    public IModuleSymbols GetOrCreate([NotNull] FileSystemPath modulePath, Guid mvid,
+                                      [CanBeNull] Func<ISymbolsReader> createReaderWithoutPdb = null)
     {
       return myModules.GetOrAdd(mvid, _ =>
       {
         var reader = mySymbolReaderFactory.CreateManagedSymbolReader(modulePath, DebugSymbolsKind.Any);
-        return new ModuleSymbolsHolder(reader == null ? null : new InternalSymbolsReader(reader, myPathResolutionManager),
+        return new ModuleSymbolsHolder(reader == null ? createReaderWithoutPdb?.Invoke() : new InternalSymbolsReader(reader, myPathResolutionManager),
           new ExternalSymbolsReader(myLifetime, mvid, ExternalSymbols.FromHost, myDebugDataProvider, myPathResolutionManager));
       });
     }

@@ -197,6 +197,15 @@ namespace Mono.Debugging.Soft
       }
     }
 
+    // Stepping comes with its own issue.
+    public void StepLine() => throw new NotImplementedException();
+
+    public void NextLine() => throw new NotImplementedException();
+
+    public void StepOut() => throw new NotImplementedException();
+
+    public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
+
     public void OnTargetEvent([NotNull] TargetEventArgs args)
     {
       args.Process = args.Process ?? myProcessInfo;

@@ -5,6 +5,8 @@ namespace Mono.Debugging.Client.Breakpoints
   /// </summary>
   public enum BreakEventStatus
   {
-    Disconnected
+    Disconnected,
+    NotBound,
+    Bound
   }
 }

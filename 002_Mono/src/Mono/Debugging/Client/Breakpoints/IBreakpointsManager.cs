@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using Debugger.Common.PathResolution;
+using JetBrains.Lifetimes;
+
 namespace Mono.Debugging.Client.Breakpoints
 {
   /// <summary>
@@ -5,5 +10,17 @@ namespace Mono.Debugging.Client.Breakpoints
   /// </summary>
   public interface IBreakpointsManager
   {
+    void AddBreakpoint(Lifetime lifetime, IUserDebugPath fileName, int line, int column,
+      bool isSolutionFile, bool isMultiMethodBreakpoint, Action<LineBreakpoint> beforeInsert,
+      Action<LineBreakpoint, BreakEventStatus, string> statusChangedHandler);
+
+    void AddCatchpoint(Lifetime lifetime, string exceptionName, bool includeSubclasses, bool justMyCode,
+      Action<Catchpoint> beforeInsert, Action<Catchpoint, BreakEventStatus, string> statusChangedHandler);
+
+    bool Remove(BreakEvent breakEvent);
+
+    BreakEventStatus GetStatus(BreakEvent breakEvent);
+
+    ICollection<BreakEvent> BreakEvents { get; }
   }
 }

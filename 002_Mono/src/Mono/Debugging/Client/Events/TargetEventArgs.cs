@@ -20,5 +20,10 @@ namespace Mono.Debugging.Client.Events
     public ProcessInfo Process { get; set; }
 
     public IThread Thread { get; set; }
+
+    /// <summary>
+    /// The break event the program stopped on, if any.
+    /// </summary>
+    public BreakEvent BreakEvent { get; set; }
   }
 }

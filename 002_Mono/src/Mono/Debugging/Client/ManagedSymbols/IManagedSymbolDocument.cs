@@ -39,5 +39,10 @@ namespace Mono.Debugging.Client.ManagedSymbols
     /// Document checksum algorithm id
     /// </summary>
     Guid CheckSumAlgorithmId { get; }
+
+    /// <summary>
+    /// The document's source language, or NULL if the symbols don't say.
+    /// </summary>
+    Guid? LanguageId { get; }
   }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Mono.Debugging.Client.ManagedSymbols;
 using Debugger.Common.Utils;
@@ -102,7 +103,7 @@ namespace Mono.Debugging.Client.Steppers
       // Sequence points are assumed sorted by ascending offset; the first one past the current
       // offset closes the range.
       SequencePointRange? result = null;
-      var sequencePoints = method.SequencePoints;
+      IReadOnlyList<IManagedSequencePoint> sequencePoints = method.SequencePoints;
       for (var i = 0; i < sequencePoints.Count; i++)
       {
         // A point exactly at the current offset belongs to the current range, so only a strictly

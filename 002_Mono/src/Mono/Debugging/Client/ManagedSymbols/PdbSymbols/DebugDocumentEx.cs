@@ -16,7 +16,8 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
                                                                 DebugDataOrigin origin, [CanBeNull] Func<string, FileSystemPath> translatePath = null)
     {
       var url = translatePath?.Invoke(document.URL) ?? FileSystemPath.TryParse(document.URL);
-      return new ManagedPdbSymbolDocument(url, document.ChecksumAlgorithmId, document.Checksum, reader, document.Index, origin);
+      return new ManagedPdbSymbolDocument(url, document.ChecksumAlgorithmId, document.Checksum, reader, document.Index, origin)
+        { LanguageId = document.Language };
     }
   }
 }

@@ -23,6 +23,8 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
 
     public byte[] Checksum { get; }
 
+    public Guid? LanguageId { get; set; }
+
     /// <summary>
     /// Cached after the first call. An index the reader does not know gives an empty array.
     /// </summary>
