@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -18,6 +19,7 @@ using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.Evaluation;
 using Mono.Debugging.Win32.MixedMode;
 using Mono.Debugging.Win32.ThreadContexts;
+using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32
@@ -104,6 +106,22 @@ namespace Mono.Debugging.Win32
     public IThread ActiveThread => ThreadsManager.ActiveThread;
 
     IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotImplementedException();
+
+    [Injected]
+    public IPathResolutionManager PathResolutionManager { get; private set; }
+
+    /// <summary>
+    /// The symbols of the session's modules, made from the module's file and the IDE's debug data.
+    /// </summary>
+    [Injected]
+    public SessionModuleSymbols ModuleSymbols { get; private set; }
+
+    public event EventHandler<NotificationEventArgs> TargetNotificationSent;
+
+    public void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject)
+    {
+      TargetNotificationSent?.Invoke(this, new NotificationEventArgs(message, type, subject, false));
+    }
 
     public IReadOnlyList<IThread> GetThreads()
     {
@@ -243,6 +261,15 @@ namespace Mono.Debugging.Win32
     {
       OutputWriter?.Invoke(isStderr, text + Environment.NewLine);
     }
+
+    // Cor stepping comes with its own issue.
+    public void StepLine() => throw new NotImplementedException();
+
+    public void NextLine() => throw new NotImplementedException();
+
+    public void StepOut() => throw new NotImplementedException();
+
+    public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
 
     /// <summary>
     /// In mixed mode the host takes stop events first, and may keep one to send later.

@@ -1,4 +1,5 @@
 // Stand-in for JetBrains.Util's collection helpers.
+using System;
 using System.Collections.Generic;
 
 namespace JetBrains.Util
@@ -12,9 +13,24 @@ namespace JetBrains.Util
       return result;
     }
 
-    public static bool IsEmpty<T>(this IReadOnlyCollection<T> collection)
+    public static TValue GetOrCreateValue<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, Func<TValue> create)
     {
-      return collection.Count == 0;
+      if (!dictionary.TryGetValue(key, out var value))
+        dictionary[key] = value = create();
+      return value;
+    }
+
+    /// <summary>
+    /// The value of the key, or the type's default when the key is missing.
+    /// </summary>
+    public static TValue TryGetValue<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)
+    {
+      return dictionary.TryGetValue(key, out var value) ? value : default;
+    }
+
+    public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key)
+    {
+      return dictionary.TryGetValue(key);
     }
   }
 }

@@ -11,6 +11,26 @@ namespace JetBrains.Util
       logger.Log(LoggingLevel.INFO, message);
     }
 
+    public static void CatchWarn(this ILogger logger, Action action)
+    {
+      try
+      {
+        action();
+      }
+      catch (Exception exception)
+      {
+        logger.Log(LoggingLevel.WARN, exception.Message, exception);
+      }
+    }
+
+    public static void DoActivity(this ILogger logger, string activityName, string parameters, Action action)
+    {
+      var stopwatch = LocalStopwatch.StartNew();
+      logger.Log(LoggingLevel.VERBOSE, $"{activityName}({parameters}) started");
+      action();
+      logger.Log(LoggingLevel.VERBOSE, $"{activityName}({parameters}) finished in {stopwatch.ElapsedMilliseconds}ms");
+    }
+
     public static void Error(this ILogger logger, Exception exception)
     {
       logger.Log(LoggingLevel.ERROR, exception.Message, exception);
@@ -26,6 +46,11 @@ namespace JetBrains.Util
       logger.Log(LoggingLevel.ERROR, exception.Message, exception);
     }
 
+    public static void Error(this ILogger logger, Exception exception, string message)
+    {
+      logger.Log(LoggingLevel.ERROR, message, exception);
+    }
+
     public static void Warn(this ILogger logger, string message)
     {
       logger.Log(LoggingLevel.WARN, message);
@@ -34,6 +59,16 @@ namespace JetBrains.Util
     public static void Warn(this ILogger logger, Exception exception, string message)
     {
       logger.Log(LoggingLevel.WARN, message, exception);
+    }
+
+    public static void Warn(this ILogger logger, Exception exception, ExceptionOrigin origin, string message)
+    {
+      logger.Log(LoggingLevel.WARN, message, exception);
+    }
+
+    public static void Verbose(this ILogger logger, string message)
+    {
+      logger.Log(LoggingLevel.VERBOSE, message);
     }
 
     public static void Trace(this ILogger logger, string message)

@@ -9,5 +9,20 @@ namespace Mono.Debugging.Client
     /// The thread to stop on when the event comes with none.
     /// </summary>
     public long ThreadIdToStop { get; set; }
+
+    /// <summary>
+    /// Set by the debugger for its own break events; these stop even in code the user's options hide.
+    /// </summary>
+    public bool NonUserBreakpoint { get; set; }
+
+    public bool Enabled { get; set; } = true;
+
+    /// <summary>
+    /// True when the break action is off for this hit, so the hit doesn't stop the program.
+    /// </summary>
+    public bool VerifyBreakActionOnHit()
+    {
+      return !Enabled;
+    }
   }
 }

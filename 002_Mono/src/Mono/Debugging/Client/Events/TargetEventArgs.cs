@@ -27,7 +27,7 @@ namespace Mono.Debugging.Client.Events
     public bool IsStopEvent { get; set; }
 
     /// <summary>
-    /// What the program stopped at, where it stopped at one.
+    /// The break event the program stopped on, if any.
     /// </summary>
     public BreakEvent BreakEvent { get; set; }
   }
