@@ -20,7 +20,9 @@ using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.MixedMode;
 using Mono.Debugging.Threading;
 using Mono.Debugging.Win32.MixedMode.LLDBCommands;
-//TEMP-I13 using Mono.Debugging.Win32.Steppers.Impl;
+#if CORSTEPPING
+using Mono.Debugging.Win32.Steppers.Impl;
+#endif
 using Mono.Debugging.Win32.Threads;
 using CorThread = Mono.Debugging.Win32.Threads.CorThread;
 
@@ -119,6 +121,10 @@ namespace Mono.Debugging.Win32.MixedMode
     /// </summary>
     public void BeforeNativeStep(ulong threadId)
     {
+#if !CORSTEPPING
+      // The managed side of a native step goes through Cor stepping, which is not in the build yet.
+      throw new NotImplementedException("Native stepping needs Cor stepping");
+#else
       if (myMixedSteppers.TryGetValue(threadId, out _))
         throw new InvalidOperationException($"Mixed stepper is yet active for thread {threadId}");
       if (!mySession.CorProcess.TryGetThreadIfExistsAndManaged((int)threadId, out var corThread))
@@ -132,17 +138,14 @@ namespace Mono.Debugging.Win32.MixedMode
       // The continue interceptor cookie covers the step setup, so StepInto arms the stepper within
       // the cookie's scope.
       using (var cookie = mySession.CreateContinueInterceptorCookie())
-#if TEMPI13
       {
         var context = CorStepContext.CreateStepContext(mySession, CorThread.Create(corThread), stepper);
         mySession.Stepper.InitSteppingState(context, false);
         mySession.Stepper.StepInto(context);
       }
-#else
-      {}
-#endif
 
       myLogger.Info("BeforeNativeStep completed");
+#endif
     }
 
     /// <summary>
