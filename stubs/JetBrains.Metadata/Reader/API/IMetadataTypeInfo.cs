@@ -20,7 +20,10 @@ namespace JetBrains.Metadata.Reader.API
 
     MetadataToken Token { get; }
 
-    [NotNull]
+    /// <summary>
+    /// Null for a type known only by name (UnresolvedTypeInfo).
+    /// </summary>
+    [CanBeNull]
     IMetadataAssembly Assembly { get; }
 
     [CanBeNull]

@@ -91,7 +91,7 @@ namespace JetBrains.Metadata.Reader.API
     /// Whether the type is defined in the core library (mscorlib).
     /// </summary>
     public static bool IsRuntimeCoreLibType([NotNull] this IMetadataType type) =>
-      type is IMetadataClassType classType && ReferenceEquals(classType.Type.Assembly, classType.Type.Assembly.GetCorlib());
+      type is IMetadataClassType classType && classType.Type.Assembly != null && ReferenceEquals(classType.Type.Assembly, classType.Type.Assembly.GetCorlib());
 
     /// <summary>
     /// The signature element type: primitives, string and object of the core library, arrays,

@@ -20,11 +20,13 @@ namespace JetBrains.Metadata.Reader.Impl
       ? Type.FullyQualifiedName
       : Type.FullyQualifiedName + "[" + string.Join(",", Arguments.Select(argument => "[" + argument.AssemblyQualifiedName + "]")) + "]";
 
-    public string AssemblyQualifiedName => FullName + ", " + Type.Assembly.AssemblyName?.FullName;
-    public bool IsResolved => true;
+    public string AssemblyQualifiedName =>
+      (Type.Assembly?.AssemblyName?.FullName ?? (Type as UnresolvedTypeInfo)?.AssemblyName?.FullName) is { } assemblyName ? FullName + ", " + assemblyName : FullName;
+
+    public bool IsResolved => !(Type is UnresolvedTypeInfo);
 
     public override bool Equals(object obj) =>
-      obj is MetadataClassType other && ReferenceEquals(Type, other.Type) && Arguments.SequenceEqual(other.Arguments);
+      obj is MetadataClassType other && Type.Equals(other.Type) && Arguments.SequenceEqual(other.Arguments);
 
     public override int GetHashCode() => Arguments.Aggregate(Type.GetHashCode(), (hash, argument) => hash * 31 + argument.GetHashCode());
     public override string ToString() => FullName;
