@@ -1,4 +1,5 @@
 using JetBrains.Annotations;
+using Mono.Debugging.Client.CallStacks;
 
 namespace Mono.Debugging.Client.StepHelpers
 {
@@ -13,7 +14,7 @@ namespace Mono.Debugging.Client.StepHelpers
     /// <param name="backtrace">Backtrace at the moment step completed.</param>
     /// <param name="threadId">Id of the stepping thread.</param>
     /// <returns>True if stepping completed and expression evaluated, false if continue break is needed.</returns>
-    bool ProcessStateOnStepCompleted(Backtrace backtrace, long threadId);
+    bool ProcessStateOnStepCompleted(ICallStack backtrace, long threadId);
     
     /// <summary>
     /// Should be called on step cancelled to perform additional cleanup (i.e. remove temporal breakpoints).

@@ -1,4 +1,4 @@
-using System.Diagnostics.CodeAnalysis;
+using JetBrains.Annotations;
 using Mono.Debugging.Client.TasksView.Nodes.Execution;
 
 namespace Mono.Debugging.Client.TasksView.Nodes
