@@ -9,5 +9,13 @@ namespace Debugger.Common.PathResolution
   {
     [NotNull]
     string Url { get; }
+
+    /// <summary>
+    /// Whether a path as the running program writes it is this one.
+    /// </summary>
+    bool Match([NotNull] string symbolPath);
+
+    [NotNull]
+    ShortName ShortName { get; }
   }
 }

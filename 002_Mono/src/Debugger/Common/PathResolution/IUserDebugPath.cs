@@ -15,5 +15,13 @@ namespace Debugger.Common.PathResolution
     /// Whether the path in the symbols names this file.
     /// </summary>
     bool Match([NotNull] ISymbolUrl url);
+
+    /// <summary>
+    /// Whether a path as the running program writes it names this file.
+    /// </summary>
+    bool Match([NotNull] string symbolPath);
+
+    [NotNull]
+    ShortName ShortName { get; }
   }
 }

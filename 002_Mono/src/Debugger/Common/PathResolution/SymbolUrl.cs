@@ -12,6 +12,13 @@ namespace Debugger.Common.PathResolution
 
     public string Url { get; }
 
+    public bool Match(string symbolPath)
+    {
+      return Url == symbolPath;
+    }
+
+    public ShortName ShortName => new ShortName(Url);
+
     public override string ToString()
     {
       return Url;

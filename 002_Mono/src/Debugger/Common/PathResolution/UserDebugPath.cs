@@ -16,8 +16,15 @@ namespace Debugger.Common.PathResolution
 
     public bool Match(ISymbolUrl url)
     {
-      return Path.Equals(FileSystemPath.TryParse(url.Url));
+      return Match(url.Url);
     }
+
+    public bool Match(string symbolPath)
+    {
+      return Path.Equals(FileSystemPath.TryParse(symbolPath));
+    }
+
+    public ShortName ShortName => new ShortName(Path.FullPath);
 
     public override string ToString()
     {
