@@ -1,10 +1,12 @@
-// Stand-in for JetBrains.Diagnostics.StringInterpolation's level guards: the logger when the level is
-// enabled, null otherwise, so `logger.WhenTrace()?.Log(...)` builds its message only when it is written.
+// Stand-in for JetBrains.Diagnostics' level guards over a logger: the logger bound to the level when
+// that level is enabled, null otherwise, so `logger.WhenTrace()?.Log(...)` builds its message only
+// when it is written.
+using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Util;
 
-namespace JetBrains.Diagnostics.StringInterpolation
+namespace JetBrains.Diagnostics
 {
-  public static class LoggerStringInterpolationEx
+  public static class LogEx
   {
     public static LevelLogger WhenTrace(this ILogger logger)
     {

@@ -21,6 +21,8 @@ namespace Mono.Debugging.Tests.Utils
       public IStackFrameProperties Properties => this;
       public StackFrameOrigin FrameOrigin { get; set; }
       public StackFrameKind FrameKind { get; set; }
+      public string MethodName => null;
+      public SourceLocation SourceLocation => null;
     }
 
     private class OutputAssemblies : IOutputAssembliesProvider

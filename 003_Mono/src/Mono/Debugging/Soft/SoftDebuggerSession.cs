@@ -1,21 +1,31 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Debugger.Common;
 using Debugger.Common.PathResolution;
 using Debugger.Common.ProcessAttach;
 using JetBrains.Annotations;
+using JetBrains.Collections.Viewable;
+using JetBrains.Core;
 using JetBrains.Util;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.ManagedSymbols;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.ModuleSymbols;
+using Mono.Debugging.Soft.Breakpoints;
+using Mono.Debugging.Soft.RuntimeEvents;
+using Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo;
+using Mono.Debugging.Soft.Steppers;
 using Mono.Debugging.Soft.Threads;
 
 namespace Mono.Debugging.Soft
@@ -33,6 +43,7 @@ namespace Mono.Debugging.Soft
     private Process myProcess;
     private ProcessInfo myProcessInfo;
     private Thread myEventThread;
+    private string myProgramDirectory;
 
     public SoftDebuggerSession([NotNull] ILogger logger, [NotNull] SoftThreadsManager threadsManager)
     {
@@ -78,6 +89,56 @@ namespace Mono.Debugging.Soft
     [Injected]
     public SessionModuleSymbols ModuleSymbols { get; private set; }
 
+    [Injected]
+    public SoftBreakEventsProcessor BreakEventsProcessor { get; private set; }
+
+    [Injected]
+    public SoftBreakpointsManager BreakpointsManager { get; private set; }
+
+    [Injected]
+    public SoftAppDomainsManager AppDomainsManager { get; private set; }
+
+    [Injected]
+    public SoftStepper Stepper { get; private set; }
+
+    /// <summary>
+    /// Evaluation is kept out of the build, so the session never evaluates; nor does an evaluation
+    /// ask to stop on breakpoints.
+    /// </summary>
+    public bool IsEvaluating => false;
+
+    public bool NeedStopOnBreakpoint => false;
+
+    [NotNull]
+    public ISignal<Unit> OnBreakOnEvaluation { get; } = new Signal<Unit>();
+
+    /// <summary>
+    /// Counts the times the program ran on after a stop; what was read of it before is stale then.
+    /// </summary>
+    public int DebuggeeTimestamp { get; private set; }
+
+    /// <summary>
+    /// The IL offset that the last set-next-statement moved to, until the next break event.
+    /// </summary>
+    public int? LastSetNextStatementIlOffset { get; set; }
+
+    /// <summary>
+    /// Reports the throws that no handler catches, of any exception type.
+    /// </summary>
+    public ExceptionEventRequest UnhandledExceptionRequest { get; private set; }
+
+    /// <summary>
+    /// The exception each stopped thread (by its id) stopped on.
+    /// </summary>
+    [NotNull]
+    public Dictionary<long, ObjectMirror> ActiveExceptionsByThread { get; } = new Dictionary<long, ObjectMirror>();
+
+    /// <summary>
+    /// The assemblies steps are kept to; null for all.
+    /// </summary>
+    [CanBeNull]
+    public IList<AssemblyMirror> AssemblyFilters { get; set; }
+
     public event EventHandler<NotificationEventArgs> TargetNotificationSent;
 
     public void RaiseTargetNotificationSent(string message, NotificationType type, NotificationSubject subject)
@@ -102,6 +163,7 @@ namespace Mono.Debugging.Soft
     public void Run(DebuggerStartInfo startInfo, IDebuggerSessionOptions options)
     {
       Options = options;
+      myProgramDirectory = Path.GetDirectoryName(Path.GetFullPath(startInfo.Command));
       var endPoint = new IPEndPoint(AgentAddress, GetFreePort(AgentAddress));
       var processStartInfo = new ProcessStartInfo("mono",
         $"--debug --debugger-agent=transport=dt_socket,address={endPoint},server=y,suspend=y \"{startInfo.Command}\" {startInfo.Arguments}")
@@ -206,6 +268,75 @@ namespace Mono.Debugging.Soft
 
     public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
 
+    public void IncrementDebuggeeTimestamp()
+    {
+      DebuggeeTimestamp++;
+    }
+
+    /// <summary>
+    /// The program's own assemblies are those beside it.
+    /// </summary>
+    public bool IsUserAssembly([NotNull] AssemblyMirror assembly)
+    {
+      return Path.GetDirectoryName(assembly.Location) == myProgramDirectory;
+    }
+
+    /// <summary>
+    /// Whether the source file of the top frame is on this machine.
+    /// </summary>
+    public bool CheckCurrentLocationExists([NotNull] ICallStack callStack)
+    {
+      var fileName = callStack.TopFrame?.Properties.SourceLocation.FileName;
+      return fileName != null && PathResolutionManager.CreateUserPathFrom(fileName).Path.ExistsFile;
+    }
+
+    [CanBeNull]
+    public IManagedSequencePoint GetManagedSequencePoint([NotNull] Mono.Debugger.Soft.StackFrame frame, [NotNull] SoftDebuggerModuleInfo moduleInfo,
+      SymbolsSourceType sourceType, bool canGetInfoFromHost)
+    {
+      return moduleInfo.Symbols.GetMethod((uint)frame.Method.MetadataToken, sourceType, canGetInfoFromHost)
+        ?.GetCurrentSequencePoint((uint)frame.ILOffset);
+    }
+
+    /// <summary>
+    /// Steps the thread from where it is stopped, as the stepper does.
+    /// </summary>
+    public void Step(StepDepth depth, StepSize size, [NotNull] ThreadMirror thread)
+    {
+      var stepContext = SoftStepContext.CreateStepContext(thread, size, this);
+      switch (depth)
+      {
+        case StepDepth.Into:
+          Stepper.StepInto(stepContext);
+          break;
+        case StepDepth.Over:
+          Stepper.StepOver(stepContext);
+          break;
+        case StepDepth.Out:
+          Stepper.StepOut(stepContext);
+          break;
+      }
+    }
+
+    /// <summary>
+    /// Ends the step in progress, if any, and returns its request.
+    /// </summary>
+    [CanBeNull]
+    public StepEventRequest DisableStepRequestIfNeeded()
+    {
+      var request = Stepper.UnregisterStepRequest();
+      request?.Disable();
+      return request;
+    }
+
+    /// <summary>
+    /// The debugger's own messages about the program go to the session's log.
+    /// </summary>
+    public void OnDebuggerOutput(bool isStderr, string text)
+    {
+      Logger.Log(isStderr ? LoggingLevel.ERROR : LoggingLevel.INFO, text);
+    }
+
     public void OnTargetEvent([NotNull] TargetEventArgs args)
     {
       args.Process = args.Process ?? myProcessInfo;
@@ -252,14 +383,21 @@ namespace Mono.Debugging.Soft
           // The agent, started with suspend=y, holds the runtime at VMStart whatever the set's policy.
           var suspended = eventSet.SuspendPolicy != SuspendPolicy.None;
           var exited = false;
+          Event breakEvent = null;
           foreach (var ev in eventSet.Events)
           {
             suspended |= ev.EventType == EventType.VMStart;
-            exited |= HandleEvent(vm, ev);
+            if (IsBreakEvent(ev))
+              breakEvent = breakEvent ?? ev;
+            else
+              exited |= HandleEvent(vm, ev);
           }
           if (exited)
             break;
-          if (suspended)
+          // The processor resumes the runtime, or reports a stop and leaves it suspended until Continue.
+          if (breakEvent != null)
+            HandleBreakEvent(breakEvent);
+          else if (suspended)
             Resume();
         }
       }
@@ -286,7 +424,15 @@ namespace Mono.Debugging.Soft
             ThreadsManager.GetThread(thread);
           // The thread that starts the runtime runs Main; it is the active one until a stop says otherwise.
           ThreadsManager.SetActiveThread(ev.Thread);
+          UnhandledExceptionRequest = vm.CreateExceptionRequest(null, false, true);
+          UnhandledExceptionRequest.Enable();
+          BreakpointsManager.ActivateBreakEvents();
           OnTargetEvent(new TargetEventArgs(TargetEventType.TargetReady) { Thread = ThreadsManager.ActiveThread });
+          return false;
+        case EventType.TypeLoad:
+          var type = ((TypeLoadEvent)ev).Type;
+          AppDomainsManager.GetOrCreateModuleInfo(type.Module).AddType(type);
+          BreakpointsManager.BindBreakEventsForType(type, type.Module, BreakpointsManager.BreakEvents);
           return false;
         case EventType.ThreadStart:
           OnTargetEvent(new TargetEventArgs(TargetEventType.ThreadStarted) { Thread = ThreadsManager.GetThread(ev.Thread) });
@@ -302,6 +448,23 @@ namespace Mono.Debugging.Soft
         default:
           return false;
       }
+    }
+
+    private static bool IsBreakEvent(Event ev)
+    {
+      return ev.EventType == EventType.Breakpoint || ev.EventType == EventType.Exception ||
+             ev.EventType == EventType.Step || ev.EventType == EventType.UserBreak;
+    }
+
+    /// <summary>
+    /// The runtime is suspended for the event; the event's thread is the one looked at.
+    /// </summary>
+    private void HandleBreakEvent(Event ev)
+    {
+      lock (myLock)
+        IsRunning = false;
+      ThreadsManager.SetActiveThread(ev.Thread);
+      BreakEventsProcessor.HandleBreakEventSet(ev, ev.Thread);
     }
 
     /// <summary>

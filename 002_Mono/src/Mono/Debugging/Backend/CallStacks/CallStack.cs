@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
@@ -11,10 +12,11 @@ namespace Mono.Debugging.Backend.CallStacks
   /// </summary>
   public class CallStack<TFrame> : ICallStack
   {
-    public CallStack([NotNull] IThread thread, [NotNull] IEnumerable<TFrame> frames)
+    public CallStack([NotNull] IThread thread, [NotNull] IEnumerable<TFrame> frames,
+      [CanBeNull] Func<TFrame, IStackFrameProperties> getProperties = null)
     {
       Thread = thread;
-      Frames = frames.Select(frame => (IStackFrame)new StackFrame<TFrame>(this, frame)).ToArray();
+      Frames = frames.Select(frame => (IStackFrame)new StackFrame<TFrame>(this, frame, getProperties)).ToArray();
     }
 
     public IThread Thread { get; }

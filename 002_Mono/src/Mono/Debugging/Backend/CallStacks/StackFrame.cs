@@ -9,10 +9,15 @@ namespace Mono.Debugging.Backend.CallStacks
   /// </summary>
   public class StackFrame<TFrame> : IStackFrame<TFrame>
   {
-    public StackFrame([NotNull] ICallStack callStack, [NotNull] TFrame frame)
+    [CanBeNull] private readonly Func<TFrame, IStackFrameProperties> myGetProperties;
+    private IStackFrameProperties myProperties;
+
+    public StackFrame([NotNull] ICallStack callStack, [NotNull] TFrame frame,
+      [CanBeNull] Func<TFrame, IStackFrameProperties> getProperties = null)
     {
       CallStack = callStack;
       Frame = frame;
+      myGetProperties = getProperties;
     }
 
     public ICallStack CallStack { get; }
@@ -20,8 +25,10 @@ namespace Mono.Debugging.Backend.CallStacks
     public TFrame Frame { get; }
 
     /// <summary>
-    /// Worked out from the frame's symbols by the stepping backends, which don't do it yet.
+    /// Worked out once, from the frame's symbols, by the backend that made the call stack; a backend
+    /// that gives no way to work them out doesn't have them yet.
     /// </summary>
-    public IStackFrameProperties Properties => throw new NotImplementedException();
+    public IStackFrameProperties Properties =>
+      myProperties ??= (myGetProperties ?? throw new NotImplementedException())(Frame);
   }
 }

@@ -1,3 +1,5 @@
+using JetBrains.Annotations;
+
 namespace Mono.Debugging.Client.CallStacks
 {
   /// <summary>
@@ -8,5 +10,14 @@ namespace Mono.Debugging.Client.CallStacks
     StackFrameOrigin FrameOrigin { get; }
 
     StackFrameKind FrameKind { get; }
+
+    [NotNull]
+    string MethodName { get; }
+
+    /// <summary>
+    /// Where in the sources the frame is, from the frame's symbols.
+    /// </summary>
+    [NotNull]
+    SourceLocation SourceLocation { get; }
   }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using Debugger.Common;
 using JetBrains.Annotations;
 using JetBrains.Core;
+using JetBrains.Diagnostics;
 using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
@@ -84,7 +85,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
         return new BacktraceInfo(callStack, topFrame, currentProgramCounter);
       });
 
-      ourLogger.WhenTrace()?.Log($"Updated current_thread: {ThreadsManager.CurrentThread?.Id ?? -1}");
+      ourLogger.WhenTrace()?.Log($"Updated current_thread: {ThreadsManager.ActiveThread?.Id ?? -1}");
 
       // The offset is read once and cleared before any branch runs, so it only affects the first
       // break event after a set-next-statement.
@@ -129,9 +130,9 @@ namespace Mono.Debugging.Soft.RuntimeEvents
         }
         case EventType.Breakpoint:
         {
-          // The step request is disabled before any handler runs, and the returned request is kept
-          // for the same-location check and for redoing the step.
-          var stepEventRequest = Session.DisableStepRequestIfNeeded();
+          // The step request stays active on the paths that resume, so a step in progress goes on
+          // past a breakpoint that doesn't stop it; it is disabled before redoing the step or stopping.
+          var stepEventRequest = Session.Stepper.ActiveStepEventRequest;
           var breakpointEvent = (BreakpointEvent) @event;
 
           // The first handler that claims the breakpoint resumes and ends processing; later
@@ -162,6 +163,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
 
           if (IsBreakPointResumeRequired(stepEventRequest, breakEventInfo))
           {
+            Session.DisableStepRequestIfNeeded();
             RedoCurrentStep(stepEventRequest);
             break;
           }
@@ -176,6 +178,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
             break;
           }
 
+          Session.DisableStepRequestIfNeeded();
           if (Session.NeedStopOnBreakpoint)
           {
             Session.OnBreakOnEvaluation.Fire(Unit.Instance);
@@ -281,8 +284,8 @@ namespace Mono.Debugging.Soft.RuntimeEvents
 
       // Stops on a handled exception only when the catchpoint wants handled breaks and is not told
       // to continue; otherwise it falls through to resume.
-      if (!catchpoint.BreakIfHandledByUserCode ||
-          catchpoint.ShouldContinueOnHandledCatchpoint(ExceptionHandlerFrameKind.NotHandled, ourLogger, Session,
+      if (catchpoint.BreakIfHandledByUserCode &&
+          !catchpoint.ShouldContinueOnHandledCatchpoint(ExceptionHandlerFrameKind.NotHandled, ourLogger, Session,
             () => backtraceInfo.Value.TopFrame, exception.Type.FullName))
       {
         // Each handler is asked in turn; the first that says continue resumes the debuggee. A
@@ -445,7 +448,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
 
       ThreadsManager.SetActiveThread(thread);
       ProcessBreak(callStack,
-        new StepCompletedTargetEventArgs(Session.Stepper.StepperLogger?.DumpLog(thread.ThreadId)), null,
+        new StepCompletedTargetEventArgs(Session.Stepper.StepperLogger?.DumpLog(thread.GetDebuggerThread(Session).Id)), null,
         thread);
     }
 

@@ -33,7 +33,7 @@ namespace Mono.Debugging.Soft.Steppers
       {
         ourLogger.WhenTrace()?.Log($"Trying to step out, but current thread ({thread.Id}) has only {thread.CallStack.FrameCount} frames, continue instead");
         Stepper.Deactivate(thread.Thread);
-        ThreadsManager.ContinueAllThreadsWithTimeStamp();
+        ThreadsManager.ContinueWithTimeStamp();
         return true;
       }
 

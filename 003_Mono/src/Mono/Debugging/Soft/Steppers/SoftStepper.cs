@@ -55,6 +55,9 @@ namespace Mono.Debugging.Soft.Steppers
 
     #region stepping implementation
 
+    [CanBeNull]
+    public StepEventRequest ActiveStepEventRequest => myActiveStepEventRequest;
+
     public void RegisterStepRequest(StepEventRequest stepEventRequest)
     {
       myActiveStepEventRequest = stepEventRequest;

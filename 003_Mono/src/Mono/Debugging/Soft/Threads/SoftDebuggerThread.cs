@@ -1,20 +1,23 @@
 using JetBrains.Annotations;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Soft.Threads
 {
   /// <summary>
   /// A thread of the debugged program, over the runtime's mirror of it.
   /// </summary>
-  public class SoftDebuggerThread : IThread
+  public class SoftDebuggerThread : IThread<ThreadMirror>
   {
-    public SoftDebuggerThread([NotNull] ThreadMirror thread)
+    private readonly SoftDebuggerSession mySession;
+
+    public SoftDebuggerThread([NotNull] ThreadMirror thread, [NotNull] SoftDebuggerSession session)
     {
       Thread = thread;
       Id = thread.ThreadId;
+      mySession = session;
     }
 
     [NotNull]
@@ -22,6 +25,9 @@ namespace Mono.Debugging.Soft.Threads
 
     public long Id { get; }
 
-    public ICallStack CallStack => new CallStack<StackFrame>(this, Thread.GetFrames());
+    public ICallStack CallStack =>
+      new CallStack<StackFrame>(this, Thread.GetFrames(), frame => new SoftStackFrameProperties(frame, mySession));
+
+    public override string ToString() => Id.ToString();
   }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Soft.Threads
@@ -12,13 +13,18 @@ namespace Mono.Debugging.Soft.Threads
   /// and the thread the user is looking at.
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
-  public class SoftThreadsManager
+  public class SoftThreadsManager : IThreadsManager<ThreadMirror>
   {
     private readonly object myLock = new object();
     private readonly List<SoftDebuggerThread> myThreads = new List<SoftDebuggerThread>();
 
+    [Injected]
+    public SoftDebuggerSession Session { get; protected internal set; }
+
     [CanBeNull]
     public SoftDebuggerThread ActiveThread { get; private set; }
+
+    IThread<ThreadMirror> IThreadsManager<ThreadMirror>.ActiveThread => ActiveThread;
 
     /// <summary>
     /// Returns the known debugger thread of the mirror, adding it when it is new.
@@ -30,10 +36,12 @@ namespace Mono.Debugging.Soft.Threads
       {
         var result = myThreads.FirstOrDefault(t => t.Thread == thread);
         if (result == null)
-          myThreads.Add(result = new SoftDebuggerThread(thread));
+          myThreads.Add(result = new SoftDebuggerThread(thread, Session));
         return result;
       }
     }
+
+    IThread<ThreadMirror> IThreadsManager<ThreadMirror>.GetThread(ThreadMirror thread) => GetThread(thread);
 
     public void RemoveThread([NotNull] ThreadMirror thread)
     {
@@ -64,6 +72,15 @@ namespace Mono.Debugging.Soft.Threads
         myThreads.Clear();
         ActiveThread = null;
       }
+    }
+
+    /// <summary>
+    /// Lets all threads of the stopped program run on; what was read of it while stopped is stale after.
+    /// </summary>
+    public void ContinueWithTimeStamp()
+    {
+      Session.IncrementDebuggeeTimestamp();
+      Session.Resume();
     }
   }
 }

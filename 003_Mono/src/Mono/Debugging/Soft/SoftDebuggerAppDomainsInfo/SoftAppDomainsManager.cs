@@ -1,0 +1,26 @@
+using System.Collections.Concurrent;
+using JetBrains.Annotations;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+
+namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
+{
+  /// <summary>
+  /// Keeps what the debugger knows of each module of the program.
+  /// </summary>
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftAppDomainsManager
+  {
+    private readonly ConcurrentDictionary<ModuleMirror, SoftDebuggerModuleInfo> myModules =
+      new ConcurrentDictionary<ModuleMirror, SoftDebuggerModuleInfo>();
+
+    [Injected]
+    public SoftDebuggerSession Session { get; protected internal set; }
+
+    [NotNull]
+    public SoftDebuggerModuleInfo GetOrCreateModuleInfo([NotNull] ModuleMirror module)
+    {
+      return myModules.GetOrAdd(module, m => new SoftDebuggerModuleInfo(m, Session));
+    }
+  }
+}
