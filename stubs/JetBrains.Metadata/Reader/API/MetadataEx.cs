@@ -20,6 +20,19 @@ namespace JetBrains.Metadata.Reader.API
     public static bool IsConstructor([NotNull] this IMetadataMethod method) =>
       method.IsRuntimeSpecialName && (method.Name == ".ctor" || method.Name == ".cctor");
 
+    /// <summary>
+    /// Carries an attribute of one of the types, by their full names.
+    /// </summary>
+    public static bool HasAttributeOfTypes([NotNull] this IMetadataEntity entity, params System.Type[] attributeTypes)
+    {
+      foreach (var attributeType in attributeTypes)
+      {
+        if (entity.HasCustomAttribute(attributeType.FullName))
+          return true;
+      }
+      return false;
+    }
+
     public static bool IsComObject([NotNull] this IMetadataClassType type) => type.Type.IsImport;
   }
 }
