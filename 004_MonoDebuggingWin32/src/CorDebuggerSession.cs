@@ -21,6 +21,16 @@ using Mono.Debugging.Win32.MixedMode;
 using Mono.Debugging.Win32.ThreadContexts;
 using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Win32.Threads;
+using Debugger.Common;
+using JetBrains.Metadata.Reader.API;
+using Mono.Debugging.Client.ManagedSymbols;
+using Mono.Debugging.Client.Steppers;
+using Mono.Debugging.Utils;
+using Mono.Debugging.Win32.CorAppDomainsInfo;
+using Mono.Debugging.Win32.Frames;
+using Mono.Debugging.Win32.RuntimeEventProcessing;
+using Mono.Debugging.Win32.Steppers.Impl;
+using Mono.Debugging.Win32.Utils;
 
 namespace Mono.Debugging.Win32
 {
@@ -30,7 +40,7 @@ namespace Mono.Debugging.Win32
   /// for mixed mode, LLDB debugs the native side beside it, through the mixed-mode host.
   /// </summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
-  public class CorDebuggerSession : IDebuggerSessionInternal
+  public class CorDebuggerSession : IDebuggerSessionInternal, ICorDebugManagedCallback
   {
     private readonly object myLock = new object();
     private readonly LifetimeDefinition myLifetimeDefinition = new LifetimeDefinition();
@@ -137,6 +147,7 @@ namespace Mono.Debugging.Win32
     {
       Options = options;
       IsManagedRuntimeLoaded = true;
+      CorProcess.SetManagedHandler(this).AssertSucceeded();
       MixedModeHost = MixedModeHostProvider.GetHost();
       if (MixedModeHost != null)
       {
@@ -262,12 +273,80 @@ namespace Mono.Debugging.Win32
       OutputWriter?.Invoke(isStderr, text + Environment.NewLine);
     }
 
-    // Cor stepping comes with its own issue.
-    public void StepLine() => throw new NotImplementedException();
+    [Injected]
+    public CorAppDomainsManager AppDomainsManager { get; private set; }
 
-    public void NextLine() => throw new NotImplementedException();
+    [Injected]
+    public CorExceptionEventsProcessor CorExceptionEventsProcessor { get; private set; }
 
-    public void StepOut() => throw new NotImplementedException();
+    [Injected]
+    public CorStepper Stepper { get; private set; }
+
+    [Injected]
+    public ISmartStepIntoProvider SmartStepIntoProvider { get; private set; }
+
+    public bool IsMixedMode => MixedModeHost != null;
+
+    /// <summary>
+    /// Steps the active thread into calls.
+    /// </summary>
+    public void StepLine() => Stepper.StepInto(CreateStepContext());
+
+    public void NextLine() => Stepper.StepOver(CreateStepContext());
+
+    public void StepOut() => Stepper.StepOut(CreateStepContext());
+
+    /// <summary>
+    /// Steps into the call the info's target index names.
+    /// </summary>
+    public void SmartStepLine([NotNull] SmartStepIntoInfo info) => Stepper.SmartStepInto(info);
+
+    /// <summary>
+    /// The calls of the active thread's statement; null when they can't be listed.
+    /// </summary>
+    [CanBeNull]
+    public SmartStepIntoInfo GetSmartStepIntoInfo() => SmartStepIntoProvider.GetSmartStepIntoInfo(ActiveThread.Id);
+
+    private CorStepContext CreateStepContext()
+    {
+      var thread = ThreadsManager.ActiveThread.Thread;
+      thread.CorDebugThread.CreateStepper(out var stepper).AssertSucceeded();
+      return CorStepContext.CreateStepContext(this, thread, stepper);
+    }
+
+    /// <summary>
+    /// Where the thread is stopped: its process, active frame, function and module, the method's
+    /// symbols and metadata, the IL offset and the range of the sequence point there.
+    /// </summary>
+    public (ICorDebugProcess, ICorFrame, ICorDebugFunction, ICorDebugModule, IManagedSymbolMethod, MethodSpecification, uint, uint, SequencePointRange?)
+      GetStepProperties([NotNull] ICorThread thread)
+    {
+      var frame = CorFrame.Create(thread.CorDebugThread.GetActiveFrame());
+      var function = frame?.GetFunctionSafe();
+      var module = function?.GetModule();
+      var methodToken = function?.GetToken() ?? 0;
+      var method = module == null ? null : AppDomainsManager.GetOrCreateModuleInfo(module).Symbols.GetMethod(methodToken, SymbolsSourceType.SequencePoints, false);
+      var ilOffset = frame?.CorDebugFrame.GetILOffset() ?? 0;
+      return (thread.CorDebugThread.GetProcess(), frame, function, module, method, function?.GetMethodInfo(this), methodToken, ilOffset,
+        StepContextUtils.GetSequencePointRange(method, ilOffset));
+    }
+
+    /// <summary>
+    /// A step ended: the stepper's handlers step on, or the session stops there with TargetStopped.
+    /// </summary>
+    int ICorDebugManagedCallback.StepComplete(ICorDebugThread thread, ICorDebugStepper stepper, CorDebugStepReason reason)
+    {
+      lock (myLock)
+        IsRunning = false;
+      var corThread = ThreadsManager.GetThread(thread);
+      if (Stepper.HandleStepComplete(corThread.Thread, CorAfterStepState.CreateState(this, corThread.Thread, stepper, reason)))
+        return 0;
+      Stepper.Deactivate(corThread.Thread);
+      ThreadsManager.SetActiveThread(corThread);
+      Stepper.OnDebuggerBreak();
+      OnTargetEvent(new StepCompletedTargetEventArgs(Stepper.StepperLogger?.DumpLog(corThread.Id)) { Thread = corThread, IsStopEvent = true });
+      return 0;
+    }
 
     public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
 

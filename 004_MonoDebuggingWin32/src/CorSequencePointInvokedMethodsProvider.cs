@@ -15,7 +15,9 @@ using JetBrains.UI.Interop;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.Steppers;
 using Mono.Debugging.Utils;
+using Mono.Debugging.Win32.Threads;
 using Mono.Debugging.Win32.Utils;
 using static JetBrains.Metadata.IL.OpcodeValue;
 
@@ -132,6 +134,13 @@ namespace Mono.Debugging.Win32
     private CorDebuggerSession myCorDebuggerSession;
     private IEnumerable<ICorSequencePointInvokedMethodsProvider> myInvokedMethodsProviders;
 
+    public CorSmartStepIntoProvider([NotNull] ILogger logger, [NotNull] CorDebuggerSession session,
+      [CanBeNull] IExpressionRangeProvider rangeProvider = null)
+      : base(logger, rangeProvider)
+    {
+      myCorDebuggerSession = session;
+    }
+
     [Injected]
     protected internal IEnumerable<ICorSequencePointInvokedMethodsProvider> InvokedMethodsProviders
     {
@@ -202,7 +211,7 @@ namespace Mono.Debugging.Win32
         .FirstOrDefault(provider => provider.IsApplicable(curSequencePoint.Document));
       if (invokedMethodsProvider == null) return null;
 
-      var nextSequencePoint = met.GetNextSequencePoint(curSequencePoint, invokedMethodsProvider.IgnoreHiddenSequencePoints);
+      var nextSequencePoint = met.GetNextSequencePoint(curSequencePoint);
       if (nextSequencePoint == null) return null;
 
       var module = function.GetModule();

@@ -77,6 +77,7 @@ namespace SoftDebug
       public bool StepOverPropertiesAndOperators => false;
 
       public bool DisableSteppingHandlers => false;
+      public bool EnableSingleThreadStepper => false;
     }
   }
 }

@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace JetBrains.Util
 {
-  public static class LoggerEx
+  public static class ILoggerEx
   {
     public static void Info(this ILogger logger, string message)
     {
@@ -54,6 +54,16 @@ namespace JetBrains.Util
     public static void Warn(this ILogger logger, string message)
     {
       logger.Log(LoggingLevel.WARN, message);
+    }
+
+    public static void Warn(this ILogger logger, Exception exception)
+    {
+      logger.Log(LoggingLevel.WARN, exception.Message, exception);
+    }
+
+    public static void Warn(this ILogger logger, string format, params object[] args)
+    {
+      logger.Log(LoggingLevel.WARN, string.Format(format, args));
     }
 
     public static void Warn(this ILogger logger, Exception exception, string message)

@@ -20,9 +20,7 @@ using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.MixedMode;
 using Mono.Debugging.Threading;
 using Mono.Debugging.Win32.MixedMode.LLDBCommands;
-#if CORSTEPPING
 using Mono.Debugging.Win32.Steppers.Impl;
-#endif
 using Mono.Debugging.Win32.Threads;
 using CorThread = Mono.Debugging.Win32.Threads.CorThread;
 
@@ -121,10 +119,6 @@ namespace Mono.Debugging.Win32.MixedMode
     /// </summary>
     public void BeforeNativeStep(ulong threadId)
     {
-#if !CORSTEPPING
-      // The managed side of a native step goes through Cor stepping, which is not in the build yet.
-      throw new NotImplementedException("Native stepping needs Cor stepping");
-#else
       if (myMixedSteppers.TryGetValue(threadId, out _))
         throw new InvalidOperationException($"Mixed stepper is yet active for thread {threadId}");
       if (!mySession.CorProcess.TryGetThreadIfExistsAndManaged((int)threadId, out var corThread))
@@ -145,7 +139,6 @@ namespace Mono.Debugging.Win32.MixedMode
       }
 
       myLogger.Info("BeforeNativeStep completed");
-#endif
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using JetBrains.Debugger.CorApi.ComInterop;
 using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Win32.Frames;
 
 namespace Mono.Debugging.Win32.Threads
 {
@@ -26,17 +27,17 @@ namespace Mono.Debugging.Win32.Threads
     /// <summary>
     /// Walks the thread's frames from the active one outwards.
     /// </summary>
-    public ICallStack CallStack => new CallStack<ICorDebugFrame>(this, GetFrames());
+    public ICallStack CallStack => new CallStack<ICorFrame>(this, GetFrames());
 
-    private IEnumerable<ICorDebugFrame> GetFrames()
+    private IEnumerable<ICorFrame> GetFrames()
     {
-      var frames = new List<ICorDebugFrame>();
+      var frames = new List<ICorFrame>();
       if (Thread.CorDebugThread.QueryInterface<ICorDebugThread3>().CreateStackWalk(out var stackWalk) != 0)
         return frames;
       do
       {
         if (stackWalk.GetFrame(out var frame) == 0)
-          frames.Add(frame);
+          frames.Add(CorFrame.Create(frame));
       } while (stackWalk.Next() == 0);
       return frames;
     }

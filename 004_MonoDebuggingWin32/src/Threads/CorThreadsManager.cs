@@ -3,6 +3,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.Threads;
 
 namespace Mono.Debugging.Win32.Threads
 {
@@ -11,7 +12,7 @@ namespace Mono.Debugging.Win32.Threads
   /// is looking at.
   /// </summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
-  public class CorThreadsManager
+  public class CorThreadsManager : IThreadsManager<ICorThread>
   {
     private readonly object myLock = new object();
     private readonly Dictionary<long, CorDebuggerThread> myThreads = new Dictionary<long, CorDebuggerThread>();
@@ -22,6 +23,24 @@ namespace Mono.Debugging.Win32.Threads
     /// <summary>
     /// Returns the known debugger thread of the thread, adding it when it is new.
     /// </summary>
+    [Injected]
+    public CorDebuggerSession Session { get; protected internal set; }
+
+    IThread<ICorThread> IThreadsManager<ICorThread>.ActiveThread => ActiveThread;
+
+    IThread<ICorThread> IThreadsManager<ICorThread>.GetThread(ICorThread thread) => GetThread(thread);
+
+    [NotNull]
+    public CorDebuggerThread GetThread([NotNull] ICorThread thread) => GetThread(thread.CorDebugThread);
+
+    /// <summary>
+    /// Lets the stopped process run on.
+    /// </summary>
+    public void ContinueWithTimeStamp()
+    {
+      Session.Continue();
+    }
+
     [NotNull]
     public CorDebuggerThread GetThread([NotNull] ICorDebugThread thread)
     {

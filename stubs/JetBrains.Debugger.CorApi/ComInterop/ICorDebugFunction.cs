@@ -7,5 +7,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     ICorDebugModule GetModule();
 
     uint GetToken();
+
+    /// <summary>
+    /// The bytes of the method's IL body.
+    /// </summary>
+    byte[] GetILCode();
   }
 }

@@ -4,5 +4,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugModule
   {
     ICorDebugFunction GetFunctionFromToken(uint methodToken);
+
+    /// <summary>
+    /// The module's file path.
+    /// </summary>
+    string GetName();
   }
 }

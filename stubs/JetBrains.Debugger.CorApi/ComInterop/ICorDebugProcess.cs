@@ -6,6 +6,11 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetID(out int processId);
 
+    /// <summary>
+    /// Registers the receiver of the process's managed debug events.
+    /// </summary>
+    int SetManagedHandler(ICorDebugManagedCallback callback);
+
     int GetThread(int threadId, out ICorDebugThread thread);
 
     int EnumerateThreads(out ICorDebugThread[] threads);

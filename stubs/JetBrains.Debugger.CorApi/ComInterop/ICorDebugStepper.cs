@@ -9,6 +9,11 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     /// </summary>
     int StepRange(bool stepIn, COR_DEBUG_STEP_RANGE[] ranges);
 
+    /// <summary>
+    /// Steps until the thread returns to the caller of the current frame.
+    /// </summary>
+    int StepOut();
+
     int SetUnmappedStopMask(CorDebugUnmappedStop mask);
 
     int SetInterceptMask(CorDebugIntercept mask);

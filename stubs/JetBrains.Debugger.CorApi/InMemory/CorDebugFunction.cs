@@ -30,6 +30,11 @@ namespace JetBrains.Debugger.CorApi.InMemory
       return Module;
     }
 
+    public byte[] GetILCode()
+    {
+      return ILCode;
+    }
+
     public uint GetToken()
     {
       return Token;

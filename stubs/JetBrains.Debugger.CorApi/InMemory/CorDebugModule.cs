@@ -23,6 +23,11 @@ namespace JetBrains.Debugger.CorApi.InMemory
     /// <summary>
     /// Null when no function has the token.
     /// </summary>
+    public string GetName()
+    {
+      return Name;
+    }
+
     public ICorDebugFunction GetFunctionFromToken(uint methodToken)
     {
       return Functions.FirstOrDefault(function => function.Token == methodToken);

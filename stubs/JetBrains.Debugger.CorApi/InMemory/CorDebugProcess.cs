@@ -62,6 +62,25 @@ namespace JetBrains.Debugger.CorApi.InMemory
 
     public ICorDebugUnmanagedCallback UnmanagedHandler { get; private set; }
 
+    public ICorDebugManagedCallback ManagedHandler { get; private set; }
+
+    /// <summary>
+    /// The feed of a step complete: the process stops and the stepper goes idle, and the handler the
+    /// session registered hears of it. The test moves the thread's frames first.
+    /// </summary>
+    public void RaiseStepComplete(CorDebugThread thread, CorDebugStepper stepper, CorDebugStepReason reason)
+    {
+      IsRunning = false;
+      stepper.Deactivate();
+      ManagedHandler.StepComplete(thread, stepper, reason);
+    }
+
+    public int SetManagedHandler(ICorDebugManagedCallback callback)
+    {
+      ManagedHandler = callback;
+      return S_OK;
+    }
+
     /// <summary>
     /// Delivers a native debug event to the unmanaged handler, as Windows does in mixed mode; an
     /// in-band event stops the process first.

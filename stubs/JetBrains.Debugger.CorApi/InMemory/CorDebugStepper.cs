@@ -34,7 +34,21 @@ namespace JetBrains.Debugger.CorApi.InMemory
     public int StepRange(bool stepIn, COR_DEBUG_STEP_RANGE[] ranges)
     {
       StepIn = stepIn;
+      IsStepOut = false;
       Ranges = ranges;
+      StepRangeCount++;
+      IsActive = true;
+      return S_OK;
+    }
+
+    /// <summary>
+    /// The last step asked for was a step out.
+    /// </summary>
+    public bool IsStepOut { get; private set; }
+
+    public int StepOut()
+    {
+      IsStepOut = true;
       StepRangeCount++;
       IsActive = true;
       return S_OK;

@@ -22,6 +22,7 @@ namespace Mono.Debugging.Tests.Client
       public bool StepOverPropertiesAndOperators => false;
 
       public bool DisableSteppingHandlers => false;
+      public bool EnableSingleThreadStepper => false;
     }
 
     [Fact]

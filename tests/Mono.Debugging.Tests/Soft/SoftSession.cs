@@ -88,6 +88,7 @@ namespace Mono.Debugging.Tests.Soft
       public bool StepOverPropertiesAndOperators => false;
 
       public bool DisableSteppingHandlers => false;
+      public bool EnableSingleThreadStepper => false;
     }
   }
 }

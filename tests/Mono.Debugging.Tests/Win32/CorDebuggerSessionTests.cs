@@ -7,6 +7,7 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Client;
 using Mono.Debugging.Win32;
+using Mono.Debugging.Win32.Frames;
 using Xunit;
 
 namespace Mono.Debugging.Tests.Win32
@@ -39,7 +40,7 @@ namespace Mono.Debugging.Tests.Win32
         Assert.Equal(new long[] { 7, 9 }, session.GetThreads().Select(t => t.Id));
         Assert.Equal(7, session.ActiveThread.Id);
         var tokens = session.ActiveThread.CallStack.Frames
-          .Select(f => ((IStackFrame<ICorDebugFrame>)f).Frame.GetFunction().GetToken());
+          .Select(f => ((IStackFrame<ICorFrame>)f).Frame.GetFunction().GetToken());
         Assert.Equal(new uint[] { 0x06000002, 0x06000001 }, tokens);
 
         session.Continue();

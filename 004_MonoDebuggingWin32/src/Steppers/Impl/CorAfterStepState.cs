@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Debugger.CorApi.SharpGenUtil;
@@ -50,7 +51,7 @@ public class CorAfterStepState : AfterStepState<ICorThread, CorStepContext>
   public readonly MethodSpecification? MethodInfo;
 
   [CanBeNull]
-  public readonly Debugger.Common.ManagedSymbols.IManagedSymbolMethod? Method;
+  public readonly Client.ManagedSymbols.IManagedSymbolMethod? Method;
   
   public readonly uint MethodToken;
   public readonly uint CurrentIlOffset;
@@ -71,7 +72,7 @@ public class CorAfterStepState : AfterStepState<ICorThread, CorStepContext>
     mySession = session;
     myThread = thread;
     Stepper = stepper;
-    (ICorDebugProcess process, ICorFrame? frame, ICorDebugFunction? function, ICorDebugModule? module, Debugger.Common.ManagedSymbols.IManagedSymbolMethod? method, MethodSpecification? methodInfo, uint methodToken, uint currentIlOffset, SequencePointRange? sequencePointRange) = mySession.GetStepProperties(thread);
+    (ICorDebugProcess process, ICorFrame? frame, ICorDebugFunction? function, ICorDebugModule? module, Client.ManagedSymbols.IManagedSymbolMethod? method, MethodSpecification? methodInfo, uint methodToken, uint currentIlOffset, SequencePointRange? sequencePointRange) = mySession.GetStepProperties(thread);
     Process = process;
     Frame = frame;
     Function = function;
@@ -126,7 +127,7 @@ public class CorAfterStepState : AfterStepState<ICorThread, CorStepContext>
     // Any result other than NotExternal, including the result for a null frame, counts as non-user
     // code.
     return mySession.CorExceptionEventsProcessor.ExternalCodeInfoProvider.GetFrameInfo(Frame) ==
-           ExternalCodeInfo.NotExternal;
+           ExternalCodeInfo.UserCode;
   }
   
   public override bool IsDebuggerStepThrough()
@@ -141,16 +142,13 @@ public class CorAfterStepState : AfterStepState<ICorThread, CorStepContext>
 
   public override long GetThreadId()
   {
-    return myThread.ThreadId;
+    return Thread.Id;
   }
 
   public override IEnumerable<CallStackElementShortInfo> EnumerateCallStackElements()
   {
-    var corThread = mySession.ActiveThread.CorDebugThread;
-    // The session's active thread is walked, not the stepped thread, with a walker matching the
-    // debug kind.
-    var stackWalker = mySession.StackWalkerFactory.CreateStackWalker(mySession.Options.DebugKind.ToWalkerType());
-    foreach (ICorDebugFrame frame in stackWalker.Walk(corThread))
+    // The stepped thread is walked.
+    foreach (ICorDebugFrame frame in Thread.CallStack.Frames.Select(f => ((Backend.CallStacks.IStackFrame<ICorFrame>)f).Frame.CorDebugFrame))
     {
       // Frames that cannot be resolved are skipped, so the sequence may hold fewer items than the
       // stack has frames.

@@ -33,7 +33,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
 
         public int Priority => 50;
 
-        public SequencePointsStepper(CorDebuggerSession session, CorStepper corStepper)
+        public SequencePointsStepper(CorDebuggerSession session)
         {
             mySession = session;
         }
@@ -124,7 +124,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
 
             // Stepping into a property or operator steps back out right away, when the option asks
             // for it or when the method is compiler generated.
-            if (((mySession.Options.StepOverPropertiesAndOperators || state.MethodInfo.IsCompilerGenerated()) && state.MethodInfo.IsPropertyOrOperatorMethod()) && isStepOver)
+            if (((mySession.Options.StepOverPropertiesAndOperators || state.MethodInfo?.IsCompilerGenerated() == true) && state.MethodInfo?.IsPropertyOrOperatorMethod() == true) && isStepOver)
             {
                 myLogger.Trace("StepOverPropertiesAndOperators, or is compiler generated method or property, step out");
                 return StepHandleResult.StepOut;
@@ -132,9 +132,9 @@ namespace Mono.Debugging.Win32.Steppers.Impl
 
             // Locations whose source file is absent are never shown. A step that came from a call
             // continues into it, and any other step leaves the method.
-            if (!sequencePoint.Document.Url.Exists())
+            if (!sequencePoint.Document.URL.ExistsFile)
             {
-                if (sequencePoint.Document.Origin != DebugDataOrigin.None)
+                if (sequencePoint.Document.Origin != DebugDataOrigin.NONE)
                 {
                     if (!isStepOver)
                         return StepHandleResult.StepOut;
@@ -144,7 +144,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
 
                 if (!mySession.Options.EnableExternalSourceDebug)
                 {
-                    myLogger.Trace($"Current location doesn't exist: {sequencePoint.Document.Url}, ignoring missing source file locations and external source debug is disabled");
+                    myLogger.Trace($"Current location doesn't exist: {sequencePoint.Document.URL}, ignoring missing source file locations and external source debug is disabled");
 
                     if (!isStepOver)
                         return StepHandleResult.StepOut;
@@ -155,7 +155,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
                 if (moduleInfo != null && !((IReadonlyModuleSymbols) moduleInfo.Symbols).DecompiledSourcesEnabled())
                 {
                     var nonExternalSourceSeqPoint = FrameUtil.GetSequencePoint(corDebugFrame, moduleInfo.Symbols, SymbolsSourceType.NoExternalSourceDebug, false);
-                    if (nonExternalSourceSeqPoint == null || !nonExternalSourceSeqPoint.Document.Url.Exists())
+                    if (nonExternalSourceSeqPoint == null || !nonExternalSourceSeqPoint.Document.URL.ExistsFile)
                     {
                         if (!isStepOver)
                             return StepHandleResult.StepOut;

@@ -18,7 +18,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
     /// Hides call stack frames whose method is declared on a Tuple or ValueTuple type.
     /// </summary>
     [DebuggerSessionComponent(typeof(CorDebuggerType))]
-    public class TupleFrameFilter : IFrameFilter
+    public class TupleFrameFilter : Client.Steppers.IFrameFilter
     {
         /// <summary>
         /// Keys are metadata names with the generic arity after the backtick, for 0 to 8 type

@@ -22,6 +22,11 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataAssemblyInternals Internals { get; }
 
     /// <summary>
+    /// The version id of the assembly's module.
+    /// </summary>
+    System.Guid Mvid { get; }
+
+    /// <summary>
     /// By CLR name ("N.Outer+Inner`1"), this assembly's types only; null when there is none.
     /// </summary>
     [CanBeNull]

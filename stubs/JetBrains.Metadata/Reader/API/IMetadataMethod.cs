@@ -20,5 +20,11 @@ namespace JetBrains.Metadata.Reader.API
     bool IsVirtual { get; }
     bool IsNewSlot { get; }
     bool IsAbstract { get; }
+
+    /// <summary>
+    /// The interface methods the method implements, explicitly or by name and signature.
+    /// </summary>
+    [NotNull, ItemNotNull]
+    System.Collections.Generic.IList<MethodSpecification> ImplementedMethods { get; }
   }
 }

@@ -28,6 +28,8 @@ namespace JetBrains.Metadata.Reader.Impl
 
     public IMetadataAssemblyInternals Internals => this;
 
+    public System.Guid Mvid => myModule.Mvid;
+
     public IMetadataTypeInfo[] GetTypes() =>
       myModule.GetTypes().Select(type => (IMetadataTypeInfo) myLoader.GetTypeInfo(type)).ToArray();
 

@@ -1,10 +1,12 @@
 // Replacement for JetBrains.Metadata's method: a Mono.Cecil MethodDefinition.
+using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Metadata.Access;
 using JetBrains.Metadata.Reader.API;
 using Mono.Cecil;
 using MetadataToken = JetBrains.Metadata.Access.MetadataToken;
+using MethodSpecification = JetBrains.Metadata.Reader.API.MethodSpecification;
 
 namespace JetBrains.Metadata.Reader.Impl
 {
@@ -26,6 +28,36 @@ namespace JetBrains.Metadata.Reader.Impl
 
     public IMetadataParameter[] Parameters =>
       myDefinition.Parameters.Select(parameter => (IMetadataParameter) new MetadataParameter(parameter.Name, myLoader.GetType(parameter.ParameterType))).ToArray();
+
+    /// <summary>
+    /// The interface methods this method implements: those it overrides explicitly, and those of its
+    /// type's interfaces it implements by name and signature.
+    /// </summary>
+    public IList<MethodSpecification> ImplementedMethods
+    {
+      get
+      {
+        var result = myDefinition.Overrides.Select(ToSpecification).Where(spec => spec != null).ToList();
+        if (!myDefinition.IsVirtual || !myDefinition.IsPublic)
+          return result;
+        foreach (var implemented in myDefinition.DeclaringType.Interfaces)
+        {
+          var interfaceType = myLoader.Resolve(implemented.InterfaceType);
+          var method = interfaceType?.Methods.FirstOrDefault(candidate => candidate.Name == myDefinition.Name &&
+            candidate.Parameters.Select(p => p.ParameterType.FullName).SequenceEqual(myDefinition.Parameters.Select(p => p.ParameterType.FullName)));
+          if (method != null && result.All(spec => spec.Method.Name != method.Name || spec.OwnerType.Type.FullyQualifiedName != interfaceType.FullName))
+            result.Add(new MethodSpecification(myLoader.GetMethod(method), myLoader.GetType(implemented.InterfaceType) as IMetadataClassType));
+        }
+        return result;
+      }
+    }
+
+    [CanBeNull]
+    private MethodSpecification ToSpecification([NotNull] MethodReference reference)
+    {
+      var definition = myLoader.Resolve(reference);
+      return definition == null ? null : new MethodSpecification(myLoader.GetMethod(definition), myLoader.GetType(reference.DeclaringType) as IMetadataClassType);
+    }
 
     public IMetadataGenericParameter[] TypeParameters =>
       myDefinition.GenericParameters.Select(parameter => (IMetadataGenericParameter) myLoader.GetGenericParameter(parameter)).ToArray();

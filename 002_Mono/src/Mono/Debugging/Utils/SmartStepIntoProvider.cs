@@ -10,6 +10,8 @@ using JetBrains.Metadata.Utils;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.Steppers;
+using ManagedSymbols = Mono.Debugging.Client.ManagedSymbols;
 
 namespace Mono.Debugging.Utils
 {
@@ -88,10 +90,10 @@ namespace Mono.Debugging.Utils
 
       try
       {
-        var resolved = currentSequencePoint.Document.Url.ResolveUserPathOrConvertUrl();
+        var resolved = currentSequencePoint.Document.URL;
         // An invalid end falls back to the start line and the largest column, so the range covers
         // the rest of the line.
-        return rangeProvider.GetExpressionListForRange(resolved.Path, currentSequencePoint.StartLine, currentSequencePoint.StartColumn,
+        return rangeProvider.GetExpressionListForRange(resolved, currentSequencePoint.StartLine, currentSequencePoint.StartColumn,
           currentSequencePoint.EndLineOrStartLineIfInvalid(), currentSequencePoint.EndColumnOrMaxValue());
       }
       catch (Exception ex)

@@ -23,5 +23,10 @@ namespace Mono.Debugging.Client.DebuggerOptions
     /// Every step stops where it completes, without asking the step handlers.
     /// </summary>
     bool DisableSteppingHandlers { get; }
+
+    /// <summary>
+    /// A step stops only on the thread that started it; others go on.
+    /// </summary>
+    bool EnableSingleThreadStepper { get; }
   }
 }
