@@ -59,8 +59,8 @@ namespace Mono.Debugging.Tests.Win32
     [Fact]
     public void StepLineSendsTheLinesRangeAndStopsOnTheNextLine()
     {
-      var (process, thread, module) = Process("Stepping");
-      var main = Function(module, "Program", "Main");
+      var (process, thread, module) = Process("CorStepping");
+      var main = Function(module, "CorStepping", "Main");
       var frame = new CorDebugILFrame(main, 0);
       thread.Frames.Add(frame);
       var events = new List<TargetEventArgs>();
@@ -95,8 +95,8 @@ namespace Mono.Debugging.Tests.Win32
     [Fact]
     public void SmartStepIntoListsTheTwoCallsOfTheStatementFromTheIL()
     {
-      var (process, thread, module) = Process("Stepping");
-      var main = Function(module, "Program", "Main");
+      var (process, thread, module) = Process("CorStepping");
+      var main = Function(module, "CorStepping", "Main");
       var frame = new CorDebugILFrame(main, 0);
       thread.Frames.Add(frame);
       using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
@@ -124,12 +124,12 @@ namespace Mono.Debugging.Tests.Win32
       Assert.StartsWith("Unexpected error", CorDebugUtil.GetSetIPErrorMessage(unchecked((int)0x80004005)));
       Assert.Equal(5, CorDebugUtil.CallHandlingComExceptions<int>(() => throw new COMException("x"), "call", 5));
 
-      var (process, _, module) = Process("Stepping");
+      var (process, _, module) = Process("CorStepping");
       using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
       {
         var session = container.Resolve<CorDebuggerSession>();
         Assert.True(Function(module, "<Later>d__3", "MoveNext").IsStateMachineMoveNextMethod(session));
-        Assert.False(Function(module, "Program", "Main").IsStateMachineMoveNextMethod(session));
+        Assert.False(Function(module, "CorStepping", "Main").IsStateMachineMoveNextMethod(session));
       }
     }
   }

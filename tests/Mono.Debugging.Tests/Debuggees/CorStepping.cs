@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-class Program
+class CorStepping
 {
   static int A(int x)
   {
