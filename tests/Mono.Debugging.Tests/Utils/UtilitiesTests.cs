@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using JetBrains.Metadata.Debug;
 using JetBrains.Util;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
+using Mono.Debugging.Backend.DFA;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnostic;
 using Mono.Debugging.ExternalProviders;
 using Mono.Debugging.Utils;
 using Xunit;
@@ -84,6 +88,46 @@ namespace Mono.Debugging.Tests.Utils
       frame.FrameKind = StackFrameKind.ILFrame;
       Assert.True(frame.IsUserCode());
       Assert.False(frame.IsNative());
+    }
+
+    private class Info : IDisposable
+    {
+      public bool Disposed;
+      public void Dispose() => Disposed = true;
+    }
+
+    private class Infos : ObjectInfoBase<int, string, Info>
+    {
+      protected override int GetKey(string obj) => obj.Length;
+      protected override Info CreateObjectInfo(string obj) => new Info();
+      public Info GetOrCreate(string obj) => GetOrCreateObjectInfo(obj);
+      public Info TryGet(string obj) => TryGetObjectInfo(obj);
+      public bool Remove(string obj) => RemoveObjectInfo(obj);
+    }
+
+    [Fact]
+    public void OriginsStatusesAndObjectInfosAnswerOnTheirInput()
+    {
+      Assert.Equal(StackFrameOrigin.UserCode, DebugDataOrigin.NONE.ToFrameOrigin());
+      Assert.Equal(StackFrameOrigin.External, DebugDataOrigin.EXTERNAL.ToFrameOrigin());
+      Assert.Equal(StackFrameOrigin.Decompiled, DebugDataOrigin.DECOMPILE.ToFrameOrigin());
+      Assert.Equal(StackFrameOrigin.UserCode, ExternalCodeInfo.Unsure.ToFrameOrigin());
+      Assert.Equal(StackFrameOrigin.External, ExternalCodeInfo.ExternalCode.ToFrameOrigin());
+      Assert.Throws<ArgumentOutOfRangeException>(() => ((ExternalCodeInfo) 7).ToFrameOrigin());
+
+      var completed = DFACompletedResult.Create(DFACompletionStatus.RoslynRecompilationError);
+      Assert.True(completed.CompletionStatus.IsExceptionCausedByRoslynRecompilation());
+      Assert.Empty(completed.Hints);
+      Assert.False(DFACompletionStatus.Completed.IsExceptionCausedByRoslynRecompilation());
+
+      using (var infos = new Infos())
+      {
+        var info = infos.GetOrCreate("abc");
+        Assert.Same(info, infos.GetOrCreate("xyz"));
+        Assert.True(infos.Remove("abc"));
+        Assert.True(info.Disposed);
+        Assert.Null(infos.TryGet("abc"));
+      }
     }
 
     [Fact]
