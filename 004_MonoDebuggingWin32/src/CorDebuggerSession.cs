@@ -45,6 +45,8 @@ namespace Mono.Debugging.Win32
 
     public IDebuggerSessionOptions Options { get; private set; }
 
+    public IEvaluationOptions EvaluationOptions => Options?.EvaluationOptions;
+
     public OutputWriterDelegate OutputWriter { get; set; }
 
     public bool IsRunning { get; private set; }

@@ -5,6 +5,7 @@ using System.Text;
 using JetBrains.Util;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
+using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.ExternalProviders;
@@ -15,10 +16,13 @@ namespace Mono.Debugging.Tests.Utils
 {
   public class UtilitiesTests
   {
-    private class Frame : IStackFrame, IStackFrameProperties
+    private class Frame : StackFrame<object>, IStackFrameProperties
     {
-      public ICallStack CallStack => null;
-      public IStackFrameProperties Properties => this;
+      public Frame() : base(null, null)
+      {
+      }
+
+      public override IStackFrameProperties Properties => this;
       public StackFrameOrigin FrameOrigin { get; set; }
       public StackFrameKind FrameKind { get; set; }
       public string MethodName => null;

@@ -18,6 +18,8 @@ namespace Mono.Debugging.Client
 
     IDebuggerSessionOptions Options { get; }
 
+    IEvaluationOptions EvaluationOptions { get; }
+
     bool IsRunning { get; }
 
     bool HasExited { get; }

@@ -32,12 +32,20 @@ namespace Mono.Debugging.Client
   /// <summary>
   /// Extends the non-generic session with a debugging helper typed to the backend's value type.
   /// </summary>
+  public interface IDebuggerSessionInternal<TValue> : IDebuggerSessionInternal
+    where TValue : class
+  {
+    IDebuggingHelper<TValue> DebuggingHelper { get; }
+  }
+
+  /// <summary>
+  /// The session with the backend's evaluation context and type types as well.
+  /// </summary>
   [SuppressMessage("ReSharper", "InconsistentNaming")]
-  public interface IDebuggerSessionInternal<TContext, TType, TValue> : IDebuggerSessionInternal
+  public interface IDebuggerSessionInternal<TContext, TType, TValue> : IDebuggerSessionInternal<TValue>
     where TContext : EvaluationContext
     where TType : class
     where TValue : class
   {
-    IDebuggingHelper<TValue> DebuggingHelper { get; }
   }
 }

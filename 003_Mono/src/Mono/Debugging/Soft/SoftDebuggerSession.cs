@@ -70,6 +70,8 @@ namespace Mono.Debugging.Soft
 
     public IDebuggerSessionOptions Options { get; private set; }
 
+    public IEvaluationOptions EvaluationOptions => Options?.EvaluationOptions;
+
     public OutputWriterDelegate OutputWriter { get; set; }
 
     public bool IsRunning { get; private set; }

@@ -12,11 +12,14 @@ namespace Mono.Debugging.Backend.CallStacks
   /// </summary>
   public class CallStack<TFrame> : ICallStack
   {
+    /// <summary>
+    /// A backend that works out more of its frames makes them itself.
+    /// </summary>
     public CallStack([NotNull] IThread thread, [NotNull] IEnumerable<TFrame> frames,
-      [CanBeNull] Func<TFrame, IStackFrameProperties> getProperties = null)
+      [CanBeNull] Func<ICallStack, TFrame, IStackFrame> createFrame = null)
     {
       Thread = thread;
-      Frames = frames.Select(frame => (IStackFrame)new StackFrame<TFrame>(this, frame, getProperties)).ToArray();
+      Frames = frames.Select(frame => createFrame?.Invoke(this, frame) ?? new StackFrame<TFrame>(this, frame)).ToArray();
     }
 
     public IThread Thread { get; }

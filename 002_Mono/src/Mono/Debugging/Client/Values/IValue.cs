@@ -5,5 +5,9 @@ namespace Mono.Debugging.Client.Values
   /// </summary>
   public interface IValue
   {
+    /// <summary>
+    /// The value's name without its owner's, as a variable or a group is named.
+    /// </summary>
+    string SimpleName { get; }
   }
 }

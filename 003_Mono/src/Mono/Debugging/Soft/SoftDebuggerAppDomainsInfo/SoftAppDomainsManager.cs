@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using JetBrains.Annotations;
+using JetBrains.Metadata.Reader.Impl;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
 
@@ -16,6 +17,12 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
 
     [Injected]
     public SoftDebuggerSession Session { get; protected internal set; }
+
+    /// <summary>
+    /// Reads the modules' metadata from their files, once a file.
+    /// </summary>
+    [NotNull]
+    public MetadataLoader MetadataLoader { get; } = new MetadataLoader();
 
     [NotNull]
     public SoftDebuggerModuleInfo GetOrCreateModuleInfo([NotNull] ModuleMirror module)

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Soft.ModuleSymbols.Runtime;
 
@@ -14,11 +16,12 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
   /// A module of the program: its symbols, and its loaded types filed by the short names of their
   /// source files.
   /// </summary>
-  public class SoftDebuggerModuleInfo
+  public class SoftDebuggerModuleInfo : IModuleInfo
   {
     private readonly object myLock = new object();
     private readonly Dictionary<ShortName, List<TypeMirror>> myTypes = new Dictionary<ShortName, List<TypeMirror>>();
     private readonly Lazy<IModuleSymbols> mySymbols;
+    private readonly Lazy<IMetadataAssemblyInternals> myMetadata;
 
     public SoftDebuggerModuleInfo([NotNull] ModuleMirror module, [NotNull] SoftDebuggerSession session)
     {
@@ -28,6 +31,8 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
       mySymbols = new Lazy<IModuleSymbols>(() => session.ModuleSymbols.GetOrCreate(
         FileSystemPath.TryParse(module.FullyQualifiedName), module.ModuleVersionId,
         () => new SoftRuntimeSymbolsReader(this, session.PathResolutionManager, true)));
+      myMetadata = new Lazy<IMetadataAssemblyInternals>(() =>
+        (IMetadataAssemblyInternals)session.AppDomainsManager.MetadataLoader.LoadFrom(module.FullyQualifiedName));
     }
 
     [NotNull]
@@ -38,6 +43,12 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
 
     [NotNull]
     public IModuleSymbols Symbols => mySymbols.Value;
+
+    /// <summary>
+    /// The module's metadata, read from its file.
+    /// </summary>
+    [NotNull]
+    public IMetadataAssemblyInternals Metadata => myMetadata.Value;
 
     public void AddType([NotNull] TypeMirror type)
     {

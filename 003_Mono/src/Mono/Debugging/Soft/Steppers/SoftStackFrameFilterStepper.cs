@@ -32,7 +32,7 @@ namespace Mono.Debugging.Soft.Steppers
     {
       var topFrame = state.StackFrame;
       if (topFrame == null)
-        return StepHandleResult.Continue;
+        return StepHandleResult.ContinueBreaking;
 
       // Only at IL offset 0, i.e. on entry, so a frame already inside an accessor or operator is
       // not left.
@@ -66,7 +66,7 @@ namespace Mono.Debugging.Soft.Steppers
           state.CallStack.TopFrame?.UseExternalSymbols();
       }
 
-      return StepHandleResult.Continue;
+      return StepHandleResult.ContinueBreaking;
     }
 
     private static bool IsPropertyOrOperatorMethod(MethodMirror method)

@@ -26,7 +26,7 @@ namespace Mono.Debugging.Soft.Threads
     public long Id { get; }
 
     public ICallStack CallStack =>
-      new CallStack<StackFrame>(this, Thread.GetFrames(), frame => new SoftStackFrameProperties(frame, mySession));
+      new CallStack<StackFrame>(this, Thread.GetFrames(), (callStack, frame) => new SoftStackFrame(callStack, frame, mySession));
 
     public override string ToString() => Id.ToString();
   }

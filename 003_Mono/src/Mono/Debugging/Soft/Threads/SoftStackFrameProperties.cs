@@ -12,7 +12,8 @@ namespace Mono.Debugging.Soft.Threads
   /// </summary>
   public class SoftStackFrameProperties : IStackFrameProperties
   {
-    public SoftStackFrameProperties([NotNull] StackFrame frame, [NotNull] SoftDebuggerSession session)
+    public SoftStackFrameProperties([NotNull] StackFrame frame, [NotNull] SoftDebuggerSession session,
+      [CanBeNull] FramePropertiesCalculationOptions options)
     {
       var method = frame.Method;
       FrameOrigin = session.IsUserAssembly(method.DeclaringType.Assembly) ? StackFrameOrigin.UserCode : StackFrameOrigin.External;
@@ -20,7 +21,7 @@ namespace Mono.Debugging.Soft.Threads
       MethodName = method.Name;
       var methodName = method.DeclaringType.FullName + "." + method.Name;
       var sequencePoint = session.GetManagedSequencePoint(frame,
-        session.AppDomainsManager.GetOrCreateModuleInfo(method.DeclaringType.Module), SymbolsSourceType.Clr, false);
+        session.AppDomainsManager.GetOrCreateModuleInfo(method.DeclaringType.Module), options?.SymbolsSourceType ?? SymbolsSourceType.Clr, false);
       SourceLocation = sequencePoint == null
         ? new SourceLocation(methodName, frame.FileName, frame.LineNumber)
         : new SourceLocation(methodName, sequencePoint.Document.URL.FullPath, sequencePoint.StartLine);
