@@ -45,6 +45,8 @@ namespace Mono.Debugging.Win32
 
     public IDebuggerSessionOptions Options { get; private set; }
 
+    public IEvaluationOptions EvaluationOptions => Options?.EvaluationOptions;
+
     public OutputWriterDelegate OutputWriter { get; set; }
 
     public bool IsRunning { get; private set; }
@@ -132,6 +134,15 @@ namespace Mono.Debugging.Win32
       }
       OnTargetEvent(new TargetEventArgs(TargetEventType.TargetExited));
     }
+
+    // Cor stepping comes with its own issue.
+    public void StepLine() => throw new NotImplementedException();
+
+    public void NextLine() => throw new NotImplementedException();
+
+    public void StepOut() => throw new NotImplementedException();
+
+    public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
 
     public void OnTargetEvent([NotNull] TargetEventArgs args)
     {

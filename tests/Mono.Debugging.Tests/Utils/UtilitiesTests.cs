@@ -6,6 +6,7 @@ using JetBrains.Metadata.Debug;
 using JetBrains.Util;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
+using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.DFA;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.AppDomainsInfo;
@@ -19,12 +20,17 @@ namespace Mono.Debugging.Tests.Utils
 {
   public class UtilitiesTests
   {
-    private class Frame : IStackFrame, IStackFrameProperties
+    private class Frame : StackFrame<object>, IStackFrameProperties
     {
-      public ICallStack CallStack => null;
-      public IStackFrameProperties Properties => this;
+      public Frame() : base(null, null)
+      {
+      }
+
+      public override IStackFrameProperties Properties => this;
       public StackFrameOrigin FrameOrigin { get; set; }
       public StackFrameKind FrameKind { get; set; }
+      public string MethodName => null;
+      public SourceLocation SourceLocation => null;
     }
 
     private class OutputAssemblies : IOutputAssembliesProvider
