@@ -1,7 +1,7 @@
 namespace Mono.Debugging.Client
 {
   /// <summary>
-  /// Whether code is the user's own.
+  /// Whether a frame's code is the user's own, external to it, or can't be told.
   /// </summary>
   public enum ExternalCodeInfo
   {
