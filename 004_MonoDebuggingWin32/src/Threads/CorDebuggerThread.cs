@@ -13,8 +13,11 @@ namespace Mono.Debugging.Win32.Threads
   /// </summary>
   public class CorDebuggerThread : IThread<ICorThread>
   {
-    public CorDebuggerThread([NotNull] ICorDebugThread thread)
+    private readonly CorDebuggerSession mySession;
+
+    public CorDebuggerThread([NotNull] ICorDebugThread thread, [NotNull] CorDebuggerSession session)
     {
+      mySession = session;
       Thread = CorThread.Create(thread);
       Id = thread.GetThreadId();
     }
@@ -27,7 +30,7 @@ namespace Mono.Debugging.Win32.Threads
     /// <summary>
     /// Walks the thread's frames from the active one outwards.
     /// </summary>
-    public ICallStack CallStack => new CallStack<ICorFrame>(this, GetFrames());
+    public ICallStack CallStack => new CallStack<ICorFrame>(this, GetFrames(), (callStack, frame) => new CorStackFrame(callStack, frame, mySession));
 
     private IEnumerable<ICorFrame> GetFrames()
     {

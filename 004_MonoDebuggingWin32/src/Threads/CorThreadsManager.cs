@@ -48,7 +48,7 @@ namespace Mono.Debugging.Win32.Threads
       {
         var id = (long)thread.GetThreadId();
         if (!myThreads.TryGetValue(id, out var result))
-          myThreads[id] = result = new CorDebuggerThread(thread);
+          myThreads[id] = result = new CorDebuggerThread(thread, Session);
         return result;
       }
     }

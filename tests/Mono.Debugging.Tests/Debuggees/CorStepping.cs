@@ -26,4 +26,13 @@ class CorStepping
     await Task.Yield();
     return 1;
   }
+
+  static int Hidden(int x)
+  {
+    x++;
+#line hidden
+    x--;
+#line default
+    return x;
+  }
 }

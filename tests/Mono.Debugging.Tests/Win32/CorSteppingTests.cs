@@ -13,6 +13,7 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.ManagedSymbols;
 using Mono.Debugging.Tests.Debuggees;
 using Mono.Debugging.Win32;
 using Xunit;
@@ -49,29 +50,43 @@ namespace Mono.Debugging.Tests.Win32
       }
     }
 
-    private static (CorDebugProcess, CorDebugThread, CorDebugModule) Process(string debuggee)
+    /// <summary>
+    /// A process whose thread runs the debuggee's method, at IL offset 0.
+    /// </summary>
+    private static (CorDebugProcess, CorDebugThread, CorDebugModule, CorDebugILFrame) Process(string methodName)
     {
       var process = new CorDebugProcess { Id = 1 };
       var thread = new CorDebugThread(process, 3);
-      return (process, thread, new CorDebugModule(Debuggee.Build(debuggee)));
+      var module = new CorDebugModule(Debuggee.Build("CorStepping"));
+      var frame = new CorDebugILFrame(Function(module, "CorStepping", methodName), 0);
+      thread.Frames.Add(frame);
+      return (process, thread, module, frame);
     }
+
+    /// <summary>
+    /// The container's session, run and stopped, with the target events it raises from then on.
+    /// </summary>
+    private static CorDebuggerSession Stopped(IContainer container, List<TargetEventArgs> events)
+    {
+      var session = container.Resolve<CorDebuggerSession>();
+      session.Run(new DebuggerStartInfo(), new SessionOptions());
+      session.Stop();
+      session.TargetEvent += (sender, args) => events.Add(args);
+      return session;
+    }
+
+    private static IManagedSequencePoint[] Points(CorDebuggerSession session, CorDebugModule module, CorDebugFrame frame) =>
+      session.AppDomainsManager.GetOrCreateModuleInfo(module).Symbols.GetMethod(frame.Function.GetToken(), global::Debugger.Common.SymbolsSourceType.SequencePoints, false).SequencePoints;
 
     [Fact]
     public void StepLineSendsTheLinesRangeAndStopsOnTheNextLine()
     {
-      var (process, thread, module) = Process("CorStepping");
-      var main = Function(module, "CorStepping", "Main");
-      var frame = new CorDebugILFrame(main, 0);
-      thread.Frames.Add(frame);
+      var (process, thread, module, frame) = Process("Main");
       var events = new List<TargetEventArgs>();
       using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
       {
-        var session = container.Resolve<CorDebuggerSession>();
-        session.TargetEvent += (sender, args) => events.Add(args);
-        session.Run(new DebuggerStartInfo(), new SessionOptions());
-        session.Stop();
-        var method = session.AppDomainsManager.GetOrCreateModuleInfo(module).Symbols.GetMethod(main.Token, global::Debugger.Common.SymbolsSourceType.SequencePoints, false);
-        var points = method.SequencePoints.Where(p => !p.IsHidden).ToArray();
+        var session = Stopped(container, events);
+        var points = Points(session, module, frame).Where(p => !p.IsHidden).ToArray();
         var line19 = points.Single(p => p.StartLine == 19);
         var line20 = points.Single(p => p.StartLine == 20);
         frame.ILOffset = (uint)line19.Offset;
@@ -95,22 +110,73 @@ namespace Mono.Debugging.Tests.Win32
     [Fact]
     public void SmartStepIntoListsTheTwoCallsOfTheStatementFromTheIL()
     {
-      var (process, thread, module) = Process("CorStepping");
-      var main = Function(module, "CorStepping", "Main");
-      var frame = new CorDebugILFrame(main, 0);
-      thread.Frames.Add(frame);
+      var (process, thread, module, frame) = Process("Main");
       using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
       {
-        var session = container.Resolve<CorDebuggerSession>();
-        session.Run(new DebuggerStartInfo(), new SessionOptions());
-        session.Stop();
-        var method = session.AppDomainsManager.GetOrCreateModuleInfo(module).Symbols.GetMethod(main.Token, global::Debugger.Common.SymbolsSourceType.SequencePoints, false);
-        frame.ILOffset = (uint)method.SequencePoints.Single(p => p.StartLine == 19).Offset;
+        var session = Stopped(container, new List<TargetEventArgs>());
+        frame.ILOffset = (uint)Points(session, module, frame).Single(p => p.StartLine == 19).Offset;
 
         var info = session.GetSmartStepIntoInfo();
         Assert.Equal(new[] { "A", "B" }, info.Route.Select(e => e.MethodName));
         Assert.Equal(0, info.CurrentIndex);
-        Assert.Equal(main.Token, info.CalleeMethodToken);
+        Assert.Equal(frame.Function.GetToken(), info.CalleeMethodToken);
+      }
+    }
+
+    [Fact]
+    public void StepCompleteInHiddenCodeStepsAgainAndInATupleMethodStepsOut()
+    {
+      var (process, thread, module, frame) = Process("Hidden");
+      var events = new List<TargetEventArgs>();
+      using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
+      {
+        var session = Stopped(container, events);
+        var points = Points(session, module, frame);
+        frame.ILOffset = (uint)points.Single(p => p.StartLine == 32).Offset;
+        session.StepLine();
+
+        frame.ILOffset = (uint)points.Single(p => p.IsHidden).Offset;
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_NORMAL);
+        Assert.Empty(events);
+        Assert.True(process.IsRunning);
+        Assert.True(thread.Steppers.Last().IsActive);
+        Assert.False(thread.Steppers.Last().IsStepOut);
+
+        var corlib = new CorDebugModule(typeof(object).Assembly.Location);
+        thread.Frames.Insert(0, new CorDebugILFrame(Function(corlib, "ValueTuple`2", "ToString"), 0));
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_CALL);
+        Assert.Empty(events);
+        Assert.True(thread.Steppers.Last().IsStepOut);
+      }
+    }
+
+    [Fact]
+    public void SmartStepLineToTheSecondCallStopsInTheSecondCallee()
+    {
+      var (process, thread, module, frame) = Process("Main");
+      var events = new List<TargetEventArgs>();
+      using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
+      {
+        var session = Stopped(container, events);
+        frame.ILOffset = (uint)Points(session, module, frame).Single(p => p.StartLine == 19).Offset;
+        var info = session.GetSmartStepIntoInfo();
+        info.TargetIndex = 1;
+        session.SmartStepLine(info);
+
+        thread.Frames.Insert(0, new CorDebugILFrame(Function(module, "CorStepping", "A"), 0));
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_CALL);
+        Assert.True(thread.Steppers.Last().IsStepOut);
+
+        thread.Frames.RemoveAt(0);
+        frame.ILOffset = (uint)info.Route[1].Offset;
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_RETURN);
+        Assert.True(thread.Steppers.Last().StepIn);
+        Assert.Empty(events);
+
+        thread.Frames.Insert(0, new CorDebugILFrame(Function(module, "CorStepping", "B"), 0));
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_CALL);
+        Assert.Equal(TargetEventType.TargetStopped, Assert.IsType<StepCompletedTargetEventArgs>(events.Single()).Type);
+        Assert.False(process.IsRunning);
       }
     }
 
@@ -124,7 +190,7 @@ namespace Mono.Debugging.Tests.Win32
       Assert.StartsWith("Unexpected error", CorDebugUtil.GetSetIPErrorMessage(unchecked((int)0x80004005)));
       Assert.Equal(5, CorDebugUtil.CallHandlingComExceptions<int>(() => throw new COMException("x"), "call", 5));
 
-      var (process, _, module) = Process("CorStepping");
+      var (process, _, module, _) = Process("Main");
       using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
       {
         var session = container.Resolve<CorDebuggerSession>();
