@@ -14,8 +14,8 @@ using Mono.Debugging.Soft;
 namespace SoftDebug
 {
   /// <summary>
-  /// Debugs a program on the Mono runtime and reports what happens to it, stopping at a breakpoint
-  /// if given one: mono SoftDebug.exe [--break File.cs:LINE] program.exe [arguments]
+  /// Debugs a program on the Mono runtime and reports what happens to it; given a breakpoint, stops
+  /// there and steps over once: mono SoftDebug.exe [--break File.cs:LINE] program.exe [arguments]
   /// </summary>
   public static class Program
   {
@@ -41,11 +41,19 @@ namespace SoftDebug
         session.TargetEvent += (sender, e) =>
         {
           Console.WriteLine("[event] " + e.Type + (e.Thread == null ? "" : " on thread " + e.Thread.Id));
-          if (e.Type == TargetEventType.TargetHitBreakpoint)
+          if (e.Type == TargetEventType.TargetHitBreakpoint || e.Type == TargetEventType.TargetStopped)
           {
             var location = e.Thread.CallStack.TopFrame.Properties.SourceLocation;
-            Console.WriteLine($"[break] {location.FileName}:{location.Line} in {location.MethodName}");
-            ThreadPool.QueueUserWorkItem(_ => session.Continue());
+            var stop = e.Type == TargetEventType.TargetHitBreakpoint ? "break" : "step";
+            Console.WriteLine($"[{stop}] {location.FileName}:{location.Line} in {location.MethodName}");
+            // Steps over once after the breakpoint, then lets the program run to its end.
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+              if (e.Type == TargetEventType.TargetHitBreakpoint)
+                session.NextLine();
+              else
+                session.Continue();
+            });
           }
           if (e.Type == TargetEventType.TargetExited)
             exited.Set();

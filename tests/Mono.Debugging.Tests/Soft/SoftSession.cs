@@ -35,15 +35,18 @@ namespace Mono.Debugging.Tests.Soft
 
     public SoftDebuggerSession Session { get; }
 
-    public void AddBreakpoint(string source, string lineComment)
+    public bool StepOverPropertiesAndOperators { get; set; }
+
+    public void AddBreakpoint(string source, string lineComment, Action<LineBreakpoint> beforeInsert = null)
     {
       Session.BreakpointsManager.AddBreakpoint(Lifetime.Eternal, new UserDebugPath(FileSystemPath.TryParse(source)),
-        LineOf(source, lineComment), 1, true, false, null, null);
+        LineOf(source, lineComment), 1, true, false, beforeInsert, null);
     }
 
     public void Run(string program, string arguments = "")
     {
-      Session.Run(new DebuggerStartInfo { Command = program, Arguments = arguments }, new Options());
+      Session.Run(new DebuggerStartInfo { Command = program, Arguments = arguments },
+        new Options { StepOverPropertiesAndOperators = StepOverPropertiesAndOperators });
     }
 
     /// <summary>
@@ -85,7 +88,7 @@ namespace Mono.Debugging.Tests.Soft
 
       public bool EnableExternalSourceDebug => false;
 
-      public bool StepOverPropertiesAndOperators => false;
+      public bool StepOverPropertiesAndOperators { get; set; }
 
       public bool DisableSteppingHandlers => false;
     }

@@ -261,14 +261,50 @@ namespace Mono.Debugging.Soft
       }
     }
 
-    // Stepping comes with its own issue.
-    public void StepLine() => throw new NotImplementedException();
+    /// <summary>
+    /// Steps the active thread into the calls of its line.
+    /// </summary>
+    public void StepLine()
+    {
+      StepActiveThread(StepDepth.Into);
+    }
 
-    public void NextLine() => throw new NotImplementedException();
+    public void NextLine()
+    {
+      StepActiveThread(StepDepth.Over);
+    }
 
-    public void StepOut() => throw new NotImplementedException();
+    public void StepOut()
+    {
+      StepActiveThread(StepDepth.Out);
+    }
 
-    public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
+    /// <summary>
+    /// Steps into the call of the current line that the info's target names, through the calls before it.
+    /// </summary>
+    public void SmartStepLine([NotNull] SmartStepIntoInfo info)
+    {
+      Stepper.SmartStepInto(info);
+    }
+
+    /// <summary>
+    /// Moves the active thread to the location at or after the IL offset in its current method.
+    /// </summary>
+    public int SetNextStatement(int ilOffset, bool raiseNotification = true)
+    {
+      var thread = ThreadsManager.ActiveThread.Thread;
+      var location = thread.GetFrames()[0].Method.LocationAtILOffset(ilOffset);
+      thread.SetIP(location);
+      LastSetNextStatementIlOffset = location.ILOffset;
+      return location.ILOffset;
+    }
+
+    private void StepActiveThread(StepDepth depth)
+    {
+      var stepContext = SoftStepContext.CreateStepContext(ThreadsManager.ActiveThread.Thread, StepSize.Line, this);
+      Stepper.InitSteppingState(stepContext, depth == StepDepth.Into);
+      Step(depth, stepContext);
+    }
 
     public void IncrementDebuggeeTimestamp()
     {
@@ -305,7 +341,11 @@ namespace Mono.Debugging.Soft
     /// </summary>
     public void Step(StepDepth depth, StepSize size, [NotNull] ThreadMirror thread)
     {
-      var stepContext = SoftStepContext.CreateStepContext(thread, size, this);
+      Step(depth, SoftStepContext.CreateStepContext(thread, size, this));
+    }
+
+    private void Step(StepDepth depth, SoftStepContext stepContext)
+    {
       switch (depth)
       {
         case StepDepth.Into:

@@ -251,7 +251,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call BeforeStepInto");
+          Logger.Error(e, "Failed to call BeforeStepOver");
         }
       }
 
@@ -268,7 +268,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call TryStepInto");
+          Logger.Error(e, "Failed to call TryStepOver");
         }
       }
 
@@ -287,7 +287,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call BeforeStepInto");
+          Logger.Error(e, "Failed to call BeforeStepOut");
         }
       }
 
@@ -304,7 +304,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call TryStepInto");
+          Logger.Error(e, "Failed to call TryStepOut");
         }
       }
 

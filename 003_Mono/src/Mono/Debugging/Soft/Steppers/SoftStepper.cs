@@ -26,7 +26,7 @@ namespace Mono.Debugging.Soft.Steppers
 
     protected override SequencePointState GetSequencePointState(ThreadMirror thread, bool isInto, SoftStepContext stepContext) =>
       stepContext.SequencePointRange is { } sequencePointRange
-        ? new SequencePointState(stepContext.MethodToken, sequencePointRange, mySession.ActiveThread.CallStack.FrameCount) : null;
+        ? new SequencePointState(stepContext.MethodToken, sequencePointRange, thread.GetFrames().Length) : null;
 
     protected override void OnDeactivateThread(ThreadMirror thread) { }
 
@@ -81,6 +81,8 @@ namespace Mono.Debugging.Soft.Steppers
         size = StepSize.Min;
       try
       {
+        // The agent takes one active step request at a time.
+        UnregisterStepRequest()?.Disable();
         var step = mySession.VirtualMachine.CreateStepRequest(currentThread);
         step.Depth = depth;
         step.Size = size;
