@@ -3,7 +3,7 @@ using Mono.Debugging.Autofac;
 namespace Mono.Debugging.Client.Steppers
 {
   /// <summary>
-  /// Runs just below the step-through handler, so hidden frames are left before most other
+  /// Runs just below the highest possible priority, so hidden frames are left before most other
   /// handlers judge the stop.
   /// </summary>
   [DebuggerSessionComponent]
@@ -13,7 +13,7 @@ namespace Mono.Debugging.Client.Steppers
     where TStepContext : StepContext<TThread>
     where TAfterStepState : AfterStepState<TThread, TStepContext>
   {
-    public int Priority => int.MaxValue - 3;
+    public int Priority => int.MaxValue - 1;
 
     public StepHandleResult TryStepComplete(TAfterStepState state, ThreadSteppingState initialSteppingState)
     {

@@ -251,7 +251,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call BeforeStepOver");
+          Logger.Error(e, "Failed to call BeforeStepInto");
         }
       }
 
@@ -268,7 +268,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call TryStepOver");
+          Logger.Error(e, "Failed to call TryStepInto");
         }
       }
 
@@ -287,7 +287,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call BeforeStepOut");
+          Logger.Error(e, "Failed to call BeforeStepInto");
         }
       }
 
@@ -304,7 +304,7 @@ namespace Mono.Debugging.Client.Steppers
         }
         catch (Exception e)
         {
-          Logger.Error(e, "Failed to call TryStepOut");
+          Logger.Error(e, "Failed to call TryStepInto");
         }
       }
 

@@ -448,7 +448,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
 
       ThreadsManager.SetActiveThread(thread);
       ProcessBreak(callStack,
-        new StepCompletedTargetEventArgs(Session.Stepper.StepperLogger?.DumpLog(thread.GetDebuggerThread(Session).Id)), null,
+        new StepCompletedTargetEventArgs(Session.Stepper.StepperLogger?.DumpLog(thread.ThreadId)), null,
         thread);
     }
 

@@ -152,17 +152,14 @@ namespace Mono.Debugging.Soft.Steppers
       }
     }
 
-    public override bool IsStepOut() => myStepEventRequest?.Depth == StepDepth.Out;
-    public override bool IsStepIn() => myStepEventRequest?.Depth == StepDepth.Into;
+    public override bool IsStepOut() => myStepEventRequest.Depth == StepDepth.Out;
+    public override bool IsStepIn() => myStepEventRequest.Depth == StepDepth.Into;
 
-    /// <summary>
-    /// Without the step's request, the next step goes by lines.
-    /// </summary>
     public override SoftStepContext CreateStepContext() =>
-      SoftStepContext.CreateStepContext(Thread.Thread, myStepEventRequest?.Size ?? StepSize.Line, Session);
+      SoftStepContext.CreateStepContext(Thread.Thread, myStepEventRequest.Size, Session);
 
     public override string ToString() =>
-      $"Thread id: {Thread.Id}, Depth: {myStepEventRequest?.Depth}, Method: {Method?.FullName}";
+      $"Thread id: {Thread.Id}, Depth: {myStepEventRequest.Depth}, Method: {Method?.FullName}";
 
     public override string GetMethodPositionPresentation()
     {
@@ -187,8 +184,8 @@ namespace Mono.Debugging.Soft.Steppers
     }
 
     /// <summary>
-    /// Counts the frames of the thread that stepped.
+    /// Counts frames of the session's active thread, not necessarily of this state's thread.
     /// </summary>
-    public override int CallStackFrameCount => CallStack.FrameCount;
+    public override int CallStackFrameCount => Session.ActiveThread.CallStack.FrameCount;
   }
 }

@@ -26,7 +26,7 @@ namespace Mono.Debugging.Soft.Steppers
 
     protected override SequencePointState GetSequencePointState(ThreadMirror thread, bool isInto, SoftStepContext stepContext) =>
       stepContext.SequencePointRange is { } sequencePointRange
-        ? new SequencePointState(stepContext.MethodToken, sequencePointRange, thread.GetFrames().Length) : null;
+        ? new SequencePointState(stepContext.MethodToken, sequencePointRange, mySession.ActiveThread.CallStack.FrameCount) : null;
 
     protected override void OnDeactivateThread(ThreadMirror thread) { }
 
