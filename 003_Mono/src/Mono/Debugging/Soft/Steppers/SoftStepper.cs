@@ -81,6 +81,8 @@ namespace Mono.Debugging.Soft.Steppers
         size = StepSize.Min;
       try
       {
+        // The agent takes one active step request at a time.
+        UnregisterStepRequest()?.Disable();
         var step = mySession.VirtualMachine.CreateStepRequest(currentThread);
         step.Depth = depth;
         step.Size = size;
