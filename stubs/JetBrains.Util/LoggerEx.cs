@@ -59,5 +59,13 @@ namespace JetBrains.Util
     {
       logger.Log(LoggingLevel.VERBOSE, message);
     }
+
+    /// <summary>
+    /// Null when the logger doesn't take trace messages, so <c>logger.Trace()?.Log(...)</c> builds no message then.
+    /// </summary>
+    public static LevelLogger Trace(this ILogger logger)
+    {
+      return logger.IsEnabled(LoggingLevel.TRACE) ? new LevelLogger(logger, LoggingLevel.TRACE) : null;
+    }
   }
 }

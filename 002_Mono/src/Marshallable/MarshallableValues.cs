@@ -1,12 +1,9 @@
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.Evaluation.RuntimeInvocation;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.TargetRuntimes;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
-using Mono.Debugging.Client.Values.TypeSystem;
 using MetadataLite.API;
 using MetadataLite.Services;
 

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
 using JetBrains.Diagnostics;
 using JetBrains.Util;
-using JetBrains.Util.dataStructures;
+using JetBrains.Util.DataStructures;
 using Mono.Debugging.Client.CallStacks;
 
 namespace Mono.Debugging.Evaluation.RuntimeHandlesManager
