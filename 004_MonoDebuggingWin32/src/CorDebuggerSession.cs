@@ -117,7 +117,7 @@ namespace Mono.Debugging.Win32
 
     public IThread ActiveThread => ThreadsManager.ActiveThread;
 
-    IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotImplementedException();
+    IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotSupportedException();
 
     [Injected]
     public IPathResolutionManager PathResolutionManager { get; private set; }

@@ -2,6 +2,8 @@
 using System;
 using System.Diagnostics;
 
+using JetBrains.Diagnostics;
+
 namespace JetBrains.Util
 {
   public static class ILoggerEx
@@ -84,6 +86,14 @@ namespace JetBrains.Util
     public static void Trace(this ILogger logger, string message)
     {
       logger.Log(LoggingLevel.TRACE, message);
+    }
+
+    /// <summary>
+    /// Null when the logger doesn't take trace messages, so <c>logger.Trace()?.Log(...)</c> builds no message then.
+    /// </summary>
+    public static JetBrains.Diagnostics.StringInterpolation.LevelLogger Trace(this ILogger logger)
+    {
+      return logger.WhenTrace();
     }
 
     /// <summary>

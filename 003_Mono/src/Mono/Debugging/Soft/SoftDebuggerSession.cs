@@ -80,7 +80,7 @@ namespace Mono.Debugging.Soft
 
     public IThread ActiveThread => ThreadsManager.ActiveThread;
 
-    IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotImplementedException();
+    IExpressionEvaluators IDebuggerSessionInternal.Evaluators => throw new NotSupportedException();
 
     [Injected]
     public IPathResolutionManager PathResolutionManager { get; private set; }
