@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.Steppers;
+using Mono.Debugging.Soft;
 using Mono.Debugging.Tests.Debuggees;
 using Xunit;
 
@@ -41,16 +42,36 @@ namespace Mono.Debugging.Tests.Soft
       using (var softSession = Start("two calls", false))
       {
         var session = softSession.Session;
-        var frame = ((Backend.CallStacks.IStackFrame<Mono.Debugger.Soft.StackFrame>)session.ActiveThread.CallStack.TopFrame).Frame;
-        var methods = frame.Method.DeclaringType.GetMethods();
-        var route = new List<SmartStepIntoElement>(new[] { "First", "Second" }.Select(name => methods.Single(m => m.Name == name))
-          .Select(method => new SmartStepIntoElement((uint)method.MetadataToken, method.Name, -1)));
-        var lineEnd = frame.Method.Locations.First(location => location.LineNumber > frame.LineNumber).ILOffset;
-
-        session.SmartStepLine(new SmartStepIntoInfo(0, 1, route, (uint)frame.Method.MetadataToken, "Main", (uint)lineEnd));
+        SmartStepIntoSecond(session);
 
         AssertStep(softSession, "Stepping.Second", SoftSession.LineOf(ourSource, "in Second") - 1);
       }
+    }
+
+    [Fact]
+    public void ABreakpointEndsASmartStepInto()
+    {
+      using (var softSession = Start("two calls", false))
+      {
+        var session = softSession.Session;
+        softSession.AddBreakpoint(ourSource, "in First");
+        SmartStepIntoSecond(session);
+        Assert.Equal(TargetEventType.TargetHitBreakpoint, softSession.Next().Type);
+        session.StepOut();
+
+        Assert.Equal("Stepping.Main", NextStop(softSession).MethodName);
+      }
+    }
+
+    private static void SmartStepIntoSecond(SoftDebuggerSession session)
+    {
+      var frame = ((Backend.CallStacks.IStackFrame<Mono.Debugger.Soft.StackFrame>)session.ActiveThread.CallStack.TopFrame).Frame;
+      var methods = frame.Method.DeclaringType.GetMethods();
+      var route = new List<SmartStepIntoElement>(new[] { "First", "Second" }.Select(name => methods.Single(m => m.Name == name))
+        .Select(method => new SmartStepIntoElement((uint)method.MetadataToken, method.Name, -1)));
+      var lineEnd = frame.Method.Locations.First(location => location.LineNumber > frame.LineNumber).ILOffset;
+
+      session.SmartStepLine(new SmartStepIntoInfo(0, 1, route, (uint)frame.Method.MetadataToken, "Main", (uint)lineEnd));
     }
 
     private static SoftSession Start(string lineComment, bool stepOverProperties)

@@ -417,6 +417,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
       args.Thread = ThreadsManager.GetThread(thread);
       args.BreakEvent = breakEvent;
 
+      Session.Stepper.OnDebuggerBreak();
       Session.OnTargetEvent(args);
     }
 
