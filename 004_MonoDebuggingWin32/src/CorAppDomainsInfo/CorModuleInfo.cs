@@ -3,6 +3,7 @@ using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Metadata.Reader.Impl;
 using JetBrains.Util;
+using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.ModuleSymbols;
 
 namespace Mono.Debugging.Win32.CorAppDomainsInfo
@@ -10,7 +11,7 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
   /// <summary>
   /// A module of the process: its metadata and its symbols, read from the module's file.
   /// </summary>
-  public class CorModuleInfo
+  public class CorModuleInfo : IModuleInfo
   {
     private readonly Lazy<CorModuleMetadata> myMetadata;
     private readonly Lazy<IModuleSymbols> mySymbols;

@@ -4,6 +4,7 @@ using MetadataLite.API;
 using MetadataLite.JetMetadataLite;
 using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.CallStacks;
 using TypeSystem;
 
@@ -16,6 +17,8 @@ namespace Mono.Debugging.Win32.Frames
   public class CorStackFrame : StackFrame<ICorFrame>, IFramePhysicalAdapter
   {
     private readonly CorDebuggerSession mySession;
+    private FramePropertiesCalculationOptions myOptions;
+    private IStackFrameProperties myProperties;
 
     public CorStackFrame([NotNull] ICallStack callStack, [NotNull] ICorFrame frame, [NotNull] CorDebuggerSession session)
       : base(callStack, frame)
@@ -23,7 +26,27 @@ namespace Mono.Debugging.Win32.Frames
       mySession = session;
     }
 
+    public override IStackFrameProperties Properties => myProperties ??= new CorStackFrameProperties(Frame, mySession, myOptions);
+
     public override IDebuggerSession DebuggerSession => mySession;
+
+    public override IModuleInfo ModuleInfo
+    {
+      get
+      {
+        var module = Frame.GetFunctionSafe()?.GetModule();
+        return module == null ? null : mySession.AppDomainsManager.GetOrCreateModuleInfo(module);
+      }
+    }
+
+    /// <summary>
+    /// The properties are worked out anew from the symbols the options name.
+    /// </summary>
+    public override void SetOptions(FramePropertiesCalculationOptions options)
+    {
+      myOptions = options;
+      myProperties = null;
+    }
 
     public override IFramePhysicalAdapter PhysicalAdapter => this;
 

@@ -103,6 +103,8 @@ namespace Mono.Debugging.Tests.Win32
         var stop = Assert.IsType<StepCompletedTargetEventArgs>(events.Last());
         Assert.Equal(TargetEventType.TargetStopped, stop.Type);
         Assert.Equal(3, stop.Thread.Id);
+        Assert.Equal((20, "CorStepping.Main"), (stop.Thread.CallStack.TopFrame.Properties.SourceLocation.Line,
+          stop.Thread.CallStack.TopFrame.Properties.SourceLocation.MethodName));
         Assert.False(process.IsRunning);
       }
     }
