@@ -55,7 +55,17 @@ namespace JetBrains.Util
 
     public bool Equals(FileSystemPath other)
     {
-      return other != null && string.Equals(FullPath, other.FullPath, StringComparison.Ordinal);
+      return !(other is null) && string.Equals(FullPath, other.FullPath, StringComparison.Ordinal);
+    }
+
+    public static bool operator ==(FileSystemPath left, FileSystemPath right)
+    {
+      return left is null ? right is null : left.Equals(right);
+    }
+
+    public static bool operator !=(FileSystemPath left, FileSystemPath right)
+    {
+      return !(left == right);
     }
 
     public override bool Equals(object obj)

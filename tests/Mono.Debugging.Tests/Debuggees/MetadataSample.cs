@@ -35,6 +35,16 @@ namespace Sample
     int IValue<int>.Value => 42;
   }
 
+  public interface IPair<TFirst, TSecond>
+  {
+    TSecond Second { get; }
+  }
+
+  public class Pair<T> : IPair<T, string>
+  {
+    string IPair<T, string>.Second => "";
+  }
+
   public enum Color : byte
   {
     Red = 1,

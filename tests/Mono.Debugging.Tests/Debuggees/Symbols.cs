@@ -1,7 +1,7 @@
 using System.Text;
 using System.Threading.Tasks;
 using IO = System.IO;
-
+using Sb = System.Text.StringBuilder;
 public static class Program
 {
   public static int Main(string[] args)

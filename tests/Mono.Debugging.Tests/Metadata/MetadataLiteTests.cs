@@ -94,6 +94,12 @@ namespace Mono.Debugging.Tests.Metadata
       var interfaceGetter = answer.ImplementedInterfaces.Single().GetMethods().Single(method => method.Name == "get_Value");
       var implementation = answer.FindImplementingInterfaceMethod(interfaceGetter);
       Assert.Equal("Sample.IValue<System.Int32>.get_Value", implementation.Name);
+
+      var pair = Type("Sample.Pair`1");
+      Assert.True(pair.GetProperties().Single().IsExplicitImplementation(out var second));
+      Assert.Equal("Second", second.Name);
+      var secondGetter = pair.ImplementedInterfaces.Single().GetMethods().Single(method => method.Name == "get_Second");
+      Assert.Equal("Sample.IPair<T,System.String>.get_Second", pair.FindImplementingInterfaceMethod(secondGetter).Name);
     }
 
     private static IMetadataTypeLite Int32() => ourAssembly.GetTypeFromQualifiedName("System.Int32", true).ToLite();

@@ -85,12 +85,13 @@ namespace Mono.Debugging.Tests.Symbols
       using (var container = DebuggerSessionContainer.Build(SoftDebuggerType.Instance, ide))
       {
         var session = container.Resolve<SoftDebuggerSession>();
-        container.Resolve<IDebugDataProvider>().GetSymbolReader(ourModule, SymbolsFixture.Mvid, false);
         var symbols = session.ModuleSymbols.GetOrCreate(ourModule, SymbolsFixture.Mvid);
 
         Assert.Same(symbols, session.ModuleSymbols.GetOrCreate(ourModule, SymbolsFixture.Mvid));
         Assert.Equal(DebugDataOrigin.NONE, symbols.GetMethod(ourMain, SymbolsSourceType.All, false).Documents[0].Origin);
         Assert.Null(symbols.GetMethod(ourMain, SymbolsSourceType.ExternalSourceDebug, false));
+        Assert.Equal(DebugDataOrigin.DECOMPILE, symbols.GetMethod(ourMain, SymbolsSourceType.ExternalSourceDebug, true).Documents[0].Origin);
+        Assert.Equal(1, ide.Requests);
         symbols.PromoteExternalSymbols();
         Assert.Equal(DebugDataOrigin.DECOMPILE, symbols.GetMethod(ourMain, SymbolsSourceType.All, false).Documents[0].Origin);
         symbols.DemoteExternalSymbols();

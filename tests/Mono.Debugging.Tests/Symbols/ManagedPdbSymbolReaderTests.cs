@@ -40,7 +40,7 @@ namespace Mono.Debugging.Tests.Symbols
         Assert.Equal(new[] { "count" }, root.LocalVariables.Select(variable => variable.Name));
         Assert.Equal(("i", 1), (root.Children.Single().LocalVariables.Single().Name, root.Children.Single().LocalVariables.Single().IlIndex));
         Assert.Equal("text", root.Children.Single().Children.Single().LocalVariables.Single().Name);
-        Assert.Equal(new[] { (null, "System.Text"), (null, "System.Threading.Tasks"), ("IO", "System.IO") },
+        Assert.Equal(new[] { (null, "System.Text"), (null, "System.Threading.Tasks"), ("IO", "System.IO"), ("Sb", null) },
           root.ImportScope.Imports.Select(import => (import.Alias, import.TargetNamespace)));
         Assert.Null(root.ImportScope.Parent.Parent);
       });
@@ -89,6 +89,7 @@ namespace Mono.Debugging.Tests.Symbols
         Assert.True(main.GetSequencePoint(7, false).IsHidden);
         Assert.Equal(5, main.GetSequencePoint(7, true).Offset);
         Assert.Equal(new[] { ourMain }, document.GetMethodsFromLine(12).Select(method => method.Token));
+        Assert.Equal(new[] { SymbolsFixture.Token("<Run>", "MoveNext") }, document.GetMethodsFromLine(20).Select(method => method.Token));
         var best = document.ResolveBestMethodAndSequencePoints(12, 1);
         Assert.Equal((ourMain, 12, 7), (best.Item1.Token, best.Item2.Single().StartLine, best.Item2.Single().StartColumn));
       });
@@ -108,6 +109,7 @@ namespace Mono.Debugging.Tests.Symbols
         Assert.Equal(point.StartLine, point.EndLine);
         Assert.True(point.IsInside(url, 9, 28));
         Assert.False(point.IsInside(url, 9, 29));
+        Assert.True(point.IsInside(FileSystemPath.TryParse(SymbolsFixture.SourcePath), 9, 28));
         Assert.Equal(ManagedSymbolsUtil.RelativePosition.After, point.GetRelativePositionOfPoint(url, 10, 1));
       });
     }

@@ -132,11 +132,11 @@ namespace JetBrains.Metadata.Debug.Pdb
         return result;
 
       var scope = reader.GetImportScope(handle);
+      // A type import holds a type handle where the others hold the namespace's blob: each is read by its kind.
       var imports = scope.GetImports()
-        .Select(import => new Import(ReadUtf8(reader, import.Alias), ReadUtf8(reader, import.TargetNamespace),
-          import.Kind == ImportDefinitionKind.ImportType || import.Kind == ImportDefinitionKind.AliasType
-            ? new MetadataToken((uint) MetadataTokens.GetToken(import.TargetType))
-            : MetadataToken.Nil))
+        .Select(import => import.Kind == ImportDefinitionKind.ImportType || import.Kind == ImportDefinitionKind.AliasType
+          ? new Import(ReadUtf8(reader, import.Alias), null, new MetadataToken((uint) MetadataTokens.GetToken(import.TargetType)))
+          : new Import(ReadUtf8(reader, import.Alias), ReadUtf8(reader, import.TargetNamespace), MetadataToken.Nil))
         .ToList();
       return importScopes[handle] = new ImportScope(GetImportScope(reader, scope.Parent, importScopes), imports);
     }

@@ -16,7 +16,8 @@ namespace MetadataLite.API.Formatting
 
     /// <summary>
     /// The type as C# spells it: "N.Outer&lt;int&gt;.Inner", "int[,]", "T". A generic definition
-    /// shows its type parameters.
+    /// shows its type parameters. Arguments are joined by a comma with no space, as compilers name
+    /// explicit implementations ("N.IPair&lt;T,string&gt;.Second").
     /// </summary>
     [NotNull]
     public static string FormatCSharp([NotNull] this IMetadataTypeLite type, [NotNull] ITypeFormattingOptions options)
@@ -50,7 +51,7 @@ namespace MetadataLite.API.Formatting
       var name = tick < 0 ? shortName : shortName.Substring(0, tick);
       var outerArguments = arguments.Take(arguments.Count - ownCount).ToList();
       if (ownCount > 0)
-        name += "<" + string.Join(", ", arguments.Skip(outerArguments.Count)) + ">";
+        name += "<" + string.Join(",", arguments.Skip(outerArguments.Count)) + ">";
 
       if (!options.FullyQualifiedNames)
         return name;

@@ -42,6 +42,8 @@ namespace Mono.Debugging.ModuleSymbols
       return myModules.GetOrAdd(mvid, _ =>
       {
         var reader = mySymbolReaderFactory.CreateManagedSymbolReader(modulePath, DebugSymbolsKind.Any);
+        // The provider asks the IDE only for the modules it knows: this one becomes known here.
+        myDebugDataProvider.GetSymbolReader(modulePath, mvid, false);
         return new ModuleSymbolsHolder(reader == null ? createReaderWithoutPdb?.Invoke() : new InternalSymbolsReader(reader, myPathResolutionManager),
           new ExternalSymbolsReader(myLifetime, mvid, ExternalSymbols.FromHost, myDebugDataProvider, myPathResolutionManager));
       });

@@ -41,12 +41,12 @@ namespace Mono.Debugging.Client.ManagedSymbols
     }
 
     /// <summary>
-    /// Checks the method's overall line range only. A line in a gap between its sequence points
+    /// Checks the method's overall line range of visible points only. A line in a gap between its sequence points
     /// still counts as inside.
     /// </summary>
     public static bool IsInside([NotNull] this IManagedSymbolMethod method, int line)
     {
-      var symbolMethods = method.SequencePoints;
+      var symbolMethods = method.SequencePoints.Where(x => !x.IsHidden).ToList();
       return symbolMethods.Any(y => y.StartLine <= line) && symbolMethods.Any(y => y.EndLineOrStartLineIfInvalid() >= line);
     }
 
