@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Lifetimes;
 using JetBrains.UI.Interop;
 using JetBrains.Util;
@@ -292,11 +294,11 @@ namespace Mono.Debugging.Win32
     /// <summary>
     /// Steps the active thread into calls.
     /// </summary>
-    public void StepLine() => Stepper.StepInto(CreateStepContext());
+    public void StepLine() => Stepper.StepInto(CreateStepContext(true));
 
-    public void NextLine() => Stepper.StepOver(CreateStepContext());
+    public void NextLine() => Stepper.StepOver(CreateStepContext(false));
 
-    public void StepOut() => Stepper.StepOut(CreateStepContext());
+    public void StepOut() => Stepper.StepOut(CreateStepContext(false));
 
     /// <summary>
     /// Steps into the call the info's target index names.
@@ -309,11 +311,16 @@ namespace Mono.Debugging.Win32
     [CanBeNull]
     public SmartStepIntoInfo GetSmartStepIntoInfo() => SmartStepIntoProvider.GetSmartStepIntoInfo(ActiveThread.Id);
 
-    private CorStepContext CreateStepContext()
+    /// <summary>
+    /// The handlers compare where each step ends with the stepping state recorded here.
+    /// </summary>
+    private CorStepContext CreateStepContext(bool isInto)
     {
       var thread = ThreadsManager.ActiveThread.Thread;
       thread.CorDebugThread.CreateStepper(out var stepper).AssertSucceeded();
-      return CorStepContext.CreateStepContext(this, thread, stepper);
+      var context = CorStepContext.CreateStepContext(this, thread, stepper);
+      Stepper.InitSteppingState(context, isInto);
+      return context;
     }
 
     /// <summary>
@@ -343,14 +350,26 @@ namespace Mono.Debugging.Win32
       var corThread = ThreadsManager.GetThread(thread);
       if (Stepper.HandleStepComplete(corThread.Thread, CorAfterStepState.CreateState(this, corThread.Thread, stepper, reason)))
         return 0;
+      // Deactivating clears the thread's step log, so the log is read first.
+      var stepLog = Stepper.StepperLogger?.DumpLog(corThread.Id);
       Stepper.Deactivate(corThread.Thread);
       ThreadsManager.SetActiveThread(corThread);
       Stepper.OnDebuggerBreak();
-      OnTargetEvent(new StepCompletedTargetEventArgs(Stepper.StepperLogger?.DumpLog(corThread.Id)) { Thread = corThread, IsStopEvent = true });
+      OnTargetEvent(new StepCompletedTargetEventArgs(stepLog) { Thread = corThread, IsStopEvent = true });
       return 0;
     }
 
-    public int SetNextStatement(int ilOffset, bool raiseNotification = true) => throw new NotImplementedException();
+    /// <summary>
+    /// Moves the IP of the active thread's IL frame; a move the runtime refuses throws with its reason.
+    /// </summary>
+    public int SetNextStatement(int ilOffset, bool raiseNotification = true)
+    {
+      var frame = ThreadsManager.ActiveThread.Thread.CorDebugThread.GetActiveFrame().QIStrong<ICorDebugILFrame>();
+      var hr = frame.SetIP((uint)ilOffset);
+      if (hr < 0)
+        throw new COMException(CorDebugUtil.GetSetIPErrorMessage(hr), hr);
+      return ilOffset;
+    }
 
     /// <summary>
     /// In mixed mode the host takes stop events first, and may keep one to send later.

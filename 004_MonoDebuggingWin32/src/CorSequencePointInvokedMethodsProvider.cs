@@ -156,6 +156,8 @@ namespace Mono.Debugging.Win32
                                             ?? throw new InvalidOperationException($"No thread with id {threadId}");
 
       var (activeIlFrame, met) = corDebuggerThread.Thread.CorDebugThread.GetActiveFrameInformation(myCorDebuggerSession);
+      // Without the method's symbols the calls of its statement can't be listed.
+      if (met == null) return null;
 
       HResultsEx.AssertSucceeded(activeIlFrame.GetIP(out var ip, out var mappingResult),
         "activeIlFrame.GetIP(&ip, &mappingResult)");

@@ -21,8 +21,8 @@ namespace Mono.Debugging.Win32.Utils
     }
 
     /// <summary>
-    /// The thread's active IL frame and its method's symbols; throws when the thread isn't in managed
-    /// code or its method has no symbols.
+    /// The thread's active IL frame and its method's symbols, null when it has none; throws when the
+    /// thread isn't in managed code.
     /// </summary>
     public static (ICorDebugILFrame, IManagedSymbolMethod) GetActiveFrameInformation([NotNull] this ICorDebugThread thread,
       [NotNull] CorDebuggerSession session)
@@ -30,8 +30,7 @@ namespace Mono.Debugging.Win32.Utils
       var frame = thread.GetActiveFrame().QIStrong<ICorDebugILFrame>();
       var function = frame.GetFunction();
       var symbols = session.AppDomainsManager.GetOrCreateModuleInfo(function.GetModule()).Symbols;
-      var method = symbols.GetMethod(function.GetToken(), SymbolsSourceType.SequencePoints, false)
-                   ?? throw new System.InvalidOperationException($"No symbols for method {function.GetToken():X8}");
+      var method = symbols.GetMethod(function.GetToken(), SymbolsSourceType.SequencePoints, false);
       return (frame, method);
     }
   }

@@ -12,5 +12,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     unsafe int GetIP(uint* offset, CorDebugMappingResult* mappingResult);
 
     (uint, ILFrameIPMappingResult) GetIPAndMappingResult();
+
+    int SetIP(uint offset);
   }
 }

@@ -15,6 +15,11 @@ namespace JetBrains.Debugger.CorApi.InMemory
 
     public CorDebugMappingResult MappingResult { get; set; } = CorDebugMappingResult.MAPPING_EXACT;
 
+    /// <summary>
+    /// What SetIP answers; with a failing HRESULT the offset stays where it was.
+    /// </summary>
+    public int SetIPResult { get; set; } = S_OK;
+
     public int GetIP(out uint offset, out CorDebugMappingResult mappingResult)
     {
       offset = ILOffset;
@@ -34,6 +39,13 @@ namespace JetBrains.Debugger.CorApi.InMemory
     public (uint, ILFrameIPMappingResult) GetIPAndMappingResult()
     {
       return (ILOffset, (ILFrameIPMappingResult) MappingResult);
+    }
+
+    public int SetIP(uint offset)
+    {
+      if (SetIPResult >= 0)
+        ILOffset = offset;
+      return SetIPResult;
     }
   }
 }

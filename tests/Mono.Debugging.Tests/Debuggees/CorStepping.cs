@@ -35,4 +35,10 @@ class CorStepping
 #line default
     return x;
   }
+
+  static string Pair()
+  {
+    var text = (1, 2).ToString();
+    return text;
+  }
 }

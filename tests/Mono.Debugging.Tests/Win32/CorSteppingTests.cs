@@ -110,6 +110,39 @@ namespace Mono.Debugging.Tests.Win32
     }
 
     [Fact]
+    public void AStepIntoThatReturnsFromATupleMethodGoesOnToTheNextLineWithItsLog()
+    {
+      var (process, thread, module, frame) = Process("Pair");
+      var events = new List<TargetEventArgs>();
+      using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
+      {
+        var session = Stopped(container, events);
+        session.Stepper.SetStepLoggingEnabled(true);
+        var points = Points(session, module, frame);
+        var line42 = points.Single(p => p.StartLine == 42);
+        frame.ILOffset = (uint)points.Single(p => p.StartLine == 41).Offset;
+        session.StepLine();
+
+        var corlib = new CorDebugModule(typeof(object).Assembly.Location);
+        thread.Frames.Insert(0, new CorDebugILFrame(Function(corlib, "ValueTuple`2", "ToString"), 0));
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_CALL);
+        thread.Frames.RemoveAt(0);
+        frame.ILOffset = (uint)line42.Offset - 1;
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_RETURN);
+        Assert.Empty(events);
+        Assert.False(thread.Steppers.Last().IsStepOut);
+        Assert.True(thread.Steppers.Last().StepIn);
+        Assert.Equal((uint)line42.Offset, thread.Steppers.Last().Ranges.Single().endOffset);
+
+        frame.ILOffset = (uint)line42.Offset;
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_NORMAL);
+        var stop = Assert.IsType<StepCompletedTargetEventArgs>(events.Single());
+        Assert.Equal(42, stop.Thread.CallStack.TopFrame.Properties.SourceLocation.Line);
+        Assert.Contains("Step completed is handled by RetryStepIntoStepHandler", stop.StepLog);
+      }
+    }
+
+    [Fact]
     public void SmartStepIntoListsTheTwoCallsOfTheStatementFromTheIL()
     {
       var (process, thread, module, frame) = Process("Main");
@@ -122,6 +155,10 @@ namespace Mono.Debugging.Tests.Win32
         Assert.Equal(new[] { "A", "B" }, info.Route.Select(e => e.MethodName));
         Assert.Equal(0, info.CurrentIndex);
         Assert.Equal(frame.Function.GetToken(), info.CalleeMethodToken);
+
+        var corlib = new CorDebugModule(typeof(object).Assembly.Location);
+        thread.Frames.Insert(0, new CorDebugILFrame(Function(corlib, "ValueTuple`2", "ToString"), 0));
+        Assert.Null(session.GetSmartStepIntoInfo());
       }
     }
 
@@ -179,6 +216,33 @@ namespace Mono.Debugging.Tests.Win32
         process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_CALL);
         Assert.Equal(TargetEventType.TargetStopped, Assert.IsType<StepCompletedTargetEventArgs>(events.Single()).Type);
         Assert.False(process.IsRunning);
+      }
+    }
+
+    [Fact]
+    public void SmartStepLineToAnEarlierCallMovesTheIPBackUnlessTheRuntimeRefuses()
+    {
+      var (process, thread, module, frame) = Process("Main");
+      var events = new List<TargetEventArgs>();
+      using (var container = DebuggerSessionContainer.Build(CorDebuggerType.Instance, process))
+      {
+        var session = Stopped(container, events);
+        frame.ILOffset = (uint)Points(session, module, frame).Single(p => p.StartLine == 19).Offset;
+        frame.ILOffset = (uint)session.GetSmartStepIntoInfo().Route[1].Offset + 5;
+        var info = session.GetSmartStepIntoInfo();
+        Assert.Equal(2, info.CurrentIndex);
+        info.TargetIndex = 0;
+
+        frame.SetIPResult = unchecked((int)0x8013130E);
+        Assert.Equal("Attempt to SetIP into finally block", Assert.Throws<COMException>(() => session.SmartStepLine(info)).Message);
+        Assert.Equal((uint)info.Route[1].Offset + 5, frame.ILOffset);
+
+        frame.SetIPResult = 0;
+        session.SmartStepLine(info);
+        Assert.Equal((uint)info.Route[0].Offset, frame.ILOffset);
+        thread.Frames.Insert(0, new CorDebugILFrame(Function(module, "CorStepping", "A"), 0));
+        process.RaiseStepComplete(thread, thread.Steppers.Last(), CorDebugStepReason.STEP_CALL);
+        Assert.Equal(TargetEventType.TargetStopped, Assert.IsType<StepCompletedTargetEventArgs>(events.Single()).Type);
       }
     }
 

@@ -41,9 +41,10 @@ namespace Mono.Debugging.Win32.Steppers.Impl
     }
 
     /// <summary>
-    /// An ignored frame is left by stepping out of it.
+    /// As on Soft, the step goes on into calls from where it is, through the rest of the current
+    /// sequence point.
     /// </summary>
-    protected override void TryLeaveIgnoredFrame(CorStepContext stepContext) => DoStepOut(stepContext);
+    protected override void TryLeaveIgnoredFrame(CorStepContext stepContext) => StepRange(stepContext, true);
 
     private void StepRange(CorStepContext stepContext, bool isInto)
     {
