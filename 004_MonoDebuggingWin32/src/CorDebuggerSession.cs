@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using Debugger.Common.PathResolution;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
@@ -366,8 +365,7 @@ namespace Mono.Debugging.Win32
     {
       var frame = ThreadsManager.ActiveThread.Thread.CorDebugThread.GetActiveFrame().QIStrong<ICorDebugILFrame>();
       var hr = frame.SetIP((uint)ilOffset);
-      if (hr < 0)
-        throw new COMException(CorDebugUtil.GetSetIPErrorMessage(hr), hr);
+      hr.AssertSucceeded(CorDebugUtil.GetSetIPErrorMessage(hr));
       return ilOffset;
     }
 
