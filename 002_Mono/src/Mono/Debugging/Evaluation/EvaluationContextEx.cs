@@ -39,7 +39,11 @@ namespace Mono.Debugging.Evaluation
     [NotNull]
     public static TContext WithAllowedInvokesWithRunAllThreads<TContext>([NotNull] this TContext context) where TContext : EvaluationContext
     {
-      return context.WithModifiedOptions(options => options.AllowInvokeWithCrossThreadDependency = true);
+      return context.WithModifiedOptions(options =>
+      {
+        options.AllowTargetInvoke = true;
+        options.AllowInvokeWithCrossThreadDependency = true;
+      });
     }
     
     public static TContext WithTimeout<TContext>([NotNull] this TContext context, int timeoutMs) where TContext : EvaluationContext

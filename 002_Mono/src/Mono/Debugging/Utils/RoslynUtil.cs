@@ -50,9 +50,9 @@ public class Lambda
     /// </summary>
     public static bool IsValidReference(this PortableExecutableReference reference)
     {
-      Metadata metadata = reference.GetMetadata();
       try
       {
+        Metadata metadata = reference.GetMetadata();
         switch (metadata)
         {
           case AssemblyMetadata assemblyMetadata:

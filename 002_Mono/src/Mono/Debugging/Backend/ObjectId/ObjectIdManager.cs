@@ -89,20 +89,20 @@ namespace Mono.Debugging.Backend.ObjectId
     }
 
     /// <summary>
-    /// The address check comes before the handle is created, so a duplicate mark never allocates a
-    /// handle that would then be leaked.
+    /// The address and label checks come before the handle is created, so a duplicate mark or label
+    /// never allocates a handle that would then be leaked.
     /// </summary>
     private string MakeObjectId(TValue referenceValue, ulong address, string label, bool isStrongReference)
     {
       if (myAddressToReference.ContainsKey(address))
         throw new InvalidOperationException("The value is already marked");
+      if (myLabelToAddress.TryGetRightByLeft(label, out _))
+        throw new InvalidOperationException("The label is already in use");
 
       var reference = Support.CreateReference(referenceValue, label, isStrongReference);
       Logger.Trace($"MakeObjectId: {reference.Label}, Address: {address}");
 
       myAddressToReference[address] = reference;
-      // This Add runs after the handle is stored. If the label is already in use it can throw and
-      // leave the handle stored under the address with no label pointing to it.
       myLabelToAddress.Add(label, address);
 
       return reference.Label;

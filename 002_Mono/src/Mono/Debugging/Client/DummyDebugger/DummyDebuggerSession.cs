@@ -188,8 +188,6 @@ namespace Mono.Debugging.Client.DummyDebugger
       {
         throw new DebuggerStartupException("Unable to start target process " + myProcessStartInfo.FileName + ".", false);
       }
-      // Without this, the Exited handler below would never be raised.
-      myProcess.EnableRaisingEvents = true;
       myProcessInfo = new ProcessInfo(myProcess.Id, myProcessStartInfo.FileName);
       Options = options;
       // These are set before the exit handler is attached, so Exit always observes a started
@@ -205,6 +203,11 @@ namespace Mono.Debugging.Client.DummyDebugger
       };
       // Ready is reported through TargetEvent. The TargetReady event itself is never raised.
       TargetEvent?.Invoke(this, new TargetEventArgs(TargetEventType.TargetReady));
+      // Without this, the Exited handler above would never be raised. It is set once the handler is
+      // attached and ready is reported, and HasExited raises Exited itself for a target that had
+      // already ended, whose exit the runtime's watch can miss.
+      myProcess.EnableRaisingEvents = true;
+      _ = myProcess.HasExited;
     }
 
     public void AttachToProcess(ProcessInfo proc, IDebuggerSessionOptions options)

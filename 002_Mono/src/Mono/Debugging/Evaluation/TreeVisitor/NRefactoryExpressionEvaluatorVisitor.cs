@@ -592,11 +592,11 @@ namespace Mono.Debugging.Evaluation.TreeVisitor
         return null;
       }
 
-      // The `N arity suffix and the type arguments come from a generic name on the left of the
+      // The `N arity suffix and the type arguments come from a generic name on the right of the
       // dot. Arguments are appended to args in source order, and null is returned as soon as one
       // cannot be resolved or the leftmost part is not a name.
-      var fullname = objectRefName + "." + mre.Name;
-      if (mre.Expression is GenericNameSyntax genericNameSyntax)
+      var fullname = objectRefName + "." + mre.Name.Identifier.Text;
+      if (mre.Name is GenericNameSyntax genericNameSyntax)
       {
         var types = genericNameSyntax.TypeArgumentList.Arguments;
         if (types.Count > 0)
@@ -1805,8 +1805,8 @@ namespace Mono.Debugging.Evaluation.TreeVisitor
           return Context.CreateRoleResult(sfp);
         }
 
-        // Nested types are looked up with '+' after this type's Name.
-        var tp = Context.GetType(Name + "+" + name);
+        // Nested types are looked up with '+' after this type's FullName.
+        var tp = Context.GetType(FullName + "+" + name);
         if (tp == null)
         {
           return null;

@@ -250,15 +250,19 @@ namespace Mono.Debugging.Evaluation.TypeResolution
         return name;
 
       int index = 1;
+      var depth = 0;
       var typeNameWithoutArguments = name.Substring(0, typeArgsStart);
-      // Commas are counted only up to the first '>', so for nested generics like "A<B<C,D>,E>"
-      // only the leading commas count, giving "A`2" there.
+      // Only the commas of the outer argument list count, so "A<B<C,D>,E>" gives "A`2" and
+      // "A<B<C,D>>" gives "A`1".
       for (var i = typeArgsStart; i < name.Length; i++)
       {
-        if (name[i] == '>')
+        if (name[i] == '<')
+          depth++;
+
+        if (name[i] == '>' && --depth == 0)
           break;
 
-        if (name[i] == ',')
+        if (name[i] == ',' && depth == 1)
           index++;
       }
 

@@ -44,6 +44,8 @@ namespace Mono.Debugging.Backend.CallStacks.Async
       if (physicalFrames.IsEmpty())
         yield break;
 
+      // Async frames are numbered after the physical ones, on across every MoveNext frame's chain.
+      var asyncIndex = 0;
       for (var frameIndex = 0; frameIndex < physicalFrames.Count; frameIndex++)
       {
         cancellationToken.ThrowIfCancellationRequested();
@@ -58,7 +60,6 @@ namespace Mono.Debugging.Backend.CallStacks.Async
         if (thisRef == null)
           continue;
 
-        var asyncIndex = 0;
         foreach (var stateMachine in CalculateStateMachines(thisRef, ctx))
         {
           cancellationToken.ThrowIfCancellationRequested();

@@ -94,6 +94,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
         var task = GetTypeDebugInfoForDocument(userPath);
         var extData = task.GetTaskResult(e =>
         {
+          Logger.Warn(e.Message);
         });
         
         if (extData == null)

@@ -90,8 +90,8 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
 
       var qualifiedTypeName = import.TargetNamespace;
       var aliasEnd = qualifiedTypeName.IndexOf(' ');
-      // With no space, or a leading one, the whole string is kept as a namespace.
-      if (aliasEnd <= 0 || aliasEnd >= qualifiedTypeName.Length)
+      // With no space, or a leading or trailing one, the whole string is kept as a namespace.
+      if (aliasEnd <= 0 || aliasEnd >= qualifiedTypeName.Length - 1)
       {
         return new ManagedImport(null, qualifiedTypeName, NullType.Instance);
       }

@@ -1916,12 +1916,13 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
                         }
                         case "Set":
                         {
-                            // For Set, the value to store sits above the array on the stack.
-                            var valueToSet = PopStackValue();
+                            // For Set, the value to store is the last argument, after the indexes;
+                            // the array sits on the stack below them.
+                            var valueToSet = args[args.Length - 1];
                             var arrayValue = PopStackValue();
-                            var indexes = AsPrimitives<int>(args, ElementType.I4);
+                            var indexes = AsPrimitives<int>(args.Take(args.Length - 1).ToArray(), ElementType.I4);
 
-                            myInterpreterContext.SetArrayElement(arrayValue.Value, valueToSet.Value, indexes);
+                            myInterpreterContext.SetArrayElement(arrayValue.Value, valueToSet, indexes);
                             break;
                         }
                         default:

@@ -50,7 +50,8 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.FullInterpreter
 
         public IArtificialInterpreterValue Copy()
         {
-            return new ArtificialPrimitiveObjectInterpreterValue(Value);
+            // A value built from an element type alone has no Value and is copied from its type.
+            return Value == null ? new ArtificialPrimitiveObjectInterpreterValue(ElementType) : new ArtificialPrimitiveObjectInterpreterValue(Value);
         }
 
         public object Value { get; private set; }
@@ -75,6 +76,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.FullInterpreter
             // The enum delegates storage, default state and reset to a primitive of its underlying
             // type.
             myUnderlyingValue = new ArtificialPrimitiveObjectInterpreterValue(value);
+            UnderlyingElementType = myUnderlyingValue.ElementType;
         }
 
         public void MakeDefault()
@@ -158,26 +160,31 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.FullInterpreter
 
         private ArtificialObjectInterpreterValue()
         {
+            IsDefault = true;
         }
 
-        public bool IsReferenceValue => !MetadataType.IsValueType();
+        // The shared null reference has no metadata type and is a reference value.
+        public bool IsReferenceValue => MetadataType == null || !MetadataType.IsValueType();
 
         public bool IsDefault { get; private set; }
 
         public void MakeDefault()
         {
-            myFields.Clear();
+            myFields?.Clear();
             IsDefault = true;
         }
 
         public IArtificialInterpreterValue Copy()
         {
-            var copy = new ArtificialObjectInterpreterValue(MetadataType, myInitialized);
+            var copy = new ArtificialObjectInterpreterValue(MetadataType, myInitialized) { IsDefault = IsDefault };
             // The copy stores the same field value instances as the original; the field values
-            // themselves are not duplicated.
-            foreach (var (fieldSpecification, interpreterValue) in myFields)
+            // themselves are not duplicated. An uninitialized value has no fields to copy.
+            if (myFields != null)
             {
-                copy.SetFieldValue(fieldSpecification, interpreterValue);
+                foreach (var (fieldSpecification, interpreterValue) in myFields)
+                {
+                    copy.SetFieldValue(fieldSpecification, interpreterValue);
+                }
             }
 
             return copy;
@@ -198,7 +205,10 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.FullInterpreter
 
         public IInterpreterValue SetFieldValue(FieldSpecification fieldSpecification, IInterpreterValue interpreterValue)
         {
-            return myFields[fieldSpecification] = interpreterValue;
+            // Hands back the previous value (null for a field never set), so a caller can restore it.
+            myFields.TryGetValue(fieldSpecification, out var oldValue);
+            myFields[fieldSpecification] = interpreterValue;
+            return oldValue;
         }
     }
 
@@ -217,7 +227,11 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.FullInterpreter
 
         public IArtificialInterpreterValue Copy()
         {
-            return new ArtificialArrayInterpreterValue(ElementType, (int) Length);
+            // A null array copies as null; a filled one into new storage holding the same element
+            // values.
+            var copy = new ArtificialArrayInterpreterValue(ElementType, ArrayValues?.Length ?? -1);
+            ArrayValues?.CopyTo(copy.ArrayValues, 0);
+            return copy;
         }
 
         private IInterpreterValue[] ArrayValues { get; set; }
