@@ -98,13 +98,15 @@ namespace Mono.Debugging.Soft.Steppers
           step.Enabled = true;
         }
         catch (System.NotSupportedException) {
-          // Before protocol 2.19 the runtime may reject ProjectAssembliesOnly; the step then
-          // proceeds without it. From 2.19 the error is rethrown.
+          // Before protocol 2.19 the runtime may reject ProjectAssembliesOnly; the step is then
+          // enabled again without it. From 2.19 the error is rethrown.
           if (mySession.VirtualMachine.Version.AtLeast(2,19))
           {
             throw; // Unexpected in 2.19+
           }
-          /* ignore ProjectAssembliesOnly is not supported in older protocol versions */
+          /* ProjectAssembliesOnly is not supported in older protocol versions */
+          step.Filter = stepFilter;
+          step.Enabled = true;
         }
 
         // The request is registered before resuming so a step event arriving immediately can be
