@@ -38,7 +38,8 @@ namespace Mono.Debugging.Win32
       this.module = declaringType.GetCorTypeModule(ctx);
       this.index = index;
       // Static accessors take no receiver, so RuntimeInvoke then gets null instead of an instance.
-      if (!prop.Getter.IsStatic) this.thisobj = thisobj;
+      // A write-only property is told by its setter.
+      if (!(prop.Getter ?? prop.Setter).IsStatic) this.thisobj = thisobj;
       flags = GetFlags(prop);
     }
 
@@ -67,7 +68,7 @@ namespace Mono.Debugging.Win32
 
     /// <summary>
     /// Built once per reference, so later reads reuse this wrapper instead of starting a new getter
-    /// call.
+    /// call; a set drops it, so the next read calls the getter again.
     /// </summary>
     private ICorValue cachedValue;
     public override ICorValue GetValue(CorEvaluationContext ctx)
@@ -121,6 +122,7 @@ namespace Mono.Debugging.Win32
       // The setter's last parameter is the value parameter for both plain and indexed setters.
       args[args.Length - 1] = adapter.ConvertArgIfNeeded(ctx,value,@params[@params.Length - 1].Type,typeArgs.ConstructMetadataTypes(ctx.Session),CorMetadataUtil.EmptyMetadataTypes).Value;
       ctx.RuntimeInvoke(CorMethodCall.FunctionOrClass.FromFunction(function), typeArgs, thisobj != null ? thisobj.Value : null, args);
+      cachedValue = null;
     }
 
     public override ICorValue Value

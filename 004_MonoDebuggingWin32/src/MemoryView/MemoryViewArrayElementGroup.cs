@@ -258,11 +258,12 @@ namespace Mono.Debugging.Win32.MemoryView
             var values = new System.Collections.Generic.List<ObjectValue>();
             var currentIndicesForName = new int[idx.Length];
             Array.Copy(idx, currentIndicesForName, idx.Length);
+            // The row's flat offset comes from idx, without its last index; firstItemIndex counts
+            // within that row.
+            var rowElementOffset = CountElementOffset(idx) - (ulong)idx[idx.Length - 1];
             for (var i = 0; i < count; i++)
             {
-                // Here firstItemIndex is used directly as the flat element offset, with no offset
-                // from idx added to it.
-                values.Add(GetObjectAtOffset((ulong)(firstItemIndex + i), ArrayValueUtil.IndicesToPresentationString(currentIndicesForName)));
+                values.Add(GetObjectAtOffset(rowElementOffset + (ulong)(firstItemIndex + i), ArrayValueUtil.IndicesToPresentationString(currentIndicesForName)));
                 currentIndicesForName[currentIndicesForName.Length - 1]++;
             }
 

@@ -84,6 +84,9 @@ namespace Mono.Debugging.Win32.MemoryView
                     // The element type is taken from the object's own layout, so a string or array
                     // stored in an object-typed slot is dispatched as such.
                     corElementType = typeLayout.type;
+                    // A boxed value's data starts boxOffset bytes into its object, past the header.
+                    if (IsValueType(corElementType))
+                        value_address += typeLayout.boxOffset;
                 }
             }
 

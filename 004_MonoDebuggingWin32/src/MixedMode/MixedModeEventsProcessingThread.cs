@@ -249,12 +249,11 @@ namespace Mono.Debugging.Win32.MixedMode
             case State.LLDBProcessesPostponedOutOfBandEvent:
             {
               // Postponed events are fed one per LLDB continue; the in-band event is continued
-              // only after the queue is empty.
+              // only once LLDB continues with the queue empty, after it has handled the last one.
               if (myPostponedWinEvents.TryDequeue(out var winDebugEvent))
               {
                 WriteDebugEventForLLDB(winDebugEvent.Event);
-                if (myPostponedWinEvents.Any())
-                  break;
+                break;
               }
 
               SetState(State.LLDBProcessesInBoundEvent);

@@ -9,6 +9,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     /// </summary>
     public COR_TYPEID parentID;
     public uint numFields;
+    /// <summary>
+    /// Where a boxed value's data starts in its object.
+    /// </summary>
+    public uint boxOffset;
     public CorElementType type;
   }
 }

@@ -156,6 +156,29 @@ namespace Mono.Debugging.Tests.Win32
       Assert.Equal(1u, Kernel32Dll.GetSuspendCount(handle));
     }
 
+    [Fact]
+    public void FeedsPostponedEventsToLLDBBeforeContinuingTheInBandOne()
+    {
+      myProcess.RaiseDebugEvent(ExceptionEvent((uint)DebugExceptionCode.EXCEPTION_BREAKPOINT, true), false);
+      myLLDB.ReadEvent();
+      myProcess.RaiseDebugEvent(CreateThreadEvent(new IntPtr(0x5400), NativeThreadId + 1), true);
+      myProcess.RaiseDebugEvent(CreateThreadEvent(new IntPtr(0x5401), NativeThreadId + 2), true);
+      WaitUntil(() => myProcess.ContinueCount == 3);
+
+      ContinueFromLLDB();
+      Assert.Equal(NativeThreadId + 1, myLLDB.ReadEvent().dwThreadId);
+      ContinueFromLLDB();
+      Assert.Equal(NativeThreadId + 2, myLLDB.ReadEvent().dwThreadId);
+      // The breakpoint stays held while LLDB handles the last postponed event.
+      Thread.Sleep(200);
+      OnMainThread(() => { });
+      Assert.Equal(3, myProcess.ContinueCount);
+
+      ContinueFromLLDB();
+      WaitUntil(() => myProcess.ContinueCount == 4);
+      Assert.Equal(0, myProcess.LastContinueOutOfBand);
+    }
+
     private static unsafe ulong GetAddress(DEBUG_EVENT.EXCEPTION_DEBUG_INFO exception) => (ulong)exception.ExceptionRecord.ExceptionAddress;
 
     private void ContinueFromLLDB()

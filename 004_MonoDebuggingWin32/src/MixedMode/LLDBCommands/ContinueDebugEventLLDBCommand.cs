@@ -45,7 +45,7 @@ public class ContinueDebugEventLLDBCommand : LLDBHelperCommandBase<DotnetDebugge
         // caller blocks until that work has run.
         if (mySetThreadStateLLDBCommand.NeedsHandling())
         {
-            var finished = new ManualResetEvent(false);
+            using var finished = new ManualResetEvent(false);
             mySession.QueuedTasks.QueueRuntimeEventToMainThread("ContinueDebugEventLLDBCommand", () =>
             {
                 mySetThreadStateLLDBCommand.Handle();

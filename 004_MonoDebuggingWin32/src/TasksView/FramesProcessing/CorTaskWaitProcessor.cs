@@ -36,9 +36,9 @@ internal class CorTaskWaitProcessor : TaskWaitProcessor<ICorValue, ICorThread, I
     if ((object) function == null)
       return false;
     DebugeeRuntime debugeeRuntime = this.mySession.DebugeeRuntime;
-    // .NET Framework, and .NET Core when the version check returns False, use InternalWait; every
-    // other case, including an unknown version, uses InternalWaitCore.
-    if (debugeeRuntime.IsDotNetFramework() || debugeeRuntime.IsDotNetCoreUpTo(2) == TriState.False)
+    // .NET Framework, and .NET Core up to version 2, use InternalWait; every other case, including
+    // an unknown version, uses InternalWaitCore.
+    if (debugeeRuntime.IsDotNetFramework() || debugeeRuntime.IsDotNetCoreUpTo(2) == TriState.True)
       return this.IsInternalWait(function);
     return this.IsInternalWaitCore(function);
   }

@@ -285,9 +285,9 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
 
     public IInterpreterValue NewObject(MethodSpecification ctor, IDictionary<IMetadataTypeParameter, IMetadataType> substitution, IInterpreterValue[] args)
     {
-      // special case for object
+      // special case for object: a new, non-null instance
       if (ctor.OwnerType.IsObject())
-        return new ArtificialObjectInterpreterValue(GetMetadataTypeByElementType(ElementType.TYPE_OBJECT), false);
+        return new ArtificialObjectInterpreterValue(GetMetadataTypeByElementType(ElementType.TYPE_OBJECT), true);
       
       // The synthetic instance starts in its initialized state and is passed as the first argument
       // ("this") to the interpreted constructor. That instance is returned, not the constructor's
@@ -712,8 +712,7 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
       var methodParams = methodDescription.Parameters;
 
       // Only the two-string static overload of String.Equals is answered here, so it avoids a
-      // nested interpretation or a target call. A null first string throws a
-      // NullReferenceException.
+      // nested interpretation or a target call. Like that method, a null string equals only null.
       if (type.FullName == "System.String" 
           && methodName == "Equals" 
           && methodParams.Length == 2 
@@ -722,7 +721,7 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
       {
         var arg1 = GetString(arguments[0]);
         var arg2 = GetString(arguments[1]);
-        result = new ArtificialPrimitiveObjectInterpreterValue(arg1.Equals(arg2));
+        result = new ArtificialPrimitiveObjectInterpreterValue(string.Equals(arg1, arg2));
       }
 
       // A null result means no hook matched, and the caller then interprets the method normally.
@@ -849,7 +848,7 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
           foreach (var (fieldSpecification, interpreterValue) in artificialObjectInterpreterValue1.GetFields())
           {
             if (!TryGetCorDebugValue(interpreterValue, out var corDebugValue))
-              corDebugValue = ToRuntimeValue(frame, context, (IArtificialInterpreterValue) interpreterValue, fieldSpecification.OwnerType);
+              corDebugValue = ToRuntimeValue(frame, context, (IArtificialInterpreterValue) interpreterValue, fieldSpecification.Field.Type);
             context.SetFieldValue(fieldSpecification, substitution, newObjRef, corDebugValue);
           }
           return newObjRef;
