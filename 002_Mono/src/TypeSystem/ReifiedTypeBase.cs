@@ -136,12 +136,12 @@ namespace TypeSystem
     /// </summary>
     public IValueReference GetTypeObject(IStackFrame frame)
     {
-      return new TypeObjectValueReference<TValue>(frame, this, TypeUniverse, this.ValueServices.RoleFactory);
+      return new TypeObjectValueReference<TValue>(frame, this, TypeUniverse, ValueServices.RoleFactory);
     }
 
     IValueReference<TValue> GetTypeObjectImpl(IStackFrame frame)
     {
-      return new TypeObjectValueReference<TValue>(frame, this, TypeUniverse, this.ValueServices.RoleFactory);
+      return new TypeObjectValueReference<TValue>(frame, this, TypeUniverse, ValueServices.RoleFactory);
     }
 
     public IEnumerable<IValueReference> GetStaticFields(IStackFrame frame, Func<IMetadataFieldLite, bool> filter)
@@ -156,7 +156,7 @@ namespace TypeSystem
     IEnumerable<IValueReference<TValue>> GetStaticFieldsImpl(IStackFrame frame, Func<IMetadataFieldLite, bool> filter)
     {
       return MetadataType.GetFields().Where(field => field.IsStatic && filter(field))
-        .Select(field => new StaticFieldValueReference<TValue>(frame, this, field, this.ValueServices.RoleFactory));
+        .Select(field => new StaticFieldValueReference<TValue>(frame, this, field, ValueServices.RoleFactory));
     }
 
     public IEnumerable<IValueReference> GetStaticProperties(IStackFrame frame, Func<IMetadataPropertyLite, bool> filter)
@@ -166,7 +166,7 @@ namespace TypeSystem
 
     public IValue GetTypeObjectValue(IStackFrame frame)
     {
-      return GetTypeObjectImpl(frame).ToValue(this.ValueServices);
+      return GetTypeObjectImpl(frame).ToValue(ValueServices);
     }
 
     /// <summary>
@@ -177,17 +177,17 @@ namespace TypeSystem
     {
       return MetadataType.GetProperties()
         .Where(property => (property.Getter ?? property.Setter)?.IsStatic == true && filter(property))
-        .Select(property => new StaticPropertyValueReference<TValue>(frame, this, property, this.ValueServices.RoleFactory));
+        .Select(property => new StaticPropertyValueReference<TValue>(frame, this, property, ValueServices.RoleFactory));
     }
 
     public IEnumerable<IValue> GetStaticFieldValues(IStackFrame frame, Func<IMetadataFieldLite, bool> filter)
     {
-      return GetStaticFieldsImpl(frame, filter).ToValues(this.ValueServices);
+      return GetStaticFieldsImpl(frame, filter).ToValues(ValueServices);
     }
 
     public IEnumerable<IValue> GetStaticPropertyValues(IStackFrame frame, Func<IMetadataPropertyLite, bool> filter)
     {
-      return GetStaticPropertiesImpl(frame, filter).ToValues(this.ValueServices);
+      return GetStaticPropertiesImpl(frame, filter).ToValues(ValueServices);
     }
 
     /// <summary>

@@ -40,7 +40,7 @@ namespace Mono.Debugging.Evaluation
     #region IObjectValueAdaptor members
     public abstract bool IsValueType(TType type);
 
-    public abstract TType GetValueType(TContext ctc, TValue val);
+    public abstract TType GetValueType(TContext ctx, TValue val);
 
     public virtual string GetDisplayTypeName(string typeName, bool showFullyQualifiedTypeName)
     {

@@ -41,7 +41,7 @@ namespace Mono.Debugging.Utils
     {
       if (!Stopwatch.IsHighResolution)
       {
-        return 1; // tick frequemcy == qpc frequency
+        return 1; // tick frequency == qpc frequency
       }
 
       return TimeSpan.TicksPerSecond / (double) Stopwatch.Frequency;

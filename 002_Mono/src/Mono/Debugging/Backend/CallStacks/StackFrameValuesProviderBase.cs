@@ -76,7 +76,7 @@ namespace Mono.Debugging.Backend.CallStacks
     public IFramePhysicalAdapterFactory<TFrame> FramePhysicalAdapterFactory { get; protected internal set; }
 
     [Injected]
-    public IExpressionEvaluators<TValue> ExpressionEvaluators2 { get; protected internal set; }
+    public IExpressionEvaluators<TValue> ExpressionEvaluators { get; protected internal set; }
 
     [Injected]
     public IEnumerable<IAdditionalValuesProvider> AdditionalValuesProviders { get; protected internal set; }
@@ -141,7 +141,7 @@ namespace Mono.Debugging.Backend.CallStacks
 
     public IValue EvaluateExpression(IStackFrame<TFrame> frame, string expression, IEvaluationOptions options)
     {
-      var evaluationResult = ExpressionEvaluators2.Evaluate(frame, expression, options);
+      var evaluationResult = ExpressionEvaluators.Evaluate(frame, expression, options);
       return evaluationResult.ToValue(RoleFactory, ValueRenderers, ValueMetadataProvider);
     }
 

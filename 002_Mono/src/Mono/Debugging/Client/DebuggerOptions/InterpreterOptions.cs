@@ -5,12 +5,12 @@ namespace Mono.Debugging.Client.DebuggerOptions
     /// <summary>
     /// Each call builds a fresh instance, so callers may mutate the result without touching any
     /// shared state. Arguments are positional and match the constructor's parameter order one to
-    /// one. Only the 53rd, hookDfaHelperMethods, is false here; it matches DEFAULT_DFA_VALUE.
+    /// one. Only the 53rd, hookDfaHelperMethods, is DEFAULT_DFA_VALUE.
     /// </summary>
     public static IInterpreterOptions Default => new InterpreterOptions(true, true, true, true, true, true, true, true, true,
       true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true,
       true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true, true,
-      true, true, true, true, true, false, true, true, true);
+      true, true, true, true, true, DEFAULT_DFA_VALUE, true, true, true);
 
     /// <summary>
     /// Every flag is off, giving an instance that intercepts nothing. Like Default, each access
@@ -22,8 +22,7 @@ namespace Mono.Debugging.Client.DebuggerOptions
       false, false, false, false, false, false, false, false, false, false, false, false, false, false);
 
     /// <summary>
-    /// This is the value Default passes for the DFA helper hook. Changing it alone does not change
-    /// Default, whose literal list must be edited to match.
+    /// This is the value Default passes for the DFA helper hook.
     /// </summary>
     public const bool DEFAULT_DFA_VALUE = false;
     

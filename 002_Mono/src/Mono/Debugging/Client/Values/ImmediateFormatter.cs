@@ -22,7 +22,7 @@ namespace Mono.Debugging.Client.Values
 
     public const string LastElementOfCollapsedSequence = "...";
 
-    private const string Intent = "  ";
+    private const string Indent = "  ";
 
     private readonly HashSet<string> myAlreadyCreated = new HashSet<string>();
 
@@ -45,23 +45,23 @@ namespace Mono.Debugging.Client.Values
     {
       options = options.WithOverridden(delegate (IMutablePresentationOptions x)
       {
-        x.EllipsizeStrings = (false);
+        x.EllipsizeStrings = false;
       });
       // Variable names are snapshotted before the presentation is computed, because computing it
       // may evaluate code that creates new runtime objects.
-      string[] array = (from x in myManager.DebuggerRuntimeObjects
+      string[] namesBefore = (from x in myManager.DebuggerRuntimeObjects
                         select x.VariableName).ToArray();
       IValuePresentation valuePresentation = ((IValueEntity)value).GetValuePresentation(options, cancellationToken);
       // New names are those present after evaluation but absent both before it and from every
       // earlier call; two new objects in one call give a length of 2.
-      string[] array2 = (from x in (from x in myManager.DebuggerRuntimeObjects
-                                    select x.VariableName).ToArray()
-                        .Except(array)
+      string[] newNames = (from x in myManager.DebuggerRuntimeObjects
+                           select x.VariableName)
+                        .Except(namesBefore)
                          .Except(myAlreadyCreated)
-                         select x).ToArray();
-      newSynthetic = array2.Any();
-      myAlreadyCreated.UnionWith(array2);
-      IPresentationOptions options2 = options.WithOverridden(delegate (IMutablePresentationOptions x)
+                         .ToArray();
+      newSynthetic = newNames.Any();
+      myAlreadyCreated.UnionWith(newNames);
+      IPresentationOptions noBreakpointsOptions = options.WithOverridden(delegate (IMutablePresentationOptions x)
       {
         x.StopOnBreakpoints = false;
       });
@@ -69,10 +69,10 @@ namespace Mono.Debugging.Client.Values
       // expanded.
       if ((valuePresentation.Flags & ValueFlags.IsVoid) == 0)
       {
-        return ImmediateFormat(value, valuePresentation, options2, cancellationToken, out error);
+        return ImmediateFormat(value, valuePresentation, noBreakpointsOptions, cancellationToken, out error);
       }
       // For a void result, what is printed depends on how many new synthetic variables appeared.
-      switch (array2.Length)
+      switch (newNames.Length)
       {
         case 0:
           return ImmediateFormat(value, valuePresentation, options, cancellationToken, out error);
@@ -83,12 +83,12 @@ namespace Mono.Debugging.Client.Values
             string variableName = myManager.DebuggerRuntimeObjects.Last().VariableName;
             value = stackFrame.EvaluateExpression(variableName);
             valuePresentation = ((IValueEntity)value).GetValuePresentation(options, cancellationToken);
-            return ImmediateFormat(value, valuePresentation, options2, cancellationToken, out error);
+            return ImmediateFormat(value, valuePresentation, noBreakpointsOptions, cancellationToken, out error);
           }
         default:
           error = false;
           // Two or more new variables are only counted, not expanded.
-          return $"{array2.Length} synthetic variables were created";
+          return $"{newNames.Length} synthetic variables were created";
       }
     }
 
@@ -105,21 +105,21 @@ namespace Mono.Debugging.Client.Values
       IMetadataTypeLite type = valuePresentation.Type;
       if (type.IsVoid())
       {
-        return "...";
+        return VoidResultPresentation;
       }
-      Assertion.NotNull<IMetadataTypeLite>(type);
-      bool flag = (valuePresentation.Flags & ValueFlags.NoChildren) == 0;
-      bool flag2 = (valuePresentation.Flags & ValueFlags.IsEnum) != 0;
+      Assertion.NotNull(type);
+      bool hasChildren = (valuePresentation.Flags & ValueFlags.NoChildren) == 0;
+      bool isEnum = (valuePresentation.Flags & ValueFlags.IsEnum) != 0;
       // Values without children and enums print on a single line.
-      if (!flag || flag2)
+      if (!hasChildren || isEnum)
       {
         return AddBracketsIfNeeded(valuePresentation);
       }
-      IEnumerable<IValueEntity> children = ((IValueEntity)value).GetChildren(presentationOptions, default(CancellationToken));
+      IEnumerable<IValueEntity> children = ((IValueEntity)value).GetChildren(presentationOptions, CancellationToken.None);
       StringBuilder stringBuilder = new StringBuilder();
       stringBuilder.Append(AddBracketsIfNeeded(valuePresentation));
       // These group nodes are skipped so that only the object's own direct members are listed.
-      string[] array = new string[4] { "Non-public members", "Static members", "Results", "Raw View" };
+      string[] skippedGroups = { "Non-public members", "Static members", "Results", "Raw View" };
       foreach (IValueEntity item in children)
       {
         // An array group replaces the member listing; the loop stops after writing its elements.
@@ -128,7 +128,7 @@ namespace Mono.Debugging.Client.Values
           WriteArrayLikeObject(presentationOptions, cancellationToken, arrayValueGroup, stringBuilder);
           break;
         }
-        if (array.Contains(item.SimpleName))
+        if (skippedGroups.Contains(item.SimpleName))
         {
           continue;
         }
@@ -151,18 +151,17 @@ namespace Mono.Debugging.Client.Values
     /// </summary>
     private void WriteArrayLikeObject(IPresentationOptions presentationOptions, CancellationToken cancellationToken, SimpleEntityGroup simpleEntityGroup, StringBuilder stringBuilder)
     {
-      IValueEntity[] array = simpleEntityGroup.GetChildren(presentationOptions, default(CancellationToken)).ToArray();
-      while (array.FirstOrDefault() is SimpleEntityGroup simpleEntityGroup2)
+      IValueEntity[] elements = simpleEntityGroup.GetChildren(presentationOptions, CancellationToken.None).ToArray();
+      while (elements.FirstOrDefault() is SimpleEntityGroup nestedGroup)
       {
-        array = simpleEntityGroup2.GetChildren(presentationOptions, default(CancellationToken)).ToArray();
+        elements = nestedGroup.GetChildren(presentationOptions, CancellationToken.None).ToArray();
       }
-      IValueEntity[] array2 = array;
-      foreach (IValueEntity child in array2)
+      foreach (IValueEntity child in elements)
       {
         PrintKeyValue(stringBuilder, child, presentationOptions, cancellationToken);
       }
       stringBuilder.Append("\n");
-      stringBuilder.Append("  ...");
+      stringBuilder.Append(Indent + LastElementOfCollapsedSequence);
     }
 
     private void PrintKeyValue(StringBuilder stringBuilder, IValueEntity child, IPresentationOptions presentationOptions, CancellationToken cancellationToken)
@@ -171,7 +170,7 @@ namespace Mono.Debugging.Client.Values
       IValuePresentation valuePresentation = child.GetValuePresentation(presentationOptions, cancellationToken);
       // Each member goes on its own indented line below the header, formatted as "  name: value".
       stringBuilder.AppendLine("");
-      stringBuilder.Append("  " + keyPresentation.KeyName + ": " + AddBracketsIfNeeded(valuePresentation));
+      stringBuilder.Append(Indent + keyPresentation.KeyName + ": " + AddBracketsIfNeeded(valuePresentation));
     }
 
     /// <summary>
@@ -188,7 +187,7 @@ namespace Mono.Debugging.Client.Values
       {
         return "\"" + valuePresentation.DisplayValue + "\"";
       }
-      IMetadataTypeLite metadataTypeLite = Assertion.NotNull<IMetadataTypeLite>(valuePresentation.Type);
+      IMetadataTypeLite metadataTypeLite = Assertion.NotNull(valuePresentation.Type);
       if (metadataTypeLite.GetMetadataElementType().IsSimplePrimitive() || metadataTypeLite.IsDecimal() || metadataTypeLite.IsEnum)
       {
         return valuePresentation.DisplayValue;

@@ -112,12 +112,12 @@ public abstract class ObjectValueRoleBase<TValue> :
   {
     // The base class cannot read raw blobs and returns null, not an empty sequence. Callers must
     // handle null unless a subclass overrides this.
-    return (IEnumerable<IValueReference<TValue>>) null;
+    return null;
   }
 
   public IEnumerable<IFieldValueReference<TValue>> GetInstanceFieldReferences()
   {
-    return GetInstanceFieldReferences((Func<IMetadataFieldLite, bool>) (field => true));
+    return GetInstanceFieldReferences(field => true);
   }
 
   public IEnumerable<IFieldValueReference<TValue>> GetInstanceFieldReferences(
@@ -125,20 +125,20 @@ public abstract class ObjectValueRoleBase<TValue> :
   {
     // Static fields are excluded before the filter runs, so the filter only ever sees instance
     // fields.
-    foreach (IMetadataFieldLite field in Type.GetFields().Where<IMetadataFieldLite>((Func<IMetadataFieldLite, bool>) (field => !field.IsStatic && filter(field))))
+    foreach (IMetadataFieldLite field in Type.GetFields().Where(field => !field.IsStatic && filter(field)))
     {
       // Fields whose names match the compiler's primary-constructor naming get their own reference
       // type. All other fields become plain instance field references.
       if (DotNetCompilerNamingUtil.TryExtractPrimaryCtorFieldName(field.Name, out string _))
-        yield return (IFieldValueReference<TValue>) new PrimaryCtorFieldValueReference<TValue>(RoleFactory, ValueReference, field);
+        yield return new PrimaryCtorFieldValueReference<TValue>(RoleFactory, ValueReference, field);
       else
-        yield return (IFieldValueReference<TValue>) new InstanceFieldValueReference<TValue>(RoleFactory, ValueReference, field);
+        yield return new InstanceFieldValueReference<TValue>(RoleFactory, ValueReference, field);
     }
   }
 
   public IEnumerable<IPropertyValueReference<TValue>> GetInstancePropertyReferences()
   {
-    return GetInstancePropertyReferences((Func<IMetadataPropertyLite, bool>) (property => true));
+    return GetInstancePropertyReferences(property => true);
   }
 
   public IEnumerable<IPropertyValueReference<TValue>> GetInstancePropertyReferences(
@@ -146,8 +146,8 @@ public abstract class ObjectValueRoleBase<TValue> :
   {
     // A property with no getter counts as static here and is skipped, so write-only properties are
     // never listed.
-    foreach (IMetadataPropertyLite property in Type.GetProperties().Where<IMetadataPropertyLite>((Func<IMetadataPropertyLite, bool>) (property => !(property.Getter?.IsStatic ?? true) && filter(property))))
-      yield return (IPropertyValueReference<TValue>) new InstancePropertyValueReference<TValue>(ValueReference, property, RoleFactory);
+    foreach (IMetadataPropertyLite property in Type.GetProperties().Where(property => !(property.Getter?.IsStatic ?? true) && filter(property)))
+      yield return new InstancePropertyValueReference<TValue>(ValueReference, property, RoleFactory);
   }
 
   public IObjectValueRole<TValue> ToObject() => this;
@@ -159,9 +159,9 @@ public abstract class ObjectValueRoleBase<TValue> :
   IEnumerable<IValueReference<TValue>> IChildReferencesEnumerator<TValue>.GetChildReferences()
   {
     foreach (IFieldValueReference<TValue> childReference in GetInstanceFieldReferences())
-      yield return (IValueReference<TValue>) childReference;
+      yield return childReference;
     foreach (IPropertyValueReference<TValue> childReference in GetInstancePropertyReferences())
-      yield return (IValueReference<TValue>) childReference;
+      yield return childReference;
   }
   
   IObjectValueRole IMutableToObjectValueRole.ToObject() => (IObjectValueRole) ToObject();

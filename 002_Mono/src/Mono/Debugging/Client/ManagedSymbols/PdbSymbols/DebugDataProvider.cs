@@ -63,7 +63,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
 
     public bool HasProviderForModule(Guid mvid)
     {
-      using (this.myModuleProviderLock.UsingReadLock())
+      using (myModuleProviderLock.UsingReadLock())
       {
         return myModuleDebugData.TryGetValue(mvid, out _);
       }
@@ -71,7 +71,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
 
     public FileSystemPath TryGetModulePath(Guid mvid)
     {
-      using (this.myModuleProviderLock.UsingReadLock())
+      using (myModuleProviderLock.UsingReadLock())
       {
         return myModuleDebugData.TryGetValue(mvid, out var debugData) ? debugData.ModulePath : null;
       }
@@ -116,7 +116,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
     {
       var metadataToken = new MetadataToken(token);
       ExtendedDebugData data;
-      using (this.myDocumentDebugDataLock.UsingReadLock())
+      using (myDocumentDebugDataLock.UsingReadLock())
       {
         data = myDocumentDebugData.Values.FirstOrDefault(x => x.Mvid == mvid && x.DebugData.TryGetMethod(metadataToken) != null);
       }
@@ -152,7 +152,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
 
     public ExtendedDebugData GetDebugDataForDocumentFromCache(IUserDebugPath userPath)
     {
-      using (this.myDocumentDebugDataLock.UsingReadLock())
+      using (myDocumentDebugDataLock.UsingReadLock())
       {
         return myDocumentDebugData.TryGetValue(userPath, out var data) ? data : null;
       }
@@ -165,12 +165,12 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
     public IManagedPdbSymbolReaderInternal GetInternalReader(ExtendedDebugData data)
     {
       IManagedPdbSymbolReaderInternal result;
-      using (this.myReaderLock.UsingReadLock())
+      using (myReaderLock.UsingReadLock())
       {
         if (myReaders.TryGetValue(data, out result))
           return result;
       }
-      using (this.myReaderLock.UsingWriteLock())
+      using (myReaderLock.UsingWriteLock())
       {
         if (myReaders.TryGetValue(data, out result))
           return result;
@@ -187,13 +187,13 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
     private IModuleDebugDataProviderInternal GetModuleDebugDataProvider(FileSystemPath modulePath, Guid mvid)
     {
       IModuleDebugDataProviderInternal result;
-      using (this.myModuleProviderLock.UsingReadLock())
+      using (myModuleProviderLock.UsingReadLock())
       {
         if (myModuleDebugData.TryGetValue(mvid, out result))
           return result;
       }
 
-      using (this.myModuleProviderLock.UsingWriteLock())
+      using (myModuleProviderLock.UsingWriteLock())
       {
         if (myModuleDebugData.TryGetValue(mvid, out result))
           return result;
@@ -222,7 +222,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
       if (extData == null)
         return;
 
-      using (this.myDocumentDebugDataLock.UsingWriteLock())
+      using (myDocumentDebugDataLock.UsingWriteLock())
       {
         foreach (var debugDataDocument in extData.DebugData.Documents)
         {

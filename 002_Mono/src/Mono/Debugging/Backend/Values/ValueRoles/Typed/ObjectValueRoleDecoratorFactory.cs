@@ -14,7 +14,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed;
 public class ObjectValueRoleDecoratorFactory<TValue>
   where TValue : class
 {
-  private readonly ObjectValueRoleDecoratorFactory<TValue>.RelationsManager myRelationsManager = new ObjectValueRoleDecoratorFactory<TValue>.RelationsManager();
+  private readonly RelationsManager myRelationsManager = new RelationsManager();
 
   public ObjectValueRoleDecoratorFactory(
     [NotNull] IEnumerable<IObjectValueRoleDecoratorCreator<TValue>> providers)
@@ -22,7 +22,7 @@ public class ObjectValueRoleDecoratorFactory<TValue>
     // Two creators that register the same relation and name make Dictionary.Add throw, so
     // construction fails.
     foreach (IObjectValueRoleDecoratorCreator<TValue> provider in providers)
-      this.myRelationsManager.AddCreator(provider);
+      myRelationsManager.AddCreator(provider);
   }
 
   [NotNull]
@@ -32,7 +32,7 @@ public class ObjectValueRoleDecoratorFactory<TValue>
     // Without metadata no lookup is possible, so the role stays undecorated.
     if (metadataTypeLite == null)
       return role;
-    IObjectValueRole<TValue> decoratedRole = this.GetCreatorForType(metadataTypeLite)?.Create(role);
+    IObjectValueRole<TValue> decoratedRole = GetCreatorForType(metadataTypeLite)?.Create(role);
     // Create may return null to decline. The undecorated role is returned then.
     return decoratedRole ?? role;
   }
@@ -40,14 +40,14 @@ public class ObjectValueRoleDecoratorFactory<TValue>
   [CanBeNull]
   private IObjectValueRoleDecoratorCreator<TValue> GetCreatorForType([NotNull] IMetadataTypeLite typeLite)
   {
-    if (this.myRelationsManager.IsEmpty())
-      return (IObjectValueRoleDecoratorCreator<TValue>) null;
+    if (myRelationsManager.IsEmpty())
+      return null;
     // Walks from the type up through each base type. The nearest type with an Is creator wins.
     // Names are open generic definitions, so List<int> matches List`1.
     for (IMetadataTypeLite metadataTypeLite = typeLite; metadataTypeLite != null; metadataTypeLite = metadataTypeLite.BaseType)
     {
       string fullName = metadataTypeLite.GetGenericTypeDefinition().FullName;
-      IObjectValueRoleDecoratorCreator<TValue> creator = this.myRelationsManager.GetCreator(fullName, RelationType.Is);
+      IObjectValueRoleDecoratorCreator<TValue> creator = myRelationsManager.GetCreator(fullName, RelationType.Is);
       if (creator != null)
         return creator;
     }
@@ -56,11 +56,11 @@ public class ObjectValueRoleDecoratorFactory<TValue>
     foreach (IMetadataTypeLite implementedInterface in typeLite.ImplementedInterfaces)
     {
       string fullName = implementedInterface.GetGenericTypeDefinition().FullName;
-      IObjectValueRoleDecoratorCreator<TValue> creator = this.myRelationsManager.GetCreator(fullName, RelationType.Implements);
+      IObjectValueRoleDecoratorCreator<TValue> creator = myRelationsManager.GetCreator(fullName, RelationType.Implements);
       if (creator != null)
         return creator;
     }
-    return (IObjectValueRoleDecoratorCreator<TValue>) null;
+    return null;
   }
 
   private class RelationsManager
@@ -70,12 +70,12 @@ public class ObjectValueRoleDecoratorFactory<TValue>
     /// </summary>
     private readonly Dictionary<RelationType, Dictionary<string, IObjectValueRoleDecoratorCreator<TValue>>> myMap = new Dictionary<RelationType, Dictionary<string, IObjectValueRoleDecoratorCreator<TValue>>>();
 
-    public bool IsEmpty() => this.myMap.Count == 0;
+    public bool IsEmpty() => myMap.Count == 0;
 
     public void AddCreator([NotNull] IObjectValueRoleDecoratorCreator<TValue> decoratorCreator)
     {
       foreach (Relation relation in decoratorCreator.GetRelations())
-        this.GetMapByRelation(relation.Type).Add(relation.Reference, decoratorCreator);
+        GetMapByRelation(relation.Type).Add(relation.Reference, decoratorCreator);
     }
 
     [CanBeNull]
@@ -83,16 +83,16 @@ public class ObjectValueRoleDecoratorFactory<TValue>
     {
       // Calling this creates an empty map for the relation type if none exists. A miss returns
       // null.
-      return this.GetMapByRelation(relationType).GetValueOrDefault<string, IObjectValueRoleDecoratorCreator<TValue>>(name);
+      return GetMapByRelation(relationType).GetValueOrDefault(name);
     }
 
     [NotNull]
     private Dictionary<string, IObjectValueRoleDecoratorCreator<TValue>> GetMapByRelation(
       RelationType relationType)
     {
-      if (!this.myMap.ContainsKey(relationType))
-        this.myMap.Add(relationType, new Dictionary<string, IObjectValueRoleDecoratorCreator<TValue>>((IEqualityComparer<string>) StringComparer.Ordinal));
-      return this.myMap[relationType];
+      if (!myMap.ContainsKey(relationType))
+        myMap.Add(relationType, new Dictionary<string, IObjectValueRoleDecoratorCreator<TValue>>(StringComparer.Ordinal));
+      return myMap[relationType];
     }
   }
 }

@@ -23,14 +23,14 @@ public class AsyncIteratorMethodBuilderDecorator<TValue> :
   /// <summary>
   /// Both paths may be null, so the result can be null.
   /// </summary>
-  public TaskDecorator<TValue> GetTask() => this.GetTaskCore() ?? this.GetTaskFramework();
+  public TaskDecorator<TValue> GetTask() => GetTaskCore() ?? GetTaskFramework();
 
   [DebuggerSessionComponent]
   private class DecoratorCreator : IObjectValueRoleDecoratorCreator<TValue>
   {
     public IEnumerable<Relation> GetRelations()
     {
-      return (IEnumerable<Relation>) new Relation[1]
+      return new[]
       {
         Relation.Is("System.Runtime.CompilerServices.AsyncIteratorMethodBuilder")
       };
@@ -38,26 +38,24 @@ public class AsyncIteratorMethodBuilderDecorator<TValue> :
 
     public IObjectValueRole<TValue> Create(IObjectValueRole<TValue> valueRole)
     {
-      return (IObjectValueRole<TValue>) new AsyncIteratorMethodBuilderDecorator<TValue>(valueRole);
+      return new AsyncIteratorMethodBuilderDecorator<TValue>(valueRole);
     }
   }
 
   [CanBeNull]
-  private TaskDecorator<TValue> GetTaskFramework() => this.GetInnerBuilder()?.GetTask();
+  private TaskDecorator<TValue> GetTaskFramework() => GetInnerBuilder()?.GetTask();
 
   [CanBeNull]
   private TaskDecorator<TValue> GetTaskCore()
   {
     // A missing m_task field gives null rather than an exception, which lets the inner-builder
     // path run.
-    IFieldValueReference<TValue> referenceOrNull = IObjectValueRoleEx.GetInstanceFieldReference<TValue>((IObjectValueRole<TValue>) this, "m_task", false);
-    return referenceOrNull == null ? (TaskDecorator<TValue>) null : referenceOrNull.AsTaskSafe(this.CreationOptions);
+    return this.GetInstanceFieldReference("m_task", false)?.AsTaskSafe(CreationOptions);
   }
 
   [CanBeNull]
   private AsyncTaskMethodBuilderDecorator<TValue> GetInnerBuilder()
   {
-    IFieldValueReference<TValue> referenceOrNull = IObjectValueRoleEx.GetInstanceFieldReference<TValue>((IObjectValueRole<TValue>) this, "_methodBuilder", false);
-    return referenceOrNull == null ? (AsyncTaskMethodBuilderDecorator<TValue>) null : referenceOrNull.AsAsyncTaskMethodBuilderSafe(this.CreationOptions);
+    return this.GetInstanceFieldReference("_methodBuilder", false)?.AsAsyncTaskMethodBuilderSafe(CreationOptions);
   }
 }

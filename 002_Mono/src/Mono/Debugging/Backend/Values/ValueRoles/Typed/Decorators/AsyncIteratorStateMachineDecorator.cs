@@ -16,7 +16,6 @@ public class AsyncIteratorStateMachineDecorator<TValue> : AsyncStateMachineDecor
   /// </summary>
   public ManualResetValueTaskSourceCoreDecorator<TValue> GetPromiseOfValueOrEnd()
   {
-    IFieldValueReference<TValue> referenceOrNull = IObjectValueRoleEx.GetInstanceFieldReference<TValue>((IObjectValueRole<TValue>) this, "<>v__promiseOfValueOrEnd", false);
-    return referenceOrNull == null ? (ManualResetValueTaskSourceCoreDecorator<TValue>) null : referenceOrNull.AsManualResetValueTaskSourceCore(this.CreationOptions);
+    return this.GetInstanceFieldReference("<>v__promiseOfValueOrEnd", false)?.AsManualResetValueTaskSourceCore(CreationOptions);
   }
 }

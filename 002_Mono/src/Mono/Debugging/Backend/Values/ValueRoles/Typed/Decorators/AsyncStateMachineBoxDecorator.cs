@@ -25,22 +25,22 @@ public class AsyncStateMachineBoxDecorator<TValue> : TaskDecorator<TValue>
   public AsyncStateMachineDecorator<TValue> GetStateMachine()
   {
     // Throws if the StateMachine field is missing. Null comes back only from the safe conversion.
-    return IObjectValueRoleEx.GetInstanceFieldReferenceOrThrow<TValue>((IObjectValueRole<TValue>) this, "StateMachine", true).AsStateMachineSafe(this.CreationOptions);
+    return this.GetInstanceFieldReferenceOrThrow("StateMachine", true).AsStateMachineSafe(CreationOptions);
   }
 
   [DebuggerSessionComponent]
   private class DecoratorCreator : IObjectValueRoleDecoratorCreator<TValue>
   {
-    private readonly IValueFactory<TValue> valueFactory;
+    private readonly IValueFactory<TValue> myValueFactory;
 
     public DecoratorCreator(IValueFactory<TValue> valueFactory)
     {
-      this.valueFactory = valueFactory;
+      myValueFactory = valueFactory;
     }
 
     public IEnumerable<Relation> GetRelations()
     {
-      return (IEnumerable<Relation>) new Relation[1]
+      return new[]
       {
         Relation.Is("System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1+AsyncStateMachineBox`1")
       };
@@ -48,7 +48,7 @@ public class AsyncStateMachineBoxDecorator<TValue> : TaskDecorator<TValue>
 
     public IObjectValueRole<TValue> Create(IObjectValueRole<TValue> valueRole)
     {
-      return (IObjectValueRole<TValue>) new AsyncStateMachineBoxDecorator<TValue>(valueRole, this.valueFactory);
+      return new AsyncStateMachineBoxDecorator<TValue>(valueRole, myValueFactory);
     }
   }
 }

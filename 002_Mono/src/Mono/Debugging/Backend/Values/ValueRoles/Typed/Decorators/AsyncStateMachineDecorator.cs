@@ -24,58 +24,56 @@ public class AsyncStateMachineDecorator<TValue> :
   {
     // Computed once per wrapper from the short type name, and ordinal so culture cannot change the
     // match.
-    this.myIsVB = valueRole.Type.ShortName.StartsWith("VB$", StringComparison.Ordinal);
+    myIsVB = valueRole.Type.ShortName.StartsWith("VB$", StringComparison.Ordinal);
   }
 
   [CanBeNull]
   public IAsyncTaskMethodBuilder<TValue> GetBuilder()
   {
-    (IObjectValueRole<TValue> owner, string builderName) = this.GetBuilderFieldOwnerAndName();
+    (IObjectValueRole<TValue> owner, string builderName) = GetBuilderFieldOwnerAndName();
     // Null when the owner or the field is missing, or when the builder is not of a recognised
     // type.
-    return (owner != null ? IObjectValueRoleEx.GetInstanceFieldReference<TValue>(owner, builderName, false) : (IFieldValueReference<TValue>) null)?.AsTypedObject<IAsyncTaskMethodBuilder<TValue>, TValue>(this.CreationOptions);
+    return owner?.GetInstanceFieldReference(builderName, false)?.AsTypedObject<IAsyncTaskMethodBuilder<TValue>, TValue>(CreationOptions);
   }
 
   private (IObjectValueRole<TValue> Owner, string BuilderName) GetBuilderFieldOwnerAndName()
   {
     // F# resumable state machines keep their builder inside the Data field. Both the @ in the type
     // name and an FSharp.Core IResumableStateMachine`1 interface are required.
-    if (this.Type.Name.Contains("@"))
+    if (Type.Name.Contains("@"))
     {
-      if (this.Type.ImplementedInterfaces.Any(type =>
+      if (Type.ImplementedInterfaces.Any(type =>
       {
         return type is { ShortName: "IResumableStateMachine`1" } && 
                type.Assembly is { Name: "FSharp.Core" };
       }))
       {
-        IFieldValueReference<TValue> dataReference = IObjectValueRoleEx.GetInstanceFieldReference<TValue>((IObjectValueRole<TValue>) this, "Data", false);
+        IFieldValueReference<TValue> dataReference = this.GetInstanceFieldReference("Data", false);
         // Owner is null when Data is missing. GetBuilder then returns null and does not fall back
         // to the C# field names.
-        IObjectValueRole<TValue> owner = dataReference == null ? (IObjectValueRole<TValue>) null : ValueReferenceEx.GetExactPrimaryRoleSafe<TValue, IObjectValueRole<TValue>>(dataReference, this.CreationOptions);
+        IObjectValueRole<TValue> owner = dataReference?.GetExactPrimaryRoleSafe<TValue, IObjectValueRole<TValue>>(CreationOptions);
         return (owner, "MethodBuilder");
       }
     }
-    string builderName = !this.myIsVB ? "<>t__builder" : "$Builder";
+    string builderName = !myIsVB ? "<>t__builder" : "$Builder";
     return (this, builderName);
   }
 
-  public long Id => this.UniqueId;
+  public long Id => UniqueId;
 
   public int GetState()
   {
-    string name = !this.myIsVB ? "<>1__state" : "$State";
+    string name = !myIsVB ? "<>1__state" : "$State";
     // A missing field or a non-primitive value is read as state -1.
-    object obj = IObjectValueRoleEx.GetInstanceFieldReference<TValue>((IObjectValueRole<TValue>) this, name, true)?.AsPrimitive(this.CreationOptions)?.GetPrimitive();
-    if (obj == null)
-      obj = (object) -1;
-    return Convert.ToInt32(obj);
+    object state = this.GetInstanceFieldReference(name, true)?.AsPrimitive(CreationOptions)?.GetPrimitive() ?? -1;
+    return Convert.ToInt32(state);
   }
 
   [CanBeNull]
   public IMetadataMethodLite GetMoveNextMethod()
   {
     // Takes the first method named MoveNext, or null if there is none.
-    return this.Type.GetMethods().FirstOrDefault<IMetadataMethodLite>((Func<IMetadataMethodLite, bool>) (x => x.Name == "MoveNext"));
+    return Type.GetMethods().FirstOrDefault(x => x.Name == "MoveNext");
   }
 
   [DebuggerSessionComponent]
@@ -87,13 +85,13 @@ public class AsyncStateMachineDecorator<TValue> :
       // Declines types that are not compiler generated, even when they implement
       // IAsyncStateMachine.
       if (!type.IsHereditaryCompilerGenerated())
-        return (IObjectValueRole<TValue>) null;
-      return !AsyncStateMachineDecorator<TValue>.DecoratorCreator.IsAsyncIterator(type) ? (IObjectValueRole<TValue>) new AsyncStateMachineDecorator<TValue>(valueRole) : (IObjectValueRole<TValue>) new AsyncIteratorStateMachineDecorator<TValue>(valueRole);
+        return null;
+      return !IsAsyncIterator(type) ? new AsyncStateMachineDecorator<TValue>(valueRole) : new AsyncIteratorStateMachineDecorator<TValue>(valueRole);
     }
 
     public IEnumerable<Relation> GetRelations()
     {
-      return (IEnumerable<Relation>) new Relation[1]
+      return new[]
       {
         Relation.Implements("System.Runtime.CompilerServices.IAsyncStateMachine")
       };
@@ -103,7 +101,7 @@ public class AsyncStateMachineDecorator<TValue> :
     {
       // Async iterators implement IAsyncEnumerator`1. They get the iterator decorator so their
       // promise field can be read.
-      return type.ImplementedInterfaces.Any<IMetadataTypeLite>((Func<IMetadataTypeLite, bool>) (x => x.GetGenericTypeDefinition().FullName == "System.Collections.Generic.IAsyncEnumerator`1"));
+      return type.ImplementedInterfaces.Any(x => x.GetGenericTypeDefinition().FullName == "System.Collections.Generic.IAsyncEnumerator`1");
     }
   }
 }

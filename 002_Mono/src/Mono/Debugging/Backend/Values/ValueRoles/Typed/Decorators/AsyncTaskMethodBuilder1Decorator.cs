@@ -22,8 +22,7 @@ public class AsyncTaskMethodBuilder1Decorator<TValue> :
 
   public TaskDecorator<TValue> GetTask()
   {
-    IFieldValueReference<TValue> referenceOrNull = IObjectValueRoleEx.GetInstanceFieldReference<TValue>((IObjectValueRole<TValue>) this, "m_task", false);
-    return referenceOrNull == null ? (TaskDecorator<TValue>) null : referenceOrNull.AsTaskSafe(this.CreationOptions);
+    return this.GetInstanceFieldReference("m_task", false)?.AsTaskSafe(CreationOptions);
   }
 
   [DebuggerSessionComponent]
@@ -31,7 +30,7 @@ public class AsyncTaskMethodBuilder1Decorator<TValue> :
   {
     public IEnumerable<Relation> GetRelations()
     {
-      return (IEnumerable<Relation>) new Relation[1]
+      return new[]
       {
         Relation.Is("System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1")
       };
@@ -39,7 +38,7 @@ public class AsyncTaskMethodBuilder1Decorator<TValue> :
 
     public IObjectValueRole<TValue> Create(IObjectValueRole<TValue> valueRole)
     {
-      return (IObjectValueRole<TValue>) new AsyncTaskMethodBuilder1Decorator<TValue>(valueRole);
+      return new AsyncTaskMethodBuilder1Decorator<TValue>(valueRole);
     }
   }
 }
