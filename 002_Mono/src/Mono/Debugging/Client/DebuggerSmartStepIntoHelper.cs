@@ -57,10 +57,10 @@ namespace Mono.Debugging.Client
         return false;
       }
 
-      var stackFrame1 = backtrace.GetFrame(0);
+      var topFrame = backtrace.GetFrame(0);
       // Back in the parent frame means the chosen call has not been entered yet, so step another
       // line.
-      if (CheckReturnedToParentFrame(stackFrame1.SourceLocation.ToString()))
+      if (CheckReturnedToParentFrame(topFrame.SourceLocation.ToString()))
       {
         debuggerSession.StepLine();
         return true;
@@ -69,13 +69,13 @@ namespace Mono.Debugging.Client
       // Look for the parent deeper in the stack to see how far below it the current frame is.
       for (var frameInd = 1; frameInd < backtrace.FrameCount; ++frameInd)
       {
-        var stackFrame2 = backtrace.GetFrame(frameInd);
-        if (stackFrame2.SourceLocation.ToString() == myParentFrameLocation)
+        var frame = backtrace.GetFrame(frameInd);
+        if (frame.SourceLocation.ToString() == myParentFrameLocation)
         {
           // Only a frame called directly by the parent is checked against the route. Any deeper
           // frame, or a route point before the destination, is stepped out of with Finish.
           if (frameInd == 1 &&
-              CheckVisitedTargetRoutePoint(stackFrame1.SourceLocation.MethodName))
+              CheckVisitedTargetRoutePoint(topFrame.SourceLocation.MethodName))
           {
             CancelSmartStepping();
             return false;

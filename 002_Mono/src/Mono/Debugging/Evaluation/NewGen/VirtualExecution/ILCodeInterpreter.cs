@@ -1727,7 +1727,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
                     var argStackValue = debuggerStackValuesArr[i];
                     if (parameterType is IMetadataReferenceType)
                     {
-                        var addressValue = argStackValue as IPossibleManagerPointer;
+                        var addressValue = argStackValue as IPossibleManagedPointer;
                         var isByRef = addressValue != null && addressValue.IsByRef;
                         if (myInterpreterContext.TryReAssignParameterAfterMethodCall(parameterValue, parameterType, mySubstitution, isByRef, out var newValue))
                         {
@@ -2065,7 +2065,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 
                     switch (stackValue)
                     {
-                        case IPossibleManagerPointer managedPtr when managedPtr.IsByRef:
+                        case IPossibleManagedPointer managedPtr when managedPtr.IsByRef:
                             result[i] = (stackValue, stackValue.Value);
                             break;
                         case TargetAddressValue targetAddress:
@@ -2407,7 +2407,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
             {
                 // A value counts as by-ref either because the target value itself is a by-ref, or
                 // because the variable slot was declared with a reference type.
-                return myInterpreterContext.IsByRef(value.Value) || (value is IPossibleManagerPointer pm && pm.IsByRef);
+                return myInterpreterContext.IsByRef(value.Value) || (value is IPossibleManagedPointer pm && pm.IsByRef);
             }
 
             private void AssertStateChangeAllowed(TValue changedValue = null)
@@ -2428,7 +2428,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
             TValue Value { get; }
         }
 
-        public interface IPossibleManagerPointer
+        public interface IPossibleManagedPointer
         {
             bool IsByRef { get; }
         }
@@ -2533,7 +2533,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
             public TValue Value => throw new NotSupportedYetException("Raw method pointers are not supported");
         }
 
-        public class ArgValue : IDebuggerStackValue, IPossibleManagerPointer
+        public class ArgValue : IDebuggerStackValue, IPossibleManagedPointer
         {
             private readonly int myIndex;
             private readonly IInterpreterContext<TValue> myInterpreterContext;
@@ -2554,7 +2554,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
             }
         }
 
-        public class LocalVarValue : IDebuggerStackValue, IPossibleManagerPointer
+        public class LocalVarValue : IDebuggerStackValue, IPossibleManagedPointer
         {
             private readonly int myIndex;
             private readonly IInterpreterContext<TValue> myInterpreterContext;
