@@ -304,7 +304,7 @@ namespace Mono.Debugging.Win32.MixedMode
       mySession.QueuedTasks.AssertMainThread();
       // Repeated continue reports before the IDE asks for one collapse into a single pending
       // continue.
-      if (this.myIsSessionContinued.Value)
+      if (myIsSessionContinued.Value)
       {
         myLogger.Trace("Continue was already reported but not yet requested by Idea");
         return;

@@ -87,11 +87,11 @@ namespace Mono.Debugging.Win32.MixedMode
       // with the same access so it is valid there. Failure throws with the Win32 error code.
       IntPtr DuplicateHandleForLLDBProcess(IntPtr handle)
       {
-        var currrentProcessHandle = Process.GetCurrentProcess().Handle;
+        var currentProcessHandle = Process.GetCurrentProcess().Handle;
         var lldbProcessHandle = lldbProcess.Handle;
         void* result;
         if (Kernel32Dll.DuplicateHandle(targetProcess: (void*)lldbProcessHandle, source: (void*)handle,
-            sourceProcess: (void*)currrentProcessHandle,
+            sourceProcess: (void*)currentProcessHandle,
             target: &result, desiredAccess: 0, bInheritHandle: 0, options: Constants.DUPLICATE.DUPLICATE_SAME_ACCESS)
           .ToBool())
           return (IntPtr)result;

@@ -76,7 +76,7 @@ namespace Mono.Debugging.Win32.MixedMode
     /// <summary>
     /// At most one is held; a second postponement before it is consumed replaces the first.
     /// </summary>
-    private SendEventToLLDB? myPostponedDebugEventToSentLLDB;
+    private SendEventToLLDB? myPostponedSendEventToLLDB;
 
     private void SetState(State state)
     {
@@ -147,10 +147,10 @@ namespace Mono.Debugging.Win32.MixedMode
     private IEvent GetNextEvent()
     {
       // Process last event we postponed last time as we was waiting for corProcess process events
-      if (myPostponedDebugEventToSentLLDB is { } debugEventRef && myCurrentState == State.LLDBWaitsForDebugEvent)
+      if (myPostponedSendEventToLLDB is { } debugEventRef && myCurrentState == State.LLDBWaitsForDebugEvent)
       {
         myLogger.Trace("Take postponed send-to-lldb event and process it next");
-        myPostponedDebugEventToSentLLDB = default;
+        myPostponedSendEventToLLDB = default;
         return debugEventRef;
       }
 
@@ -231,7 +231,7 @@ namespace Mono.Debugging.Win32.MixedMode
                   $"Not expected {nameof(SendEventToLLDB)} came not from processing lldb pause, it is an unexpected case");
 
               myLogger.Trace("Can't process send-to-lldb event now, postponing it until we can do it");
-              myPostponedDebugEventToSentLLDB = sendEvent;
+              myPostponedSendEventToLLDB = sendEvent;
               break;
             case var _:
               ThrowEventIsNotExpected(ev);

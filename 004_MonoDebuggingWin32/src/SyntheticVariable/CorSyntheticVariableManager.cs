@@ -20,7 +20,7 @@ public class CorSyntheticVariableManager : SyntheticVariableManager<ICorValue>
     IEvaluateResultHolder<ICorValue> evaluationResultHolder, CorDebuggerSession session)
     : base(valueRoleFactory, evaluationResultHolder)
   {
-    this.mySession = session;
+    mySession = session;
   }
 
   protected override bool TryGetSyntheticFromEvalException(
@@ -31,9 +31,9 @@ public class CorSyntheticVariableManager : SyntheticVariableManager<ICorValue>
     // rather than the declared type.
     result = new SyntheticVariableReference<ICorValue>(
       evalException.Exception, 
-      SyntheticVariableManager<ICorValue>.ResultKey, 
-      this.ValueRoleFactory, 
-      CorMetadataUtil.GetMetadataType(evalException.Exception.Value.GetExactType(), this.mySession));
+      ResultKey, 
+      ValueRoleFactory, 
+      CorMetadataUtil.GetMetadataType(evalException.Exception.Value.GetExactType(), mySession));
     // Every evaluation exception is converted, so this never reports failure.
     return true;
   }

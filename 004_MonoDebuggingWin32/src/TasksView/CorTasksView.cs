@@ -45,6 +45,6 @@ public class CorTasksView(
   {
     // Instances of Task and of every subclass are collected, so generic tasks and state machine
     // boxes are included; the result is materialised so the heap walk runs once.
-    return myTasksHeapView.GetReferencesForInstancesAndDescendantsOf("System.Threading.Tasks.Task", token: new CancellationToken?(token)).ToCorRefs().Select<IValueReference<ICorValue>, TaskDecorator<ICorValue>>((Func<IValueReference<ICorValue>, TaskDecorator<ICorValue>>) (reference => reference.AsTask(options))).ToArray<TaskDecorator<ICorValue>>();
+    return myTasksHeapView.GetReferencesForInstancesAndDescendantsOf("System.Threading.Tasks.Task", token: token).ToCorRefs().Select(reference => reference.AsTask(options)).ToArray();
   }
 }

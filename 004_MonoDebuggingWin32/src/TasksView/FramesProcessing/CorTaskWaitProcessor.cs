@@ -27,29 +27,29 @@ internal class CorTaskWaitProcessor : TaskWaitProcessor<ICorValue, ICorThread, I
     TaskIdExtractor taskIdExtractor)
     : base(taskSocket, taskIdExtractor)
   {
-    this.mySession = session;
+    mySession = session;
   }
 
   protected override bool IsInternalWait(IStackFrame<ICorFrame> stackFrame)
   {
     ICorDebugFunction function = stackFrame.Frame.GetFunctionSafe();
-    if ((object) function == null)
+    if (function == null)
       return false;
-    DebugeeRuntime debugeeRuntime = this.mySession.DebugeeRuntime;
+    DebugeeRuntime debugeeRuntime = mySession.DebugeeRuntime;
     // .NET Framework, and .NET Core up to version 2, use InternalWait; every other case, including
     // an unknown version, uses InternalWaitCore.
     if (debugeeRuntime.IsDotNetFramework() || debugeeRuntime.IsDotNetCoreUpTo(2) == TriState.True)
-      return this.IsInternalWait(function);
-    return this.IsInternalWaitCore(function);
+      return IsInternalWait(function);
+    return IsInternalWaitCore(function);
   }
 
   private bool IsInternalWaitCore(ICorDebugFunction function)
   {
-    return function.IsTaskMethod("InternalWaitCore", this.mySession);
+    return function.IsTaskMethod("InternalWaitCore", mySession);
   }
 
   private bool IsInternalWait(ICorDebugFunction function)
   {
-    return function.IsTaskMethod("InternalWait", this.mySession);
+    return function.IsTaskMethod("InternalWait", mySession);
   }
 }

@@ -326,8 +326,8 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
       var fieldSpec = new FieldSpecification(fieldSpecification.Field, fieldSpecification.OwnerType.SubstituteGenericArguments(substitution));
       switch (objRef, interpreterValueToSet)
       {
-        case (CorRuntimeInterpreterValue corRuntimeInterpreterValue, CorRuntimeInterpreterValue corRuntimeInterpreterValue1):
-          myCorInterpreterContext.SetFieldValue(fieldSpecification, substitution, corRuntimeInterpreterValue.CorDebugValue, corRuntimeInterpreterValue1.CorDebugValue);
+        case (CorRuntimeInterpreterValue runtimeObject, CorRuntimeInterpreterValue runtimeValue):
+          myCorInterpreterContext.SetFieldValue(fieldSpecification, substitution, runtimeObject.CorDebugValue, runtimeValue.CorDebugValue);
           return;
         // A synthetic object accepts either kind of value in its fields. Storing a synthetic value
         // into a runtime object matches no case and throws.
@@ -778,10 +778,10 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
         // declared type.
         case IArtificialPrimitiveInterpreterValue artificialPrimitiveInterpreterValue when returnType.IsEnum():
           return context.NormalizeReturnValue(returnType, substitution, context.CreatePrimitiveValue(artificialPrimitiveInterpreterValue.Value));
-        case IArtificialPrimitiveInterpreterValue artificialPrimitiveInterpreterValue1 when returnType.FullName == "System.Boolean":
+        case IArtificialPrimitiveInterpreterValue artificialPrimitiveInterpreterValue when returnType.FullName == "System.Boolean":
           // Boolean results are converted through Int32, so any nonzero primitive becomes true.
           // This covers IL that leaves an int where the declared return type is bool.
-          return context.CreatePrimitiveValue(Convert.ToInt32(artificialPrimitiveInterpreterValue1.Value).ToBool());
+          return context.CreatePrimitiveValue(Convert.ToInt32(artificialPrimitiveInterpreterValue.Value).ToBool());
         case IArtificialEnumInterpreterValue artificialEnumInterpreterValue:
           return context.NormalizeReturnValue(artificialEnumInterpreterValue.EnumType, substitution, context.CreatePrimitiveValue(artificialEnumInterpreterValue.Value));
         case IArtificialStringInterpreterValue artificialStringInterpreterValue:
@@ -841,11 +841,10 @@ namespace Mono.Debugging.Win32.Evaluation.NewGen.VirtualExecution
             return ValueFactory.CreateDecimal(frame, myValueFetchOptions.AllowFullInvokes(true), new decimal(parts)).Value;
           }
           
-          var artificialObjectInterpreterValue1 = artificialObjectInterpreterValue;
           // The runtime object is allocated without running its constructor, and then each
           // synthetic field is copied into it one by one.
-          var newObjRef = context.NewObjectNoConstructor(artificialObjectInterpreterValue1.MetadataType, substitution);
-          foreach (var (fieldSpecification, interpreterValue) in artificialObjectInterpreterValue1.GetFields())
+          var newObjRef = context.NewObjectNoConstructor(artificialObjectInterpreterValue.MetadataType, substitution);
+          foreach (var (fieldSpecification, interpreterValue) in artificialObjectInterpreterValue.GetFields())
           {
             if (!TryGetCorDebugValue(interpreterValue, out var corDebugValue))
               corDebugValue = ToRuntimeValue(frame, context, (IArtificialInterpreterValue) interpreterValue, fieldSpecification.Field.Type);
