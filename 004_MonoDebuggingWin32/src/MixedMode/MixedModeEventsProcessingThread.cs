@@ -226,7 +226,7 @@ namespace Mono.Debugging.Win32.MixedMode
             case State.LLDBProcessesPostponedOutOfBandEvent:
               // We have postponed a request to resume debugging thread from lldb being paused,
               // We can only send it to LLDB when that process request was finished.
-              if (!sendEvent.isFromPause)
+              if (!sendEvent.IsFromPause)
                 throw new AssertionException(
                   $"Not expected {nameof(SendEventToLLDB)} came not from processing lldb pause, it is an unexpected case");
 
@@ -446,7 +446,7 @@ namespace Mono.Debugging.Win32.MixedMode
                                                             var ev = inBandEvent.Event;
                                                             // Breakpoints hit during evaluation are skipped
                                                             // before the runtime is continued.
-                                                            if (ev.u.Exception.ExceptionRecord.ExceptionCode == 0x80000003)
+                                                            if ((DebugExceptionCode)ev.u.Exception.ExceptionRecord.ExceptionCode == DebugExceptionCode.EXCEPTION_BREAKPOINT)
                                                               CorMixedModeUtils.SkipBreakpointOnEvaluation(mySession, ev);
 
                                                             mySession.CorProcess.Continue(0);
@@ -482,7 +482,7 @@ namespace Mono.Debugging.Win32.MixedMode
 
     private record struct WinDebugEvent(DEBUG_EVENT Event, bool OutOfBand) : IEvent;
 
-    private record struct SendEventToLLDB(DEBUG_EVENT Event, bool isFromPause) : IEvent;
+    private record struct SendEventToLLDB(DEBUG_EVENT Event, bool IsFromPause) : IEvent;
 
     private record struct LLDBContinuesFromDebugEvent : IEvent;
 

@@ -137,8 +137,7 @@ namespace Mono.Debugging.Client.HotReload
                 var assembly = fsp.ReadAllBytes();
                 var symbols = TryReadSymbols();
 
-                var assemblyProxy = myDebuggingHelper.LoadAssembly(context.StackFrame, assembly, symbols);
-                return assemblyProxy;
+                return myDebuggingHelper.LoadAssembly(context.StackFrame, assembly, symbols);
             }
             catch (Exception e)
             {

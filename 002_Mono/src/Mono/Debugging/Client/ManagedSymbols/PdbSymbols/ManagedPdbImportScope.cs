@@ -65,8 +65,7 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols
       // NullType.
       if (metadata == null)
       {
-        IManagedImport managedImport = new ManagedImport(import.Alias, import.TargetNamespace, NullType.Instance);
-        return managedImport;
+        return new ManagedImport(import.Alias, import.TargetNamespace, NullType.Instance);
       }
 
       return CreateManagedImport(import, (IMetadataAssembly)metadata);
